@@ -1,0 +1,40 @@
+using System.Threading.Tasks;
+using Milaro.Core.Common;
+using Milaro.Core.Model;
+using Milaro.Core.Models;
+
+namespace MilaRo.Core.Communication;
+
+public class ForwardDispatchResult : IDispatchResult
+{
+    public ForwardMessage _forwardRequest { get; }
+
+    public ForwardDispatchResult(object result, ForwardMessage forwardRequest)
+    {
+        _forwardRequest = forwardRequest;
+        Result = result;
+    }
+
+    public object Result { get; }
+
+    public override string ToString()
+    {
+        return $"{nameof(Result)}: {Result}";
+    }
+
+    public async Task SendWith(IDhWebsocketClient websocketClient)
+    {
+        await GenerateForwardResponse().Then(websocketClient.Send);
+    }
+
+    private ForwardMessage GenerateForwardResponse()
+    {
+        // The reply keeps the request's message id and swaps From and To, so it goes back to the
+        // sender; the function name is kept and Result becomes the body.
+        return new ForwardMessage(_forwardRequest.MessageId, 
+            _forwardRequest.To, 
+            _forwardRequest.From,
+            new DhPayload(_forwardRequest.Payload.Function, Result),
+            _forwardRequest?.CallbackAction);
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using Milaro.EReg.Contracts;
+
+namespace Milaro.Functionalities.Api.Dto;
+
+public class PrintPickUpReceiptResponseDto
+{
+    public List<IPrintResult> Result { get; set; }
+    
+    protected bool Equals(PrintPickUpReceiptResponseDto other)
+    {
+        return Equals(Result, other.Result);
+    }
+
+    public override bool Equals(object? obj)
+    {
+        if (ReferenceEquals(null, obj)) return false;
+        if (ReferenceEquals(this, obj)) return true;
+        if (obj.GetType() != this.GetType()) return false;
+        return Equals((PrintPickUpReceiptResponseDto)obj);
+    }
+
+    public override int GetHashCode()
+    {
+        return Result is null ? 0 : Result.GetHashCode();
+    }
+
+    public override string ToString()
+    {
+        return $"{nameof(Result)}: {Result}";
+    }
+}

@@ -1,0 +1,6 @@
+namespace Milaro.Functionalities.Api.Dto
+{
+    public class TSCardDto
+    {
+    }
+}

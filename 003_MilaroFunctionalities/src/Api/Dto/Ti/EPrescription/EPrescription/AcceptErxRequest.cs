@@ -1,0 +1,17 @@
+#region
+
+using Newtonsoft.Json;
+
+#endregion
+
+namespace Milaro.Functionalities.Api.Dto.Ti.EPrescription.EPrescription;
+
+public record AcceptErxRequest(Guid WorkstationId, string Token)
+{
+    /// <summary>
+    /// Same domain as AbortErxRequest; only Function tells the two calls apart.
+    /// </summary>
+    public static string Domain { get; } = "tiConnector";
+
+    public static string Function { get; } = "acceptErx";
+}

@@ -1,0 +1,10 @@
+namespace Milaro.Functionalities.Api.Dto.Ti.EPrescription.EPrescription;
+
+/// <summary>
+/// Unlike closing, rejecting sends no dispense data, only PrescriptionId and Secret.
+/// </summary>
+public record RejectErxRequest(Guid WorkstationId,string PrescriptionId,string Secret)
+{
+    public static string Domain {get;} = "tiConnector";
+    public static string Function {get;} = "rejectErx";
+}

@@ -1,0 +1,8 @@
+using GematikAdapter.TiCommunication.Implementation.WebServiceImplementation.Marshaling.DataTypes;
+
+namespace Milaro.Functionalities.Api.Dto.Ti.TiDevicesInformation;
+
+public class ConnectorInformationDto : TiDeviceInformationDto
+{
+    
+}
