@@ -19,7 +19,7 @@ public class DhAckSender : IDhAckSender
     /// </summary>
     public async Task Send(TransportId transportId)
     {
-        var ackResponse = new AckResponse(transportId: transportId.Value);
+        var ackResponse = new AckResponse(ackedTransportId: transportId.Value);
         await _dhWebsocketClient.Send(ackResponse);
     }
 }

@@ -6,7 +6,7 @@ namespace MilaRo.Core.Communication;
 
 using LanguageExt;
 using LanguageExt.Common;
-using static Prelude;
+using static LanguageExt.Prelude;
 using DhRouteDescriptions = RouteDescriptions;
 
 /// <summary>

@@ -8,7 +8,7 @@ using Milaro.Core.Common;
 using Milaro.Core.Common.Exceptions;
 using LanguageExt;
 using LanguageExt.Common;
-using static Prelude;
+using static LanguageExt.Prelude;
 
 /// <summary>
 /// Runs the routed function named in a forward message and builds the reply for it.
@@ -41,7 +41,7 @@ public class DhForwardDispatcher : IDhDispatcher
         {
             try
             {
-                var functionReturns = _routingTable.Execute<object>(PayloadHead.ComposeFunctionName(forward.Payload.Function), forward.Payload.Body);
+                var functionReturns = _routingTable.Execute<object>(PayloadHead.ComposeFunctionName(forward.Payload.Function), (object)forward.Payload.Body);
 
                 // When From equals To, or the function returns nothing, no reply is forwarded and
                 // an empty success is used instead.

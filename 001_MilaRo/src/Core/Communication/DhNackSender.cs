@@ -21,7 +21,7 @@ public class DhNackSender : IDhNackSender
         return Task.Run(() =>
         {
             // The transport id "-1" is used because this nack carries no request transport id.
-            _dhWebsocketClient.Send(new NackResponse(transportId: "-1")
+            _dhWebsocketClient.Send(new NackResponse(nackedTransportId: "-1")
             {
                 Error = new MilaRo.Core.Communication.Dto.DhError()
                 {

@@ -9,6 +9,7 @@ using Milaro.Core;
 using Milaro.Core.Common;
 using Milaro.Core.TorleNix;
 using Milaro.Core.Models;
+using Milaro.Core.Model;
 using LanguageExt;
 using LanguageExt.UnsafeValueAccess;
 using Newtonsoft.Json.Linq;

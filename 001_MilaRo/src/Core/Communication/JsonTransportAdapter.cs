@@ -60,12 +60,12 @@ namespace MilaRo.Core.Communication
                 Transport = new DhWebsocketTransport(
                     transportId: message.TransportId.Value, 
                     type: DhMessageTypeEnum.Forward, 
-                    content: new ForwardMessageDto(
+                    body: new ForwardMessageDto(
                         id: message.MessageId.Value,
                         from: message.From, 
                         to: message.To,
                         function: message.Payload.Function,
-                        body: new DhPayloadDto {Body = message.Payload.Body}.Then(DhJsonSerializer.ToJson),
+                        payload: new DhPayloadDto {Body = message.Payload.Body}.Then(DhJsonSerializer.ToJson),
                         callbackAction: message.CallbackAction));
             }
 
@@ -74,11 +74,11 @@ namespace MilaRo.Core.Communication
                 Transport = new DhWebsocketTransport(
                     transportId: message.TransportId.Value,
                     type: DhMessageTypeEnum.Subscribe,
-                    content: new DhSubscribeMessageDto(
-                        address: new DhAddressDto(message.LocalizationCode, message.TenantId, message.DeviceId),
-                        operations: DhOperationDtoAdapter.Adapt(message.RouteDescriptions),
-                        workstation: message.WorkstationInfo, 
-                        replicaId: message.ReplicaId));
+                    body: new DhSubscribeMessageDto(
+                        To: new DhAddressDto(message.LocalizationCode, message.TenantId, message.DeviceId),
+                        Descriptions: DhOperationDtoAdapter.Adapt(message.RouteDescriptions),
+                        WorkstationInfo: message.WorkstationInfo, 
+                        ReplicaId: message.ReplicaId));
             }
 
             public void Receive(AckResponse message)
@@ -86,7 +86,7 @@ namespace MilaRo.Core.Communication
                 Transport = new DhWebsocketTransport(
                     transportId: message.TransportId.Value, 
                     type: DhMessageTypeEnum.Ack, 
-                    content: new AckResponseDto(transportId: message.RequestTransportId.Value));
+                    body: new AckResponseDto(transportId: message.RequestTransportId.Value));
             }
 
             public void Receive(NackResponse message)
@@ -96,7 +96,7 @@ namespace MilaRo.Core.Communication
                 Transport = new DhWebsocketTransport(
                     transportId: message.TransportId.Value,
                     type: DhMessageTypeEnum.Ack,
-                    content: new NackResponseDto(requestTransporId: message.RequestTransportId.Value)
+                    body: new NackResponseDto(transportId: message.RequestTransportId.Value)
                     {
                         Error = message.Error
                     });
@@ -110,7 +110,7 @@ namespace MilaRo.Core.Communication
                 Transport = new DhWebsocketTransport(
                     transportId: message.TransportId.Value,
                     type: DhMessageTypeEnum.Describe,
-                    content: null);
+                    body: null);
             }
 
             public void Receive(BroadcastMessage message)
@@ -120,12 +120,12 @@ namespace MilaRo.Core.Communication
                 Transport = new DhWebsocketTransport(
                     transportId: message.TransportId.Value, 
                     type: DhMessageTypeEnum.Forward, 
-                    content: new BroadcastMessageDto(
+                    body: new BroadcastMessageDto(
                         id: message.MessageId.Value, 
                         from: message.From,
                         to: message.To, 
                         function: message.Payload.Function,
-                        body: new DhPayloadDto {Body = message.Payload.Body}.Then(DhJsonSerializer.ToJson),
+                        payload: new DhPayloadDto {Body = message.Payload.Body}.Then(DhJsonSerializer.ToJson),
                         callbackAction: null));
             }
 
@@ -134,13 +134,13 @@ namespace MilaRo.Core.Communication
                 Transport = new DhWebsocketTransport(
                     transportId: publishCommand.TransportId.Value,
                     type: DhMessageTypeEnum.PublishCommand,
-                    content: new PublishMessageDto(
-                        id: publishCommand.Id,
-                        payload: publishCommand.Payload,
-                        exchange: publishCommand.Exchange,
-                        routingKey: publishCommand.RoutingKey,
-                        from:publishCommand.From, 
-                        payloadType: publishCommand.PayloadType));
+                    body: new PublishMessageDto(
+                        Id: publishCommand.Id,
+                        Payload: publishCommand.Payload,
+                        Exchange: publishCommand.Exchange,
+                        RoutingKey: publishCommand.RoutingKey,
+                        From:publishCommand.From, 
+                        PayloadType: publishCommand.PayloadType));
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using DotNet.Testcontainers.Builders;
+using DotNet.Testcontainers.Configurations;
 using DotNet.Testcontainers.Containers;
 using DotNet.Testcontainers.Images;
 using Milaro.Core.Helpers;
@@ -12,18 +13,18 @@ public class MilaRoServer : IDisposable, IAsyncDisposable
     public int ExternalPort { get; }
 
     private const int HttpPort = 8080;
-    private readonly TestcontainersContainer _container;
+    private readonly IContainer _container;
     private bool _stopped;
 
     public MilaRoServer(int? externalPort = null, bool useTokenAuth = false)
     {
         // The container start completes only after IsUp returns true, with the check retried up to
         // 50 times.
-        var waitStrategy = Wait.ForUnixContainer().UntilOperationIsSucceeded(IsUp, 50);
+        var waitStrategy = Wait.ForUnixContainer().AddCustomWaitStrategy(new UntilUp(this), strategy => strategy.WithRetries(50));
         // The random port falls in 10000–10099 because the upper bound is exclusive. Two servers
         // can draw the same port, so pass one explicitly when running several.
         ExternalPort = externalPort ?? new Random().Next(10000, 10100);
-        _container = new TestcontainersBuilder<TestcontainersContainer>()
+        _container = new ContainerBuilder()
             .WithName($"milaro-server{Guid.NewGuid():D}")
             .WithImage("docker.artifactory.example/milaro:main")
             .WithEnvironment("VELREFEN_AUTH_ENABLE", $"{useTokenAuth}")
@@ -92,4 +93,13 @@ public class MilaRoServer : IDisposable, IAsyncDisposable
     }
 
     #endregion
+
+    private sealed class UntilUp : IWaitUntil
+    {
+        private readonly MilaRoServer _server;
+
+        public UntilUp(MilaRoServer server) => _server = server;
+
+        public Task<bool> UntilAsync(IContainer container) => _server.IsUpAsync();
+    }
 }

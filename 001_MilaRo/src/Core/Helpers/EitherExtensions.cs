@@ -19,7 +19,7 @@ namespace Milaro.Core.Helpers
         
         public static Either<Error, T> ToUpdateError<T>(this Either<Exception, T> prev)
         {
-            return prev.ToError(Update);
+            return prev.ToError(ErrorEnum.Update);
         }
         
         public static T ThrowIfError<T>(this Either<Error, T> prev)

@@ -7,7 +7,10 @@ namespace Milaro.Core.Model
     {
         OK,
         NOT_FOUND,
-        WRONG_PATH
+        WRONG_PATH,
+        PathNotFound,
+        Successful,
+        FileNotFound
     }
 
 

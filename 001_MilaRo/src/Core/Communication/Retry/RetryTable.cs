@@ -20,7 +20,7 @@ namespace MilaRo.Core.Communication.Retry
         private readonly Dictionary<TransportId, int> _retryAttempts;
         private readonly object _lock;
         private readonly int _maxAttempts;
-        private readonly HashSet<TransportId> _waitingTransport;
+        private readonly System.Collections.Generic.HashSet<TransportId> _waitingTransport;
 
         public RetryTable(IDhWebsocketClient websocketClient, int maxAttempts = 10)
         {
@@ -28,7 +28,7 @@ namespace MilaRo.Core.Communication.Retry
             _maxAttempts = maxAttempts;
             _waitingForAnAck = new Dictionary<TransportId, IDhMessage>();
             _retryAttempts = new Dictionary<TransportId, int>();
-            _waitingTransport = new HashSet<TransportId>();
+            _waitingTransport = new System.Collections.Generic.HashSet<TransportId>();
             _lock = new object(); 
             _log = Log.Logger.ForContext<RetryTable>();
         }

@@ -1,0 +1,6 @@
+namespace Milaro.Core.Common.Exceptions;
+
+public class DhUnhandledResponseException : DhException
+{
+    public DhUnhandledResponseException(string message) : base(message) { }
+}

@@ -1,0 +1,6 @@
+namespace Milaro.Core.Common.Exceptions;
+
+public class DhUpdateException : DhException
+{
+    public DhUpdateException(string message) : base(message) { }
+}
