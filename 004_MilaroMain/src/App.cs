@@ -9,15 +9,6 @@ using Milaro.Core.Helpers;
 
 namespace Milaro.Main;
 
-public interface IApp
-{
-    void Run();
-
-    Task StopAsync();
-    
-    bool Stopped { get; }
-}
-
 public class App : IApp
 {
     private readonly ILogger<App> _logger;

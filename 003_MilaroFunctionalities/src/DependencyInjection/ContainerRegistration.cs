@@ -17,6 +17,7 @@ using Milaro.Functionalities.Api.RoutingTable;
 using Milaro.Functionalities.Api.Wingesfar;
 using Microsoft.Extensions.Configuration;
 using Milaro.Core.Model;
+using Milaro.Core.Update;
 using RestSharp;
 
 namespace Milaro.Functionalities.DependencyInjection
@@ -54,6 +55,8 @@ namespace Milaro.Functionalities.DependencyInjection
             // registrations for the same interface, resolution returns the later one.
             services.AddHttpClient<IDhcUpdater, UpdateService>()
                 .SetHandlerLifetime(TimeSpan.FromMinutes(5));
+            services.AddHttpClient<IUpdaterV2, UpdateService>();
+            services.AddSingleton<IUpdateAgentClient, UpdateAgentClient>();
 
             // The configuration is built once from the command-line args on first resolution and
             // then shared, so later changes to args have no effect.

@@ -130,6 +130,7 @@ public class ERegServer : IDisposable
 
     private void SetupSimreg()
     {
+        if (!OperatingSystem.IsWindows()) return;
         CopyConfigurationToProgramData();
         SetupWindowsRegistry();
     }
@@ -156,6 +157,7 @@ public class ERegServer : IDisposable
 
     public static string SimregResourcesDir()
     {
+        if (!OperatingSystem.IsWindows()) return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)!, "Resources", "EReg", "Simreg");
         return (string) Registry.GetValue(SimregRegistryKey, "SimReg", "");
     }
 

@@ -4,7 +4,7 @@ using Milaro.Functionalities.Models;
 using Milaro.Core.Model;
 using Milaro.EReg.Models;
 using LanguageExt;
-using NDesk.Options;
+using Mono.Options;
 using static Milaro.Core.Helpers.EitherExtensions;
 
 namespace Milaro.Functionalities.Services;

@@ -31,8 +31,8 @@ namespace Milaro.Functionalities.Services
             // text.
             var encryptionResult = _encryption.Encrypt(plainText, "<encryption-key>");
             return encryptionResult.Match(
-                right: res => res.EncryptedText,
-                left: err => err.Message);
+                Right: res => res.EncryptedText,
+                Left: err => err.Message);
         }
     }
 }

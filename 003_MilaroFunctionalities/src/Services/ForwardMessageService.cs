@@ -33,9 +33,10 @@ public class ForwardMessageService
     {
         return new ForwardMessage(
             messageId: new MessageId(Guid.NewGuid().ToString()),
-            source: new DhAddressDto(_dhcConfig.AuthenticationConfiguration.LocalizationCode, _dhcConfig.AuthenticationConfiguration.TenantId, _dhcConfig.AuthenticationConfiguration.DeviceId),
-            target: new DhAddressDto(_dhcConfig.AuthenticationConfiguration.LocalizationCode, _dhcConfig.AuthenticationConfiguration.TenantId, workstationId),
-            payload: new DhPayload(BuildFunctionDto(function), payloadBody)
+            from: new DhAddressDto(_dhcConfig.AuthenticationConfiguration.LocalizationCode, _dhcConfig.AuthenticationConfiguration.TenantId, _dhcConfig.AuthenticationConfiguration.DeviceId),
+            to: new DhAddressDto(_dhcConfig.AuthenticationConfiguration.LocalizationCode, _dhcConfig.AuthenticationConfiguration.TenantId, workstationId),
+            payload: new DhPayload(BuildFunctionDto(function), payloadBody),
+            callbackAction: null
         );
     }
 

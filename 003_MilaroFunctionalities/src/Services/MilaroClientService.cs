@@ -4,7 +4,6 @@ using Milaro.Core.TorleNix;
 using Milaro.Core.Model;
 using Milaro.Core.Models;
 using Milaro.Functionalities.Models;
-using GematikAdapter.EPrescription.Prescription;
 using LanguageExt;
 using Microsoft.Extensions.Logging;
 using System;
@@ -50,7 +49,7 @@ namespace Milaro.Functionalities.Services
                     _dhSubscription = dhSubscription;
                     // The subscription is stored before starting, so StopClient can reach it even
                     // if Start reports a failure.
-                    return dhSubscription.Start(retryCount: 0);
+                    return dhSubscription.Start(timeout: 0);
                 });
 
             opRes.IfLeft(error =>

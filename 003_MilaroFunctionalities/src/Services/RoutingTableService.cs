@@ -1,5 +1,4 @@
 using MilaRo.Core.Communication;
-using MilaRo.Core.Models;
 using Milaro.Core.Contracts;
 using Milaro.Core.Model;
 using Milaro.Core.Models;

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Milaro.Functionalities.Contracts;
@@ -18,18 +19,21 @@ using Milaro.Core.Models;
 
 namespace Milaro.Functionalities.Services;
 
-public class UpdateService : IDhcUpdater
+public class UpdateService : IDhcUpdater, IUpdaterV2
 {
     private readonly MilaRoClientConfig _configuration;
     private readonly ILogger<UpdateService> _log;
     private readonly string _currentVersion;
     private readonly HttpDownloader _downloader;
+    private readonly IUpdateAgentClient _updateAgentClient;
     private const string ParentFolder = "../";
     private const string MilaroClientExe = "milaro-client.exe";
     private const string FolderPrefix = "dhc.";
+    private const string V2PackagesFolder = "v2-packages";
 
-    public UpdateService(ILogger<UpdateService> log, HttpClient httpClient, MilaRoClientConfig configuration)
+    public UpdateService(ILogger<UpdateService> log, HttpClient httpClient, MilaRoClientConfig configuration, IUpdateAgentClient updateAgentClient)
     {
+        _updateAgentClient = updateAgentClient;
         httpClient.Timeout = TimeSpan.FromSeconds(300);
         _log = log;
         _configuration = configuration;
@@ -66,6 +70,44 @@ public class UpdateService : IDhcUpdater
         
         //CREATE HEAD FOR START BATCH
         WriteNewStartBatch(newVersionFolder, updateDto);
+    }
+
+    /// <summary>
+    /// Downloads the v2 packages, checks their md5 sums and hands them to the update agent, which
+    /// installs them; the request's Version is the running v1 version.
+    /// </summary>
+    public void UpdateToV2(V2UpdateRequestDto requestDto)
+    {
+        var packagesFolder = Path.GetFullPath(Path.Combine(ParentFolder, V2PackagesFolder));
+        Directory.CreateDirectory(packagesFolder);
+        var packages = new[] { requestDto.CorePackage }.Concat(requestDto.PluginPackages ?? new List<V2PackageRef>())
+            .Select(package => new AgentPackageRef { Name = package.Name, LocalPath = DownloadPackage(package, packagesFolder) })
+            .ToList();
+
+        _updateAgentClient.ExecuteUpdate(new AgentUpdateCommand
+        {
+            CurrentReplicaId = _configuration.AuthenticationConfiguration.ReplicaId,
+            SourceFolder = Environment.CurrentDirectory,
+            SourceVersion = requestDto.Version,
+            TargetVersion = requestDto.CorePackage.Version,
+            DestinationBase = _configuration.UpdateConfiguration.StellaBasePath,
+            Packages = packages
+        });
+    }
+
+    private string DownloadPackage(V2PackageRef package, string packagesFolder)
+    {
+        _log.LogInformation($"Downloading package {package.Name} {package.Version} from {package.DownloadUrl}");
+        var bytes = _downloader.Download(package.DownloadUrl).GetBytes();
+        var md5Sum = Convert.ToHexString(MD5.HashData(bytes));
+        if (!string.IsNullOrEmpty(package.Md5Sum) && !md5Sum.Equals(package.Md5Sum, StringComparison.OrdinalIgnoreCase))
+        {
+            throw new DhUpdateException($"Package {package.Name} has md5 sum {md5Sum}, expected {package.Md5Sum}");
+        }
+
+        var localPath = Path.Combine(packagesFolder, $"{package.Name}-{package.Version}.zip");
+        File.WriteAllBytes(localPath, bytes);
+        return localPath;
     }
 
     public void AutoUpdateMilaRoClient()

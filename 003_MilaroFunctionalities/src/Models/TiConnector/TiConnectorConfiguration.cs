@@ -29,10 +29,10 @@ public class TiConnector
     public string WorkplaceId { get; set; }
     public string ClientSystemId { get; set; }
     /// <summary>
-    /// SendTimeoutSeconds and MaxReceivedMessageSize are 0 unless configured.
+    /// Used for the connector's SOAP binding; both must be above 0.
     /// </summary>
-    public int SendTimeoutSeconds { get; set; }
-    public long MaxReceivedMessageSize { get; set; }
+    public int SendTimeoutSeconds { get; set; } = 30;
+    public long MaxReceivedMessageSize { get; set; } = int.MaxValue;
 }
 
 public class CertificateFile

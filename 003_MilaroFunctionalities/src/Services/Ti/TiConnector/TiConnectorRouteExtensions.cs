@@ -135,36 +135,36 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector
                 .RouteAction<object>(TiConnectorRefreshStatusErrorKey, _ => { })
                 .DescribeRoute("Black hole for refreshStatus error messages", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe)
                 .BlockingRoute<TiTestConnectionDto, TiTestConnectionResponseDto>(
-                    key: TiConnectorTestConnectionKey,
-                    handler: dto => Task.Run(() => tiConnectorService.TestConnectionAsync(dto)).GetAwaiter().GetResult())
+                    domain: TiConnectorTestConnectionKey,
+                    work: dto => Task.Run(() => tiConnectorService.TestConnectionAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute("Checking connection to the TI connector with the provided configuration", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe)
                 .RouteAction<object>(TiCardInsertedKey, _ => { })
                 .DescribeRoute("Black hole for cardInserted success messages", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe)
                 .RouteAction<object>(TiCardRemovedKey, _ => { })
                 .DescribeRoute("Black hole for cardRemoved success messages", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe)
                 .BlockingRoute<TiVerifyPinDto, TiVerifyPinResponseDto>(
-                    key: TiConnectorVerifyPinKey,
-                    handler: dto => Task.Run(() => tiConnectorService.VerifyPinAsync(dto)).GetAwaiter().GetResult())
+                    domain: TiConnectorVerifyPinKey,
+                    work: dto => Task.Run(() => tiConnectorService.VerifyPinAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute("Verify the PIN of a card", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe)
                 .BlockingRoute<object, TiDevicesInformationResponseDto>(
-                    key: TiDevicesInformationKey,
-                    handler: dto => Task.Run(tiConnectorService.GetTiDevicesInformationAsync).GetAwaiter().GetResult())
+                    domain: TiDevicesInformationKey,
+                    work: dto => Task.Run(tiConnectorService.GetTiDevicesInformationAsync).GetAwaiter().GetResult())
                 .DescribeRoute("Returns ti devices information", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe)
                 .BlockingRoute<TiCardPinUnBlockDto, TiCardPinUnBlockResponseDto>(
-                    key: TiCardUnblockPinKey,
-                    handler: dto => Task.Run(() => tiConnectorService.UnBlockCardPinAsync(dto)).GetAwaiter().GetResult())
+                    domain: TiCardUnblockPinKey,
+                    work: dto => Task.Run(() => tiConnectorService.UnBlockCardPinAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute("UnBlock the PIN of a card", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe)
                 .BlockingRoute<TiChangeCardPinDto, TiChangeCardPinResponseDto>(
-                    key: TiChangeCardPinKey,
-                    handler: dto => Task.Run(() => tiConnectorService.ChangeCardPinAsync(dto)).GetAwaiter().GetResult())
+                    domain: TiChangeCardPinKey,
+                    work: dto => Task.Run(() => tiConnectorService.ChangeCardPinAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute("Change the PIN of a card", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe)
                 .RouteAction<object>(
-                    key: TiConnectorReadVsdKey,
-                    handler: _ => Task.Run(tiConnectorService.ReadVsdAndSendToBEAsync).GetAwaiter().GetResult())
+                    domain: TiConnectorReadVsdKey,
+                    work: _ => Task.Run(tiConnectorService.ReadVsdAndSendToBEAsync).GetAwaiter().GetResult())
                 .DescribeRoute("Read VSD Information and send it to BE", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe)
                 .BlockingRoute<TiTestWorkstationDto, TiTestWorkstationResponseDto>(
-                    key: TiConnectorTestWorkstationMappingKey,
-                    handler: dto => Task.Run(() => tiConnectorService.TestAndSendWorkstationMappingAsync(dto)).GetAwaiter().GetResult())
+                    domain: TiConnectorTestWorkstationMappingKey,
+                    work: dto => Task.Run(() => tiConnectorService.TestAndSendWorkstationMappingAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute("Checking workstation mapping with the provided workstation name", RouteCategoryEnum.ServiceMonitoring, tiConnectorService.Describe);
         }
 
@@ -326,36 +326,36 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector
         {
             return dhRoute
                 .BlockingRoute<GetMessagesDto, IEnumerable<MessagesResponseDto>>(
-                    key: GetMessages,
-                    handler: dto => Task.Run(() => communicationService.GetMessagesAsync(dto), CancellationToken.None).GetAwaiter().GetResult())
+                    domain: GetMessages,
+                    work: dto => Task.Run(() => communicationService.GetMessagesAsync(dto), CancellationToken.None).GetAwaiter().GetResult())
                 .DescribeRoute(
                     description: "Retrieve filtered messages from the Gematik service",
                     category: RouteCategoryEnum.ServiceMonitoring,
                     communicationService.Describe)
                 .BlockingRoute<object, IEnumerable<MessagesResponseDto>>(
-                    key: GetUnreadMessages,
-                    handler: _ => Task.Run(communicationService.GetUnreadMessagesAsync, CancellationToken.None).GetAwaiter().GetResult())
+                    domain: GetUnreadMessages,
+                    work: _ => Task.Run(communicationService.GetUnreadMessagesAsync, CancellationToken.None).GetAwaiter().GetResult())
                 .DescribeRoute(
                     description: "Retrieve unread messages from the Gematik service",
                     category: RouteCategoryEnum.ServiceMonitoring,
                     communicationService.Describe)
                 .BlockingRoute<GetMessagesForDateDto, IEnumerable<MessagesResponseDto>>(
-                    key: GetMessagesForDate,
-                    handler: dto => Task.Run(() => communicationService.GetMessagesForDateAsync(dto)).GetAwaiter().GetResult())
+                    domain: GetMessagesForDate,
+                    work: dto => Task.Run(() => communicationService.GetMessagesForDateAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute(
                     description: "Retrieve messages for date range from the Gematik service",
                     category: RouteCategoryEnum.ServiceMonitoring,
                     communicationService.Describe)
                 .BlockingRoute<SendMessageDto, MessagesResponseDto>(
-                    key: SendMessage,
-                    handler: dto => Task.Run(() => communicationService.SendMessageAsync(dto)).GetAwaiter().GetResult())
+                    domain: SendMessage,
+                    work: dto => Task.Run(() => communicationService.SendMessageAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute(
                     description: "Send a message to the Gematik service",
                     category: RouteCategoryEnum.ServiceMonitoring,
                     communicationService.Describe)
                 .BlockingRoute<DeleteMessageDto, DeleteMessageResponseDto>(
-                    key: DeleteMessage,
-                    handler: dto => Task.Run(() => communicationService.DeleteMessageAsync(dto)).GetAwaiter().GetResult())
+                    domain: DeleteMessage,
+                    work: dto => Task.Run(() => communicationService.DeleteMessageAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute(
                     description: "Delete a message on the Gematik service",
                     category: RouteCategoryEnum.ServiceMonitoring,
@@ -370,15 +370,15 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector
         {
             return dhRoute
                 .BlockingRoute<SignNonQesDto, IEnumerable<SignNonQesResponseDto>>(
-                    key: SignNonQes,
-                    handler: dto => Task.Run(() => cryptoService.SignNonQesAsync(dto)).GetAwaiter().GetResult())
+                    domain: SignNonQes,
+                    work: dto => Task.Run(() => cryptoService.SignNonQesAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute(
                     description: "Sign data with non-Qes signature",
                     category: RouteCategoryEnum.ServiceMonitoring,
                     cryptoService.Describe)
                 .BlockingRoute<DecryptMessageDto, DecryptMessageResponseDto>(
-                    key: DecryptMessage,
-                    handler: dto => Task.Run(() => cryptoService.DecryptMessageAsync(dto)).GetAwaiter().GetResult())
+                    domain: DecryptMessage,
+                    work: dto => Task.Run(() => cryptoService.DecryptMessageAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute(
                     description: "Decrypt an encrypted communication message",
                     category: RouteCategoryEnum.ServiceMonitoring,
@@ -393,15 +393,15 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector
         {
             return dhRoute
                 .BlockingRoute<object, TelematikIdResponseDto>(
-                    key: GetTelematikId,
-                    handler: _ => Task.Run(telematikService.GetTelematikIdAsync).GetAwaiter().GetResult())
+                    domain: GetTelematikId,
+                    work: _ => Task.Run(telematikService.GetTelematikIdAsync).GetAwaiter().GetResult())
                 .DescribeRoute(
                     description: "Retrieve the Telematik-Id of the SMCB card",
                     category: RouteCategoryEnum.ServiceMonitoring,
                     telematikService.Describe)
                 .RouteAction<TelematikConfigurationDto>(
-                    key: SetConfiguration,
-                    handler: dto => Task.Run(() => telematikService.SetConfigurationAsync(dto)).GetAwaiter().GetResult())
+                    domain: SetConfiguration,
+                    work: dto => Task.Run(() => telematikService.SetConfigurationAsync(dto)).GetAwaiter().GetResult())
                 .DescribeRoute(
                     description: "Set TI configuration maintained in Stella config",
                     category: RouteCategoryEnum.ServiceMonitoring,

@@ -29,7 +29,7 @@ public interface IEventService
     /// </summary>
     public Task<IList<TiDeviceInformation>> GetCardTerminalsAsync(ContextType? context = null);
     /// <summary>
-    /// Returns a terminal handle with the handle of a card in it.
+    /// Returns the card handles of the first SMC-B and the first eGK.
     /// </summary>
-    public Task<(string TerminalHandle, string CardHandle)> GetHandlesAsync();
+    public Task<(string smcB, string egk)> GetHandlesAsync();
 }

@@ -1,5 +1,5 @@
 using Milaro.Functionalities.Services.Ti.TiConnector.Domain;
-using TiConnector.Communication.Conn.EventService;
+using TiConnector.Communication;
 
 namespace Milaro.Functionalities.Services.Ti.TiConnector.Mappers;
 

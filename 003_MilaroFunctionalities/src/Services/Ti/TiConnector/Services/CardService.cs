@@ -174,6 +174,6 @@ public class CardService : ICardService
     private async Task<bool> IsPinBlocked(string cardHandle, string pinType, string userId = null)
     {
         var status = await GetPinStatusAsync(cardHandle, pinType, userId);
-        return status.Status == PinStatusEnum.Blocked;
+        return status.Status == Domain.PinStatusEnum.Blocked;
     }
 }

@@ -168,13 +168,13 @@ public class EventListenerBackgroundService : BackgroundService
         {
             await _connectorService.HandleConnectorEventAsync(eventData);
 
-            TiConnector.Communication.EventService.Event evtEvent = null;
+            global::TiConnector.Communication.EventService.Event evtEvent = null;
             try
             {
-                var xmlSerializer = new XmlSerializer(typeof(TiConnector.Communication.EventService.Event));
+                var xmlSerializer = new XmlSerializer(typeof(global::TiConnector.Communication.EventService.Event));
                 using TextReader reader = new StringReader(eventData);
 
-                evtEvent = (TiConnector.Communication.EventService.Event)xmlSerializer.Deserialize(reader);
+                evtEvent = (global::TiConnector.Communication.EventService.Event)xmlSerializer.Deserialize(reader);
                 _logger.LogTrace($"Deserialization successful. EventType: {evtEvent?.Type}");
             }
             catch (Exception ex)

@@ -1,5 +1,4 @@
 using Milaro.Functionalities.Exceptions;
-using Milaro.Functionalities.Infrastructure;
 using Milaro.Functionalities.Models;
 using Milaro.Functionalities.Services.Ti.TiConnector.Domain;
 using Milaro.Functionalities.Services.Ti.TiConnector.Infrastructure;

@@ -74,7 +74,7 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector.Services
                 SendTimeout = _config.TiConnectorConfiguration.TiConnector.SendTimeoutSeconds * 1000,
                 MaxReceivedMessageSize = _config.TiConnectorConfiguration.TiConnector.MaxReceivedMessageSize,
                 ClientCertificate = clientCertificate,
- 
+                ServerCertificates = _pemCertificateService.ServerCertificates,
             };
             // The configuration is already complete, so the task is returned in its finished
             // state.

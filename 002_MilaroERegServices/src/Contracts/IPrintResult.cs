@@ -1,0 +1,5 @@
+namespace Milaro.EReg.Contracts;
+
+public interface IPrintResult
+{
+}

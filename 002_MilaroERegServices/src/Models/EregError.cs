@@ -1,0 +1,3 @@
+namespace Milaro.EReg.Models;
+
+public record EregError(string Message);

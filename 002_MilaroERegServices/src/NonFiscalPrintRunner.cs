@@ -1,0 +1,26 @@
+using Milaro.EReg.Contracts;
+using Milaro.EReg.Models;
+using LanguageExt;
+
+namespace Milaro.EReg.Services;
+
+/// <summary>
+/// Holds one NonFiscalDto until Print is called, so the printer has already been initialised by
+/// ERegClient.InitPrinter before anything is sent.
+/// </summary>
+internal class NonFiscalPrintRunner : IEregPrintRunner
+{
+    private readonly ERegNonFiscalPrinter _client;
+    private readonly NonFiscalDto _nonFiscal;
+
+    public NonFiscalPrintRunner(NonFiscalDto nonFiscal, ERegNonFiscalPrinter client)
+    {
+        _client = client;
+        _nonFiscal = nonFiscal;
+    }
+
+    public Either<EregError, IPrintResult> Print()
+    {
+        return _client.Print(_nonFiscal);
+    }
+}

@@ -1,0 +1,3 @@
+namespace Milaro.Functionalities.Services.Ti.TiConnector.Domain;
+
+public record TiConnectorConfigurationWorkstation(string WorkstationIdStella, string WorkstationNameStella, string WorkstationNameConnector, string IpAddress);

@@ -1,0 +1,4 @@
+// Namespace of the connector management interface; no type of it is used.
+namespace TiConnector.Communication.Management
+{
+}
