@@ -17,7 +17,7 @@ public class ProgramFixture : IAsyncLifetime
     private static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name;
 
     private Process _hub;
-    private Process _program;
+    public Process Program { get; private set; }
     public int HubPort { get; } = FreePort();
     public int PlaygroundPort { get; } = FreePort();
     public string WorkingDirectory { get; } = Directory.CreateTempSubdirectory("milaro-").FullName;
@@ -51,6 +51,17 @@ public class ProgramFixture : IAsyncLifetime
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
         return process;
+    }
+
+    /// <summary>
+    /// The program run for its printed output only, as for --help.
+    /// </summary>
+    public static Process StartDotnetForOutput(IEnumerable<string> arguments)
+    {
+        var info = new ProcessStartInfo("dotnet") { WorkingDirectory = Path.GetTempPath(), RedirectStandardOutput = true };
+        info.ArgumentList.Add(Output("004_MilaroMain", "milaro-client.dll"));
+        foreach (var argument in arguments) info.ArgumentList.Add(argument);
+        return Process.Start(info)!;
     }
 
     public static async Task WaitUntil(Func<Task<bool>> condition, int timeoutMillis = 30000)
@@ -94,13 +105,13 @@ public class ProgramFixture : IAsyncLifetime
         _hub = StartDotnet(Output("stubs/DeviceHubServer", "DeviceHubServer.dll"), WorkingDirectory,
             new[] { "--urls", $"http://127.0.0.1:{HubPort}", $"--UpdateFolder={Path.Combine(WorkingDirectory, "updates")}" });
         await WaitUntil(async () => await Hub.GetStringAsync("/internal/health") == "UP");
-        _program = StartDotnet(Output("004_MilaroMain", "milaro-client.dll"), WorkingDirectory, ProgramArguments(), Environment);
+        Program = StartDotnet(Output("004_MilaroMain", "milaro-client.dll"), WorkingDirectory, ProgramArguments(), Environment);
         await WaitUntil(async () => await SubscriptionCount() >= 1);
     }
 
     public Task DisposeAsync()
     {
-        foreach (var process in new[] { _program, _hub })
+        foreach (var process in new[] { Program, _hub })
         {
             if (process is { HasExited: false }) process.Kill(entireProcessTree: true);
             process?.WaitForExit(5000);

@@ -119,6 +119,7 @@ public class MilaRoClientConfig
     }
 
     public string FrontendId { get; set; }
+    [System.Xml.Serialization.XmlIgnore]
     public string CurrentToken { get; private set; }
 
     /// <summary>
