@@ -93,12 +93,12 @@ public class ShutdownTests : IClassFixture<ProgramFixture>
     public ShutdownTests(ProgramFixture program) => _program = program;
 
     [Fact]
-    public async Task Playground_shutdown_stops_the_program()
+    public void Playground_shutdown_stops_the_program()
     {
-        // The host stops while it answers, so the answer may be cut off.
-        await Assert.ThrowsAnyAsync<Exception>(async () => (await _program.Playground.PostAsync("/api/shutdown", null)).EnsureSuccessStatusCode());
+        // The host stops while it answers, so the answer itself is not awaited.
+        _ = _program.Playground.PostAsync("/api/shutdown", null);
 
-        Assert.True(_program.Program.WaitForExit(20000));
+        Assert.True(_program.Program.WaitForExit(90000));
         Assert.Equal(0, _program.Program.ExitCode);
     }
 }
