@@ -27,19 +27,19 @@ public class FileExportClient : IFileExportClient
             var directoryInfo = new DirectoryInfo(filePath);
             if (!directoryInfo.Exists)
             {
-                _logger.LogInformation($"FILE_MANAGEMENT-Path ${filePath} not exists");
-                return new FileManagementError { Message = $"Path ${filePath} not exists" };
+                _logger.LogInformation($"FILE_MANAGEMENT-Path {filePath} not exists");
+                return new FileManagementError { Message = $"Path {filePath} not exists" };
             }
 
             if (string.IsNullOrEmpty(file.Name))
             {
-                _logger.LogInformation($"FILE_MANAGEMENT-Cannot save file to ${filePath} with empty name");
+                _logger.LogInformation($"FILE_MANAGEMENT-Cannot save file to {filePath} with empty name");
                 return new FileManagementError
-                    { Message = $"FILE_MANAGEMENT-Cannot save file to ${filePath} with empty name" };
+                    { Message = $"FILE_MANAGEMENT-Cannot save file to {filePath} with empty name" };
             }
 
             if (file.Binary.Length == 0)
-                _logger.LogInformation($"FILE_MANAGEMENT-Saving ${file.Name} to ${filePath} but is empty");
+                _logger.LogInformation($"FILE_MANAGEMENT-Saving {file.Name} to {filePath} but is empty");
 
             var result = new ExportFileResult();
 
@@ -53,10 +53,10 @@ public class FileExportClient : IFileExportClient
         }
         catch (Exception ex)
         {
-            _logger.LogError($"FILE_MANAGEMENT-Exception on saving ${file.Name} to ${filePath} ${ex.Message}");
+            _logger.LogError($"FILE_MANAGEMENT-Exception on saving {file.Name} to {filePath} {ex.Message}");
 
             return new FileManagementError
-                { Message = $"FILE_MANAGEMENT-Exception on saving ${file.Name} to ${filePath} ${ex.Message}" };
+                { Message = $"FILE_MANAGEMENT-Exception on saving {file.Name} to {filePath} {ex.Message}" };
         }
     }
 }

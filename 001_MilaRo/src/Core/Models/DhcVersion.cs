@@ -32,7 +32,7 @@ public class DhcVersion : IComparable
         _remainder = remainder;
         _version = version;
         // Equality and ToString use this string, e.g. 1.2.3 with remainder rc1 gives 1.2.3-rc1.
-        _versionStr = versionStrNormalized + "-" + remainder;
+        _versionStr = remainder == null ? versionStrNormalized : versionStrNormalized + "-" + remainder;
     }
 
     public static bool operator <(DhcVersion v1, DhcVersion v2)

@@ -23,7 +23,7 @@ public class FileDeleteClient : IFileDeleteClient
             var phisicalPath = new DirectoryInfo(filePath);
             if (!phisicalPath.Exists)
             {
-                _logger.LogWarning($"FILE_MANAGEMENT-Path ${filePath} not exists");
+                _logger.LogWarning($"FILE_MANAGEMENT-Path {filePath} not exists");
                 fileManagementResult.Status = FileStatusEnum.PathNotFound.ToString();
             }
             else
@@ -45,10 +45,10 @@ public class FileDeleteClient : IFileDeleteClient
         }
         catch (Exception e)
         {
-            _logger.LogError($"FILE_MANAGEMENT-Exception on deleting ${fileInfo} from ${filePath} ${e.Message}");
+            _logger.LogError($"FILE_MANAGEMENT-Exception on deleting {fileInfo} from {filePath} {e.Message}");
             return new FileManagementError
             {
-                Message = $"FILE_MANAGEMENT-Exception on deleting ${fileInfo} from ${filePath} ${e.Message}"
+                Message = $"FILE_MANAGEMENT-Exception on deleting {fileInfo} from {filePath} {e.Message}"
             };
         }
     }

@@ -24,7 +24,7 @@ public class FileImportClient : IFileImportClient
             var directory = new DirectoryInfo(filePath);
             if (!directory.Exists)
             {
-                _logger.LogWarning($"FILE_MANAGEMENT-Path ${filePath} not exists");
+                _logger.LogWarning($"FILE_MANAGEMENT-Path {filePath} not exists");
                 result.Status = FileStatusEnum.PathNotFound.ToString();
             }
             else
@@ -54,10 +54,10 @@ public class FileImportClient : IFileImportClient
         }
         catch (Exception e)
         {
-            _logger.LogError($"FILE_MANAGEMENT-Exception on getting ${fileInfo} from ${filePath} ${e.Message}");
+            _logger.LogError($"FILE_MANAGEMENT-Exception on getting {fileInfo} from {filePath} {e.Message}");
             return new FileManagementError
             {
-                Message = $"FILE_MANAGEMENT-Exception on getting ${fileInfo} from ${filePath} ${e.Message}"
+                Message = $"FILE_MANAGEMENT-Exception on getting {fileInfo} from {filePath} {e.Message}"
             };
         }
     }

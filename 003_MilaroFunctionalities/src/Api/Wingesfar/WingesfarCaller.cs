@@ -37,7 +37,7 @@ public class WingesfarCaller : IWingesfarCaller
         var startInfo = new ProcessStartInfo
         {
             WorkingDirectory = this._wingesfarConfiguration.Path,
-            FileName = this._wingesfarConfiguration.Path + @"\bin\wrun32.exe",
+            FileName = Path.Combine(this._wingesfarConfiguration.Path, "bin", "wrun32.exe"),
             Arguments =
                 $"-c {this._wingesfarConfiguration.Path}\\" +
                 $"{(this._wingesfarConfiguration.IsAph ? "aph" : "gesfar")}.cfg " +
