@@ -24,8 +24,17 @@ public class ProgramFixture : IAsyncLifetime
     public HttpClient Hub { get; private set; }
     public HttpClient Playground { get; private set; }
 
+    public string Updates => Path.Combine(WorkingDirectory, "updates");
+    protected virtual string ProgramDirectory => WorkingDirectory;
     protected virtual IEnumerable<string> ExtraArguments => Array.Empty<string>();
     protected virtual IDictionary<string, string> Environment => new Dictionary<string, string>();
+
+    /// <summary>
+    /// Runs before the stand-in and the program start.
+    /// </summary>
+    protected virtual void Prepare()
+    {
+    }
 
     public static string Output(string project, string file) =>
         Path.Combine(RepositoryRoot, project, "bin", Configuration, "net10.0", file);
@@ -46,8 +55,9 @@ public class ProgramFixture : IAsyncLifetime
         foreach (var argument in arguments) info.ArgumentList.Add(argument);
         foreach (var (key, value) in environment ?? new Dictionary<string, string>()) info.Environment[key] = value;
         var process = Process.Start(info)!;
-        process.OutputDataReceived += (_, _) => { };
-        process.ErrorDataReceived += (_, _) => { };
+        var log = Path.Combine(workingDirectory, Path.GetFileNameWithoutExtension(dll) + ".out");
+        process.OutputDataReceived += (_, e) => { lock (info) File.AppendAllText(log, e.Data + "\n"); };
+        process.ErrorDataReceived += (_, e) => { lock (info) File.AppendAllText(log, e.Data + "\n"); };
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
         return process;
@@ -100,12 +110,13 @@ public class ProgramFixture : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
+        Prepare();
         Hub = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{HubPort}") };
         Playground = new HttpClient { BaseAddress = new Uri($"http://localhost:{PlaygroundPort}") };
         _hub = StartDotnet(Output("stubs/DeviceHubServer", "DeviceHubServer.dll"), WorkingDirectory,
-            new[] { "--urls", $"http://127.0.0.1:{HubPort}", $"--UpdateFolder={Path.Combine(WorkingDirectory, "updates")}" });
+            new[] { "--urls", $"http://127.0.0.1:{HubPort}", $"--UpdateFolder={Updates}" });
         await WaitUntil(async () => await Hub.GetStringAsync("/internal/health") == "UP");
-        Program = StartDotnet(Output("004_MilaroMain", "milaro-client.dll"), WorkingDirectory, ProgramArguments(), Environment);
+        Program = StartDotnet(Output("004_MilaroMain", "milaro-client.dll"), ProgramDirectory, ProgramArguments(), Environment);
         await WaitUntil(async () => await SubscriptionCount() >= 1);
     }
 

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO.Compression;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -13,28 +12,22 @@ namespace Milaro.Tests.Jobs;
 /// device-hub stand-in serves Root/updates; the Wingesfar stand-in is placed in Root/wg/bin and the
 /// update-agent stand-in in Root/stella/update-agent, where the settings given to the program point.
 /// </summary>
-public class InstalledProgramFixture : IAsyncLifetime
+public class InstalledProgramFixture : ProgramFixture
 {
-    private Process _hub;
-    public Process Program { get; private set; }
-    public int HubPort { get; } = FreePort();
-    public int PlaygroundPort { get; } = FreePort();
-    public string Root { get; } = Directory.CreateTempSubdirectory("milaro-jobs-").FullName;
+    public string Root => WorkingDirectory;
     public string Current => Path.Combine(Root, "dhc.1.0.0");
-    public string Updates => Path.Combine(Root, "updates");
     public string HubUrl => $"http://127.0.0.1:{HubPort}";
-    public HttpClient Hub { get; }
-    public HttpClient Playground { get; }
     protected virtual bool AutoUpdate => false;
+    protected override string ProgramDirectory => Current;
 
-    public InstalledProgramFixture()
+    protected override IDictionary<string, string> Environment => new Dictionary<string, string>
     {
-        Hub = new HttpClient { BaseAddress = new Uri(HubUrl) };
-        Playground = new HttpClient { BaseAddress = new Uri($"http://localhost:{PlaygroundPort}") };
-    }
-
-    public Task<HttpResponseMessage> Command(string routeKey, string json, string query = "") =>
-        Hub.PostAsync($"/api/commands/{routeKey}{query}", new StringContent(json, Encoding.UTF8, "application/json"));
+        ["WingesfarConfiguration__Path"] = Path.Combine(Root, "wg"),
+        ["UpdateConfiguration__Url"] = $"{HubUrl}/updates",
+        ["UpdateConfiguration__AutoUpdateEnabled"] = AutoUpdate.ToString(),
+        ["UpdateConfiguration__StellaBasePath"] = Path.Combine(Root, "stella"),
+        ["AuthenticationConfiguration__ReplicaId"] = "3"
+    };
 
     /// <summary>
     /// Offers a release of the given version on the update server (MANIFEST and zip); its program
@@ -61,7 +54,7 @@ public class InstalledProgramFixture : IAsyncLifetime
         await WaitUntil(() => Task.FromResult(File.Exists(Path.Combine(folder, "started.txt")) && File.Exists(Path.Combine(Root, "MANIFEST.new"))));
         Assert.Equal("--wait-playground-port --start-local-server=false", File.ReadAllText(Path.Combine(folder, "started.txt")).Trim());
         Assert.Equal(4, (int)JObject.Parse(File.ReadAllText(Path.Combine(folder, "config", "authentication.json")))["AuthenticationConfiguration"]["ReplicaId"]);
-        Assert.Equal($"cd dhc.{version}{Environment.NewLine}start milaro-client.exe", File.ReadAllText(Path.Combine(Root, "DHC.bat.new")));
+        Assert.Equal($"cd dhc.{version}{System.Environment.NewLine}start milaro-client.exe", File.ReadAllText(Path.Combine(Root, "DHC.bat.new")));
         Assert.Equal(version, File.ReadAllText(Path.Combine(Root, "MANIFEST.new")));
     }
 
@@ -72,7 +65,7 @@ public class InstalledProgramFixture : IAsyncLifetime
             File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
     }
 
-    public async Task InitializeAsync()
+    protected override void Prepare()
     {
         Directory.CreateDirectory(Path.Combine(Current, "config"));
         Directory.CreateDirectory(Updates);
@@ -81,33 +74,6 @@ public class InstalledProgramFixture : IAsyncLifetime
         Place("stubs/Wingesfar", Path.Combine(Root, "wg", "bin"));
         Place("stubs/UpdateAgent", Path.Combine(Root, "stella", "update-agent"));
         if (AutoUpdate) PublishVersion("1.0.1");
-
-        _hub = StartDotnet(Output("stubs/DeviceHubServer", "DeviceHubServer.dll"), Root,
-            new[] { "--urls", HubUrl, $"--UpdateFolder={Updates}" });
-        await WaitUntil(async () => await Hub.GetStringAsync("/internal/health") == "UP");
-        Program = StartDotnet(Output("004_MilaroMain", "milaro-client.dll"), Current, new[]
-        {
-            "-s", $"ws://127.0.0.1:{HubPort}/api/milaro/v1", "--as", $"{HubUrl}/oauth/token",
-            "--g3u", $"{HubUrl}/api/log", "--pp", PlaygroundPort.ToString(), "--ses", "false"
-        }, new Dictionary<string, string>
-        {
-            ["WingesfarConfiguration__Path"] = Path.Combine(Root, "wg"),
-            ["UpdateConfiguration__Url"] = $"{HubUrl}/updates",
-            ["UpdateConfiguration__AutoUpdateEnabled"] = AutoUpdate.ToString(),
-            ["UpdateConfiguration__StellaBasePath"] = Path.Combine(Root, "stella"),
-            ["AuthenticationConfiguration__ReplicaId"] = "3"
-        });
-        await WaitUntil(async () => (int)JObject.Parse(await Hub.GetStringAsync("/api/subscriptions"))["count"] >= 1);
-    }
-
-    public Task DisposeAsync()
-    {
-        foreach (var process in new[] { Program, _hub })
-        {
-            if (process is { HasExited: false }) process.Kill(entireProcessTree: true);
-            process?.WaitForExit(5000);
-        }
-        return Task.CompletedTask;
     }
 }
 

@@ -93,12 +93,13 @@ public class ShutdownTests : IClassFixture<ProgramFixture>
     public ShutdownTests(ProgramFixture program) => _program = program;
 
     [Fact]
-    public void Playground_shutdown_stops_the_program()
+    public async Task Playground_shutdown_stops_the_program()
     {
         // The host stops while it answers, so the answer itself is not awaited.
         _ = _program.Playground.PostAsync("/api/shutdown", null);
 
-        Assert.True(_program.Program.WaitForExit(90000));
+        await Task.WhenAny(_program.Program.WaitForExitAsync(), Task.Delay(90000));
+        Assert.True(_program.Program.HasExited);
         Assert.Equal(0, _program.Program.ExitCode);
     }
 }
