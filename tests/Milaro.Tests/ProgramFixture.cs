@@ -117,7 +117,8 @@ public class ProgramFixture : IAsyncLifetime
             new[] { "--urls", $"http://127.0.0.1:{HubPort}", $"--UpdateFolder={Updates}" });
         await WaitUntil(async () => await Hub.GetStringAsync("/internal/health") == "UP");
         Program = StartDotnet(Output("004_MilaroMain", "milaro-client.dll"), ProgramDirectory, ProgramArguments(), Environment);
-        await WaitUntil(async () => await SubscriptionCount() >= 1);
+        // The playground starts once the subscription is acknowledged and commands are dispatched.
+        await WaitUntil(async () => (await Playground.GetAsync("/api/health")).IsSuccessStatusCode);
     }
 
     public Task DisposeAsync()
