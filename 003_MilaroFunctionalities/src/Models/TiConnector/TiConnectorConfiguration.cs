@@ -29,10 +29,10 @@ public class TiConnector
     public string WorkplaceId { get; set; }
     public string ClientSystemId { get; set; }
     /// <summary>
-    /// Used for the connector's SOAP binding; both must be above 0.
+    /// SendTimeoutSeconds and MaxReceivedMessageSize are 0 unless configured.
     /// </summary>
-    public int SendTimeoutSeconds { get; set; } = 30;
-    public long MaxReceivedMessageSize { get; set; } = int.MaxValue;
+    public int SendTimeoutSeconds { get; set; }
+    public long MaxReceivedMessageSize { get; set; }
 }
 
 public class CertificateFile
