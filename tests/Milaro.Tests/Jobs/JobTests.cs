@@ -26,7 +26,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task ReadFromPath_AnswersTheMatchingFilesWithTheirContent()
+    public async Task Read_from_path_answers_the_matching_files_with_their_content()
     {
         var folder = Folder("import");
         File.WriteAllText(Path.Combine(folder, "order.txt"), "4711;2");
@@ -42,7 +42,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task SaveToPath_WritesTheFile()
+    public async Task Save_to_path_writes_the_file()
     {
         var folder = Folder("export");
 
@@ -57,7 +57,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task DeleteFromPath_RemovesTheFile()
+    public async Task Delete_from_path_removes_the_file()
     {
         var folder = Folder("delete");
         File.WriteAllText(Path.Combine(folder, "old.txt"), "x");
@@ -70,7 +70,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task FileJobs_OnAMissingPath_SayThePathIsNotFound()
+    public async Task File_jobs_on_a_missing_path_say_the_path_is_not_found()
     {
         var missing = Path.Combine(_f.Root, "missing");
         var import = new JObject { ["Path"] = missing, ["FileInfo"] = "*.txt" }.ToString();
@@ -86,7 +86,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task ReadTsCard_AnswersPinAndFiscalCodeOfTheCardInTheReader()
+    public async Task Read_TS_card_answers_PIN_and_fiscal_code_of_the_card_in_the_reader()
     {
         var card = Path.Combine(_f.Current, "tscard.txt");
         File.WriteAllText(card, "12345;RSSMRA80A01H501U");
@@ -105,7 +105,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task ReadTsCard_WithoutACard_AnswersAnErrorMessage()
+    public async Task Read_TS_card_without_a_card_answers_an_error_message()
     {
         var result = (await Answer(await _f.Command("smartCardReader.onSuccess.readTSCard", "{}")))["Result"];
 
@@ -114,7 +114,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task WingesfarExport_IsBroadcastFromThePlaygroundAndHandedToWingesfarByTheRoute()
+    public async Task Wingesfar_export_is_broadcast_from_the_playground_and_handed_to_Wingesfar_by_the_route()
     {
         Assert.Equal(202, (int)(await _f.Playground.PostAsync("/api/wingesfar/exportwg", new StringContent("EXPORT;4711;2"))).StatusCode);
         var broadcast = JArray.Parse(await _f.Hub.GetStringAsync("/api/broadcasts")).Last["body"];
@@ -132,7 +132,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task DownloadAndStartNewVersion_InstallsStartsAndStagesTheRelease()
+    public async Task Download_and_start_new_version_installs_starts_and_stages_the_release()
     {
         _f.PublishVersion("1.0.1");
 
@@ -144,7 +144,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task DownloadAndStartNewVersion_OfAPreReleaseOfTheRunningVersion_IsRefused()
+    public async Task Download_and_start_new_version_of_a_pre_release_of_the_running_version_is_refused()
     {
         var error = await Answer(await _f.Command("milaroclient.onSuccess.downloadAndStartNewVersionOfdhc",
             new JObject { ["version"] = "1.0.0.0-rc1", ["downloadPath"] = $"{_f.HubUrl}/updates/none.zip" }.ToString()), 500);
@@ -164,7 +164,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task UpdateToV2_DownloadsThePackagesAndStartsTheUpdateAgentWithThem()
+    public async Task Update_to_v2_downloads_the_packages_and_starts_the_update_agent_with_them()
     {
         var request = new JObject
         {
@@ -183,7 +183,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task UpdateToV2_WithAPackageOfAnotherMd5Sum_FailsWithoutStartingTheAgent()
+    public async Task Update_to_v2_with_a_package_of_another_md5_sum_fails_without_starting_the_agent()
     {
         var request = new JObject { ["version"] = "1.0.0.0", ["core_package"] = Package("broken", "2.0.1", "00") };
 
@@ -194,7 +194,7 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     }
 
     [Fact]
-    public async Task LogSink_SendsTheProgramsLogLinesToTheBackEnd()
+    public async Task Log_sink_sends_the_programs_log_lines_to_the_back_end()
     {
         await WaitUntil(async () => JArray.Parse(await _f.Hub.GetStringAsync("/api/sinks/log")).Count > 0);
         var post = JArray.Parse(await _f.Hub.GetStringAsync("/api/sinks/log")).First;
@@ -217,7 +217,7 @@ public class AutoUpdateTests : IClassFixture<AutoUpdateFixture>
     public AutoUpdateTests(AutoUpdateFixture fixture) => _f = fixture;
 
     [Fact]
-    public Task AutoUpdate_InstallsTheNewerVersionOfTheManifest() => _f.AssertInstalled("1.0.1");
+    public Task Auto_update_installs_the_newer_version_of_the_manifest() => _f.AssertInstalled("1.0.1");
 }
 
 /// <summary>
@@ -231,7 +231,7 @@ public class ShutdownTests : IClassFixture<InstalledProgramFixture>
     public ShutdownTests(InstalledProgramFixture fixture) => _f = fixture;
 
     [Fact]
-    public async Task GracefullyShutdown_SwitchesToTheStagedStartBatchAndStops()
+    public async Task Gracefully_shutdown_switches_to_the_staged_start_batch_and_stops()
     {
         File.WriteAllText(Path.Combine(_f.Root, "DHC.bat.new"), "cd dhc.1.0.1\r\nstart milaro-client.exe");
         File.WriteAllText(Path.Combine(_f.Root, "MANIFEST.new"), "1.0.1");
@@ -253,7 +253,7 @@ public class ShutdownTests : IClassFixture<InstalledProgramFixture>
 public class LocalServerTests
 {
     [Fact]
-    public async Task StartLocalServer_StartsTheServerContainer()
+    public async Task Start_local_server_starts_the_server_container()
     {
         var folder = Directory.CreateTempSubdirectory("milaro-local-").FullName;
         var port = FreePort();
