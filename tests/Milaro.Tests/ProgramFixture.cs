@@ -55,9 +55,8 @@ public class ProgramFixture : IAsyncLifetime
         foreach (var argument in arguments) info.ArgumentList.Add(argument);
         foreach (var (key, value) in environment ?? new Dictionary<string, string>()) info.Environment[key] = value;
         var process = Process.Start(info)!;
-        var log = Path.Combine(workingDirectory, Path.GetFileNameWithoutExtension(dll) + ".out");
-        process.OutputDataReceived += (_, e) => { lock (info) File.AppendAllText(log, e.Data + "\n"); };
-        process.ErrorDataReceived += (_, e) => { lock (info) File.AppendAllText(log, e.Data + "\n"); };
+        process.OutputDataReceived += (_, _) => { };
+        process.ErrorDataReceived += (_, _) => { };
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
         return process;
@@ -108,7 +107,7 @@ public class ProgramFixture : IAsyncLifetime
     public Task<HttpResponseMessage> Command(string routeKey, string jsonArgument, string query = "") =>
         Hub.PostAsync($"/api/commands/{routeKey}{query}", new StringContent(jsonArgument, System.Text.Encoding.UTF8, "application/json"));
 
-    public async Task InitializeAsync()
+    public virtual async Task InitializeAsync()
     {
         Prepare();
         Hub = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{HubPort}") };
@@ -121,7 +120,7 @@ public class ProgramFixture : IAsyncLifetime
         await WaitUntil(async () => (await Playground.GetAsync("/api/health")).IsSuccessStatusCode);
     }
 
-    public Task DisposeAsync()
+    public virtual Task DisposeAsync()
     {
         foreach (var process in new[] { Program, _hub })
         {

@@ -20,8 +20,9 @@ public static class TiCommunicationServicesExtension
     /// </summary>
     public static IServiceCollection AddTiCommunicationServices(this IServiceCollection services, IConfiguration configuration)
     {
+        var tiEnabled = TiHelper.TiEnabled(configuration);
         var erxConfiguration = new ConfigurationBuilder().AddConfiguration(configuration).AddErxConfigurationWrapper().Build();
-        if (TiHelper.TiEnabled(configuration))
+        if (tiEnabled)
         {
             services.AddSingleton<IConfiguration>(erxConfiguration);
         }
@@ -58,7 +59,7 @@ public static class TiCommunicationServicesExtension
         services.AddHttpClient<IVsdService, VsdService>();
         services.AddHttpClient<ITiConnectorService, TiConnectorService>();
 
-        if (TiHelper.TiEnabled(configuration))
+        if (tiEnabled)
         {
             services.AddSingleton<ITiService, TiService>();
         }

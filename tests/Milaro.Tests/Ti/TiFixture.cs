@@ -9,7 +9,7 @@ namespace Milaro.Tests.Ti;
 /// fixture's working folder; the connector settings are sent through setConfiguration as the server
 /// sends them, for one workstation.
 /// </summary>
-public class TiFixture : ProgramFixture, IAsyncLifetime
+public class TiFixture : ProgramFixture
 {
     public const string Workstation = "6f1c2a7e-0000-4000-8000-000000000001";
 
@@ -26,7 +26,7 @@ public class TiFixture : ProgramFixture, IAsyncLifetime
         ["TiConnectorConfiguration__EventPort"] = EventPort.ToString()
     };
 
-    public new async Task InitializeAsync()
+    public override async Task InitializeAsync()
     {
         Konnektor = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{ControlPort}") };
         _konnektor = StartDotnet(Output("stubs/Konnektor", "Konnektor.dll"), WorkingDirectory,
@@ -59,7 +59,7 @@ public class TiFixture : ProgramFixture, IAsyncLifetime
 
     public async Task<JObject> KonnektorState() => JObject.Parse(await Konnektor.GetStringAsync("/control/state"));
 
-    public new async Task DisposeAsync()
+    public override async Task DisposeAsync()
     {
         await base.DisposeAsync();
         if (_konnektor is { HasExited: false }) _konnektor.Kill(entireProcessTree: true);
