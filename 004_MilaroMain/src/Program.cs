@@ -75,6 +75,7 @@ public class Program
                 .ConfigureServices(services => {
                     services.AddSingleton<IApp, App>();
                 })
+                .UseServiceProviderFactory(new ConfigurationFirstServiceProviderFactory())
                 .UseSerilog((context, services, configuration) =>
                 {
                     var cfg = services.GetRequiredService<MilaRoClientConfig>();
@@ -82,6 +83,22 @@ public class Program
                     configuration.ReadFrom.Configuration(context.Configuration).Enrich.FromLogContext()
                         .WriteTo.VELREFENSink(services.GetRequiredService<ITokenManager>(), cfg);
                 });
+    }
+
+    /// <summary>
+    /// Reads the client configuration as soon as the services are built, before the host's logger
+    /// replaces the start-up logger, so that a configuration error still reaches the log.
+    /// </summary>
+    private sealed class ConfigurationFirstServiceProviderFactory : IServiceProviderFactory<IServiceCollection>
+    {
+        public IServiceCollection CreateBuilder(IServiceCollection services) => services;
+
+        public IServiceProvider CreateServiceProvider(IServiceCollection services)
+        {
+            var provider = services.BuildServiceProvider();
+            provider.GetRequiredService<MilaRoClientConfig>();
+            return provider;
+        }
     }
 
     private static void InitializeUnhandledExceptionHandlers(ILogger logger)

@@ -73,6 +73,17 @@ public class ProgramFixture : IAsyncLifetime
         return Process.Start(info)!;
     }
 
+    /// <summary>
+    /// The program's log file in its working folder, read while the program may still write it.
+    /// </summary>
+    public static string ReadLog(string folder)
+    {
+        var file = Directory.Exists(Path.Combine(folder, "log")) ? Directory.GetFiles(Path.Combine(folder, "log")).FirstOrDefault() : null;
+        if (file == null) return "";
+        using var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+        return reader.ReadToEnd();
+    }
+
     public static async Task WaitUntil(Func<Task<bool>> condition, int timeoutMillis = 30000)
     {
         var watch = Stopwatch.StartNew();

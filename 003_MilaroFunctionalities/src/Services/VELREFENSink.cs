@@ -40,6 +40,13 @@ namespace Milaro.Functionalities.Services
         /// </summary>
         private readonly List<LogDataDto> _listLogData = new List<LogDataDto>();
 
+        /// <summary>
+        /// Set while this thread is inside the sink: the sink's own warnings and errors come back
+        /// through the static logger, which holds this sink, and are left to the other outputs.
+        /// </summary>
+        [ThreadStatic]
+        private static bool _inSink;
+
         public VELREFENSink(ITokenManager tokenManager, MilaRoClientConfig milaroStartupConfiguration)
         {
             _tokenManager = tokenManager;
@@ -62,6 +69,8 @@ namespace Milaro.Functionalities.Services
 
         public void Emit(LogEvent logEvent)
         {
+            if (_inSink) return;
+            _inSink = true;
             try
             {
                 var baseLogMessage = CreateBaseLogMessage(logEvent);
@@ -74,6 +83,10 @@ namespace Milaro.Functionalities.Services
             {
                 // Failures are logged and swallowed so a logging error never reaches the caller.
                 Serilog.Log.Error("Error on sending logs data on G3Backend!!!", e);
+            }
+            finally
+            {
+                _inSink = false;
             }
         }
 
@@ -126,7 +139,15 @@ namespace Milaro.Functionalities.Services
         {
             // The periodic flush covers batches that never reach the size threshold; an empty list
             // is skipped.
-            if (_listLogData.Count > 0) GetTokenAndSendLogToBackend();
+            _inSink = true;
+            try
+            {
+                if (_listLogData.Count > 0) GetTokenAndSendLogToBackend();
+            }
+            finally
+            {
+                _inSink = false;
+            }
         }
 
         private void GetTokenAndSendLogToBackend()

@@ -29,7 +29,7 @@ namespace Milaro.Functionalities.Services
             {
                 return new FileManagementError
                 {
-                    Message = ex.Message
+                    Message = "Error Reading XML file with path : " + filePath + ". " + ex.Message
                 };
             }
         }

@@ -262,13 +262,7 @@ public class LocalServerTests
             "--sl", "true", "-sp", port.ToString(), "--as", $"http://127.0.0.1:{FreePort()}/oauth/token",
             "--pp", FreePort().ToString(), "--ses", "false", "--g3sl", "false"
         });
-        string Log()
-        {
-            var file = Directory.Exists(Path.Combine(folder, "log")) ? Directory.GetFiles(Path.Combine(folder, "log")).FirstOrDefault() : null;
-            if (file == null) return "";
-            using var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-            return reader.ReadToEnd();
-        }
+        string Log() => ReadLog(folder);
         try
         {
             await WaitUntil(() => Task.FromResult(Log().Contains($"Started milaro server on port {port}") || Log().Contains("Docker is either not running")));

@@ -2,6 +2,7 @@ using Milaro.Core.TorleNix;
 using Milaro.Functionalities.Models;
 using Milaro.Functionalities.Services;
 using Xunit;
+using static Milaro.Tests.ProgramFixture;
 
 namespace Milaro.Tests.Program;
 
@@ -80,6 +81,53 @@ public class CommandLineTests
 
         Assert.True(parser.ParseCommandLine(new[] { "--pp", "not-a-port" }).IsLeft);
         Assert.True(parser.ParseCommandLine(new[] { "--cfg", Path.Combine(folder, "missing.xml") }).IsLeft);
+    }
+}
+
+/// <summary>
+/// Starts that end before the client runs, from a working folder of their own and with the log
+/// sent to the backend as appsettings.json has it: the exit code and the log say why.
+/// </summary>
+[Collection(nameof(ProgramCollection))]
+public class FailedStartTests
+{
+    private readonly ProgramFixture _program;
+
+    public FailedStartTests(ProgramFixture program) => _program = program;
+
+    private static async Task<(int code, string log)> Start(IEnumerable<string> arguments, IDictionary<string, string> environment = null)
+    {
+        var folder = Directory.CreateTempSubdirectory("milaro-start-").FullName;
+        using var program = StartDotnet(Output("004_MilaroMain", "milaro-client.dll"), folder, arguments, environment);
+        await program.WaitForExitAsync(new CancellationTokenSource(60000).Token);
+        return (program.ExitCode, ReadLog(folder));
+    }
+
+    [Fact]
+    public async Task A_refused_or_unreachable_token_server_ends_the_start_with_the_token_error()
+    {
+        var shortCycle = new Dictionary<string, string> { ["AuthenticationConfiguration__G3TokenRequestCycleMaxTimeMs"] = "1" };
+        var refused = Start(new[] { "--as", $"http://127.0.0.1:{_program.HubPort}/oauth/token", "--ses", "false" },
+            new Dictionary<string, string>(shortCycle) { ["AuthenticationConfiguration__ClientSecret"] = "wrong" });
+        var unreachable = Start(new[] { "--as", $"http://127.0.0.1:{FreePort()}/oauth/token", "--ses", "false" }, shortCycle);
+
+        Assert.Equal(0, (await refused).code);
+        Assert.Contains("Bad credentials for authentication server", (await refused).log);
+        Assert.Equal(0, (await unreachable).code);
+        Assert.Contains("to request the access token from", (await unreachable).log);
+    }
+
+    [Fact]
+    public async Task A_config_file_that_is_not_valid_xml_ends_the_start_with_minus_one_and_its_error_in_the_log()
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory("milaro-cfg-").FullName, "vat.xml");
+        File.WriteAllText(file, "<VatDepartments><VatDep");
+
+        var (code, log) = await Start(new[] { "--cfgvat", file });
+
+        // -1, as the system reports it.
+        Assert.Equal(255, code & 0xFF);
+        Assert.Contains($"Error Reading XML file with path : {file}. There is an error in XML document", log);
     }
 }
 
