@@ -9,7 +9,7 @@ namespace Milaro.Tests;
 /// <summary>
 /// The program as a user starts it (milaro-client with its appsettings.json and command-line
 /// switches), against the device-hub stand-in, each on a free loopback port, in a working folder of
-/// its own. ExtraArguments and Environment let a fixture start the program otherwise.
+/// its own. Environment lets a fixture start the program otherwise.
 /// </summary>
 public class ProgramFixture : IAsyncLifetime
 {
@@ -26,7 +26,6 @@ public class ProgramFixture : IAsyncLifetime
 
     public string Updates => Path.Combine(WorkingDirectory, "updates");
     protected virtual string ProgramDirectory => WorkingDirectory;
-    protected virtual IEnumerable<string> ExtraArguments => Array.Empty<string>();
     protected virtual IDictionary<string, string> Environment => new Dictionary<string, string>();
 
     /// <summary>
@@ -108,7 +107,19 @@ public class ProgramFixture : IAsyncLifetime
         "--g3u", $"http://127.0.0.1:{HubPort}/api/log",
         "--pp", PlaygroundPort.ToString(),
         "--ses", "false"
-    }.Concat(ExtraArguments).ToArray();
+    };
+
+    public async Task<JArray> Sink(string name) => JArray.Parse(await Hub.GetStringAsync($"/api/sinks/{name}"));
+
+    /// <summary>
+    /// The answer of a command sent through the stand-in, which must come with the given status.
+    /// </summary>
+    public static async Task<JToken> Answer(HttpResponseMessage response, int status = 200)
+    {
+        var body = await response.Content.ReadAsStringAsync();
+        Assert.True(status == (int)response.StatusCode, body);
+        return JToken.Parse(body);
+    }
 
     public async Task<int> SubscriptionCount() => (int)JObject.Parse(await Hub.GetStringAsync("/api/subscriptions"))["count"];
 

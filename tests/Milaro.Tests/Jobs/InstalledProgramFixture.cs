@@ -1,5 +1,4 @@
 using System.IO.Compression;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Milaro.Tests.ProgramFixture;

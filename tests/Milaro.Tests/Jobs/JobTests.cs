@@ -18,13 +18,6 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
 
     private string Folder(string name) => Directory.CreateDirectory(Path.Combine(_f.Root, name)).FullName;
 
-    private static async Task<JToken> Answer(HttpResponseMessage response, int status = 200)
-    {
-        var body = await response.Content.ReadAsStringAsync();
-        Assert.True(status == (int)response.StatusCode, body);
-        return JToken.Parse(body);
-    }
-
     [Fact]
     public async Task Read_from_path_answers_the_matching_files_with_their_content()
     {
@@ -196,8 +189,9 @@ public class JobTests : IClassFixture<InstalledProgramFixture>
     [Fact]
     public async Task Log_sink_sends_the_programs_log_lines_to_the_back_end()
     {
-        await WaitUntil(async () => JArray.Parse(await _f.Hub.GetStringAsync("/api/sinks/log")).Count > 0);
-        var post = JArray.Parse(await _f.Hub.GetStringAsync("/api/sinks/log")).First;
+        JArray posts = null;
+        await WaitUntil(async () => (posts = await _f.Sink("log")).Count > 0);
+        var post = posts.First;
 
         Assert.True((bool)post["authorized"]);
         var line = post["body"]["data"].First;

@@ -55,8 +55,6 @@ public class TiFixture : ProgramFixture
             ["UserId"] = "user1"
         }.ToString(), "?noAnswer=true");
 
-    public async Task<JArray> Sink(string name) => JArray.Parse(await Hub.GetStringAsync($"/api/sinks/{name}"));
-
     public async Task<JObject> KonnektorState() => JObject.Parse(await Konnektor.GetStringAsync("/control/state"));
 
     public override async Task DisposeAsync()

@@ -19,13 +19,8 @@ public class TiRouteTests(TiFixture ti) : IClassFixture<TiFixture>
     private const string Route = "tiConnector.onSuccess.";
     private const string Workstation = TiFixture.Workstation;
 
-    private async Task<JToken> Answer(string name, object argument, HttpStatusCode expected = HttpStatusCode.OK)
-    {
-        var response = await ti.Command(Route + name, argument == null ? "null" : JObject.FromObject(argument).ToString());
-        var text = await response.Content.ReadAsStringAsync();
-        Assert.True(response.StatusCode == expected, $"{name}: {response.StatusCode} {text}");
-        return JToken.Parse(text);
-    }
+    private async Task<JToken> Answer(string name, object argument, HttpStatusCode expected = HttpStatusCode.OK) =>
+        await ProgramFixture.Answer(await ti.Command(Route + name, argument == null ? "null" : JObject.FromObject(argument).ToString()), (int)expected);
 
     private async Task<JArray> PublishCommands() => JArray.Parse(await ti.Hub.GetStringAsync("/api/publishcommands"));
 
