@@ -34,7 +34,6 @@ public static class EPrescriptionServiceCollectionExtensions
             .AddSingleton<TelematikConfigurationProvider>()
             .AddSingleton<ITelematikConfigurationProvider>(provider => provider.GetRequiredService<TelematikConfigurationProvider>())
             .AddSingleton<ITelematikConfigurationMapper, TelematikConfigurationMapper>()
-            .AddSingleton(typeof(ISecureCacheProvider<>), typeof(SecureCacheProvider<>))
-            .AddTransient<ITiConnectorConfigurationProvider, LocalTiConnectorConfigurationProvider>();
+            .AddSingleton(typeof(ISecureCacheProvider<>), typeof(SecureCacheProvider<>));
     }
 }

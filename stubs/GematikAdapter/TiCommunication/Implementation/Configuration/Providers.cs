@@ -72,12 +72,3 @@ internal class TelematikConfigurationMapper(IOptions<TiConnectorOptions> options
         };
     }
 }
-
-/// <summary>The adapter's own provider: the local settings. Callers may replace it.</summary>
-internal class LocalTiConnectorConfigurationProvider(ITelematikConfigurationMapper mapper) : ITiConnectorConfigurationProvider
-{
-    public Task<TiConnectorConfiguration> GetConfiguration()
-    {
-        return Task.FromResult(mapper.MapLocalConfiguration());
-    }
-}
