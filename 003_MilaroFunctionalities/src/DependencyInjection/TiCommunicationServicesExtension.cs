@@ -1,4 +1,3 @@
-using System.Net.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Milaro.Functionalities.Services.Ti.Common.Interfaces;
@@ -85,17 +84,9 @@ public static class TiCommunicationServicesExtension
         var validator = provider.GetRequiredService<ICertificateValidatorProvider>()
             .GetCertificateValidator(configuration.ServerCertificates);
 
-        var handler = new HttpClientHandler();
-        handler.ServerCertificateCustomValidationCallback = (_, certificate, _, _) =>
-        {
-            // Validate throws for a certificate it does not accept.
-            validator.Validate(certificate);
-            return true;
-        };
-        handler.ClientCertificates.Add(configuration.ClientCertificate);
-
         return new TiConnectorServiceDirectoryHttpClient(
-            provider.GetRequiredService<IHttpClientFactoryWithHandler>().CreateHttpClient(handler),
+            provider.GetRequiredService<IHttpClientFactoryWithHandler>()
+                .CreateHttpClient(HttpClientFactoryWithHandler.MutualTlsHandler(configuration.ClientCertificate, validator)),
             configurationProvider);
     }
 }

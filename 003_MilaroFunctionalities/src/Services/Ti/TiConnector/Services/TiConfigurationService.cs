@@ -82,17 +82,9 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector.Services
         /// </summary>
         private HttpClient BuildHttpClient()
         {
-            var httpClientHandler = new HttpClientHandler();
             X509CertificateValidator validator = _certificateValidatorProvider.GetCertificateValidator(_pemCertificateService.ServerCertificates);
-            httpClientHandler.ServerCertificateCustomValidationCallback = (_, certificate, _, _) =>
-            {
-                // Rejection depends on Validate throwing, because the callback itself always
-                // returns true.
-                validator.Validate(certificate);
-                return true;
-            };
-            httpClientHandler.ClientCertificates.Add(_pemCertificateService.ClientCertificate);
-            return _httpClientFactoryWithHandler.CreateHttpClient(httpClientHandler);
+            return _httpClientFactoryWithHandler.CreateHttpClient(
+                HttpClientFactoryWithHandler.MutualTlsHandler(_pemCertificateService.ClientCertificate, validator));
         }
     }
 }
