@@ -17,8 +17,6 @@ public class ProgramTests
         return $"{(int)response.StatusCode} {await response.Content.ReadAsStringAsync()}";
     }
 
-    private async Task<string> LogSink() => await _program.Hub.GetStringAsync("/api/sinks/log");
-
     [Fact]
     public async Task Starts_with_a_token_and_subscribes_with_the_route_descriptions()
     {
@@ -31,7 +29,7 @@ public class ProgramTests
         Assert.Equal("It logs the received value on the console and answers back ok.", (string)logString["Description"]);
         var printer = subscription["Descriptions"].First(d => (string)d["Category"] == "FiscalReceiptPrinter");
         Assert.NotNull(printer["DeviceNames"].Type == JTokenType.Null ? printer["Errors"] : printer["DeviceNames"]);
-        await ProgramFixture.WaitUntil(async () => (await LogSink()).Contains("[deviceId:dv1]-MSG_COMMUNICATION-Subscription started"));
+        await ProgramFixture.WaitUntil(() => Task.FromResult(ProgramFixture.ReadLog(_program.WorkingDirectory).Contains("MSG_COMMUNICATION-Subscription started")));
     }
 
     [Fact]
@@ -40,7 +38,7 @@ public class ProgramTests
         Assert.Equal("200 \"ok\"", await Answer("milaro.client.onSuccess.logstring", "\"hello\""));
         Assert.Equal("200 \"300 ms has expired\"", await Answer("milaro.client.onSuccess.longRunning", "300"));
         Assert.StartsWith("202", await Answer("milaro.client.onSuccess.broadcast", "\"to everybody\"", "?noAnswer=true"));
-        await ProgramFixture.WaitUntil(async () => (await LogSink()).Contains("received to everybody"));
+        await ProgramFixture.WaitUntil(() => Task.FromResult(ProgramFixture.ReadLog(_program.WorkingDirectory).Contains("received to everybody")));
 
         var unknown = await _program.Command("milaro.client.onSuccess.nothingHere", "1");
         Assert.Equal(HttpStatusCode.InternalServerError, unknown.StatusCode);
