@@ -133,6 +133,8 @@ namespace MilaRo
         public void Start()
         {
             _messageDispatcher.Start();
+            if (_cloudRefreshTimer != null) _cloudRefreshTimer.Change(Consts.CLOUD_DEVICE_REFRESH_INTERVAL, Consts.CLOUD_DEVICE_REFRESH_INTERVAL);
+            if (_lanRefreshTimer != null) _lanRefreshTimer.Change(Consts.LAN_DEVICE_REFRESH_INTERVAL, Consts.LAN_DEVICE_REFRESH_INTERVAL);
             if (_lanEngine != null) _lanEngine.Start();
             if (_cloudEngine != null && _cloudEngine.IsAccountBound()) _cloudEngine.Start();
         }
@@ -142,8 +144,8 @@ namespace MilaRo
             try
             {
                 // stop cloud and lan refresh timer
-                if (_cloudRefreshTimer != null) _cloudRefreshTimer.Dispose();
-                if (_lanRefreshTimer != null) _lanRefreshTimer.Dispose();
+                if (_cloudRefreshTimer != null) _cloudRefreshTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                if (_lanRefreshTimer != null) _lanRefreshTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
                 SessionManager.Clear();
 

@@ -64,11 +64,11 @@ namespace MilaRo.DeviceDiscovery.Cloud
             Assert.IsFalse(String.IsNullOrEmpty(password), null);
 
             string url = String.Format("{0}?email={1}",
-                ServiceUrls.USS.lenovoaccountGetStByPwdUrl, lenovoaccount);
+                ServiceUrls.USS.lenovoaccountGetStByPwdUrl, HttpUtility.UrlEncode(lenovoaccount));
 
             LocalDevice ld = LocalDevice.Instance;
             string postData = String.Format("password={0}&lang={1}&devicecategory={2}&devicevendor={3}&devicefamily={4}&devicemodel={5}&source={6}&extrainfo={7}&imsi={8}&username={9}&deviceidtype=sn&deviceid={10}&realm={11}&accounttype=email",
-                password, ld.DeviceLang, ld.DeviceCategory, ld.DeviceVendor, ld.DeviceFamily, ld.DeviceModel, ld.Source, ld.ExtraInfo, ld.DeviceImsi, lenovoaccount, deviceAccount.DeviceId, realm);
+                HttpUtility.UrlEncode(password), ld.DeviceLang, ld.DeviceCategory, ld.DeviceVendor, ld.DeviceFamily, ld.DeviceModel, ld.Source, ld.ExtraInfo, ld.DeviceImsi, HttpUtility.UrlEncode(lenovoaccount), deviceAccount.DeviceId, realm);
             try
             {
                 string response = Utilities.DiscoveryHttp.CloudPost(url, postData, 300);

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Web;
 
 using MilaRo.Common;
 using MilaRo.Common.Collection;
@@ -89,7 +90,7 @@ namespace MilaRo.DeviceDiscovery.Cloud
 
             string url = string.Format("{0}?email={1}",
                 ServiceUrls.USS.evritraAccountGetTgtUrl,
-                accountId);
+                HttpUtility.UrlEncode(accountId));
 
             LocalDevice ld = LocalDevice.Instance;
 			//imsi
@@ -97,7 +98,7 @@ namespace MilaRo.DeviceDiscovery.Cloud
                 "accounttype=email&username={0}&password={1}"
                 + "&deviceidtype=sn&deviceid={2}&realm=dcd.realm.example&bindpid={3}&pidpwd={4}"
                 + "&lang={5}&devicecategory={6}&devicevendor={7}&devicefamily={8}&devicemodel={9}&source={10}&extrainfo={11}&imsi={12}",
-                accountId, accountPassword,
+                HttpUtility.UrlEncode(accountId), HttpUtility.UrlEncode(accountPassword),
                 deviceAccount.DeviceId, deviceAccount.Id, deviceAccount.Password,
                 ld.DeviceLang, ld.DeviceCategory, ld.DeviceVendor, ld.DeviceFamily, ld.DeviceModel, ld.Source, ld.ExtraInfo, ld.DeviceImsi);
 

@@ -16,7 +16,7 @@ namespace MilaRo.DeviceDiscovery.Cloud
         private const string TAG = "ServiceUrls";
 
         // Note: Don't let the url in this string ends with "/" except root domain name.
-        public const string SERVICE_LOCATOR_URL = "http://lds.devicecloud.example/addr/1.0/query";//-->interface of API URL
+        public const string SERVICE_LOCATOR_URL = "https://lds.devicecloud.example/addr/1.0/query";//-->interface of API URL
 
         private static Settings _settings = new Settings("ServiceUrls");
 

@@ -164,7 +164,7 @@ namespace MilaRo.DeviceDiscovery.Core
                 }
 
                 // 检查不存在的设备
-                var offlineDevices = oldCloudDevices.FindAll(dOld => !newCloudDevices.Exists(dNew => dNew.Info.DeviceId == dOld.Info.DeviceId));
+                var offlineDevices = oldCloudDevices.FindAll(dOld => !newCloudDevices.Exists(dNew => string.Compare(dNew.Info.DeviceId, dOld.Info.DeviceId, true) == 0));
                 foreach (var offlineDevice in offlineDevices)
                 {
                     offlineDevice.Info.ChangeConnectionType(CONNECTION_TYPE.CLOUD, false);

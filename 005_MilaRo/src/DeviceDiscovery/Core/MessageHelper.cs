@@ -82,7 +82,7 @@ namespace MilaRo.DeviceDiscovery.Core
                         // Dictionary.Add throws on a repeated service type, which drops the whole
                         // message through the catch below.
                         foreach (ServiceModel sm in online.services)
-                            msg.Services.Add(EnumHelper.StringToServiceType(sm.ServiceType),sm.ServiceUrl);
+                            if (sm != null) msg.Services.Add(EnumHelper.StringToServiceType(sm.ServiceType),sm.ServiceUrl);
                     }
 
                     msg.MessageType = EnumHelper.StringToDeviceMessageType(online.MessageType);

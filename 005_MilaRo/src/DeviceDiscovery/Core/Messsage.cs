@@ -121,13 +121,11 @@ namespace MilaRo.DeviceDiscovery.Core
                 // devicetype must be a numeric string. A missing or non-numeric value throws, and
                 // the catch turns the whole device into null.
                 pi.DeviceType = Int32.Parse(jo.GetString("devicetype"));
-                // This reads "model", while ToJson writes "devicemodel", so a model written by
-                // ToJson does not round-trip.
-                pi.Model = jo.GetString("model");
+                // ToJson writes "devicemodel"; "model" is still read when "devicemodel" is missing.
+                pi.Model = jo.GetString("devicemodel") ?? jo.GetString("model");
                 pi.Pid = jo.GetString("pid");
 
-                // Without a "mac" array, Mac stays null, and a later ToJson on this instance
-                // throws.
+                // Without a "mac" array, Mac is an empty array.
                 if (jo.IsArray("mac"))
                 {
                     JsonArray array = jo.GetArray("mac");
@@ -135,6 +133,8 @@ namespace MilaRo.DeviceDiscovery.Core
                     for (Int32 i = 0; i < array.Length; i++)
                         pi.Mac[i] = array.GetString(i);
                 }
+                else
+                    pi.Mac = new String[0];
                 
                 return pi;
             }
@@ -163,7 +163,7 @@ namespace MilaRo.DeviceDiscovery.Core
 
             JsonArray serviceArray = new JsonArray();
             foreach (ServiceModel sm in this.services)
-                serviceArray.Add(sm.ToJson());
+                if (sm != null) serviceArray.Add(sm.ToJson());
             jo["services"] = serviceArray;
 
             return jo;
@@ -197,6 +197,8 @@ namespace MilaRo.DeviceDiscovery.Core
                     for (Int32 i = 0; i < array.Length; i++)
                         dm.services[i] = ServiceModel.FromJson(array.GetObject(i));
                 }
+                else
+                    dm.services = new ServiceModel[0];
 
                 return dm;
             }
@@ -270,7 +272,7 @@ namespace MilaRo.DeviceDiscovery.Core
             {
                 JsonArray serviceArray = new JsonArray();
                 foreach (ServiceModel sm in this.services)
-                    serviceArray.Add(sm.ToJson());
+                    if (sm != null) serviceArray.Add(sm.ToJson());
                 jo["services"] = serviceArray;
             }
 
@@ -300,10 +302,10 @@ namespace MilaRo.DeviceDiscovery.Core
                 if (!jo.IsObject("deviceinfo"))
                     return null;
 
-                // The result may be null when deviceinfo is malformed, and this is not rejected
-                // here, unlike the body model. The parser then dereferences it inside its own try
-                // block, which yields null.
+                // A malformed deviceinfo gives null, and the message is rejected, as in the body model.
                 om.deviceInfoModel = DeviceInfoModel.FromJson(jo.GetObject("deviceinfo"));
+                if (om.deviceInfoModel == null)
+                    return null;
                 if (jo.IsArray("services"))
                 {
                     JsonArray array = jo.GetArray("services");

@@ -69,22 +69,29 @@ namespace MilaRo.DeviceDiscovery.Lan
                 if (_restartListenerTimer != null)
                     _restartListenerTimer.Dispose();
 
-                if (_multicastListenerSocket != null)
+                // The listener threads are aborted before their sockets are closed, so they end
+                // instead of binding again.
+                if (_multicastMonitorThd != null && _multicastMonitorThd.IsAlive)
+                    _multicastMonitorThd.Abort();
+                if (_broadcastMonitorThd != null && _broadcastMonitorThd.IsAlive)
+                    _broadcastMonitorThd.Abort();
+
+                Socket multicastSocket = _multicastListenerSocket;
+                if (multicastSocket != null)
                 {
-                    _multicastListenerSocket.Close();
-                    _multicastListenerSocket.Dispose();
+                    multicastSocket.Close();
+                    multicastSocket.Dispose();
                     _multicastListenerSocket = null;
                 }
 
-                if (_broadcastListenerSocket != null)
+                Socket broadcastSocket = _broadcastListenerSocket;
+                if (broadcastSocket != null)
                 {
-                    _broadcastListenerSocket.Close();
-                    _broadcastListenerSocket.Dispose();
+                    broadcastSocket.Close();
+                    broadcastSocket.Dispose();
                     _broadcastListenerSocket = null;
                 }
 
-                // The listener threads are not aborted. Once their sockets are closed, they rebind
-                // after 100 ms and keep listening.
                 if (_searchThd != null)
                 {
                     if (_searchThd.IsAlive)
@@ -287,11 +294,13 @@ namespace MilaRo.DeviceDiscovery.Lan
         /// </summary>
         private void restartListener(object stateInfo) 
         {
-            if (_multicastListenerSocket != null)
-                _multicastListenerSocket.Close();
+            Socket multicastSocket = _multicastListenerSocket;
+            if (multicastSocket != null)
+                multicastSocket.Close();
 
-            if(_broadcastListenerSocket !=null)
-                _broadcastListenerSocket.Close();
+            Socket broadcastSocket = _broadcastListenerSocket;
+            if(broadcastSocket !=null)
+                broadcastSocket.Close();
         }
 
         private void MonitorMulticastDevices()
@@ -373,9 +382,10 @@ namespace MilaRo.DeviceDiscovery.Lan
                 {
                 }
                 finally {
-                    if (_multicastListenerSocket != null)
+                    Socket socket = _multicastListenerSocket;
+                    if (socket != null)
                     {
-                        _multicastListenerSocket.Dispose();
+                        socket.Dispose();
                         _multicastListenerSocket = null;
                     }
                 }
@@ -448,9 +458,10 @@ namespace MilaRo.DeviceDiscovery.Lan
                 {
                 }
                 finally {
-                    if (_broadcastListenerSocket != null)
+                    Socket socket = _broadcastListenerSocket;
+                    if (socket != null)
                     {
-                        _broadcastListenerSocket.Dispose();
+                        socket.Dispose();
                         _broadcastListenerSocket = null;
                     }
                 }

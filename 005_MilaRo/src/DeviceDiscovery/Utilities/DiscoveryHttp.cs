@@ -57,6 +57,7 @@ namespace MilaRo.DeviceDiscovery.Utilities
 
             if (response.StatusCode != HttpStatusCode.OK)
             {
+                response.Close();
                 return null;
             }
 
@@ -84,6 +85,7 @@ namespace MilaRo.DeviceDiscovery.Utilities
 
             if (response.StatusCode != HttpStatusCode.OK)
             {
+                response.Close();
                 return null;
             }
 

@@ -68,11 +68,10 @@ namespace MilaRo.DeviceDiscovery.Utilities
                     } else {
 						result[name] = value;
                     }
-					// A trailing '&' overwrites the last pair's value with an empty string, so
-					// "a=1&" gives a="" rather than "1".
+					// A trailing '&' adds an empty value under a null name, so "a=1&" keeps a="1".
 					if (i == num - 1 && queryString[i] == '&')
 					{
-						result[name] = string.Empty;
+						result[null] = string.Empty;
 					}
 				}
 			}
