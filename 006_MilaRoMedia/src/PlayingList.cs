@@ -323,8 +323,9 @@ namespace MilaRo.Media
                 indexBefore = playList.Count;
             }
 
-            // Indices are range-checked against the list as it is at each step, because earlier
-            // moves change the positions.
+            // Indices refer to the list before the move. Each item already moved from before the
+            // target shifts the later ones before it left by one, which moved counts.
+            int moved = 0;
             foreach (int id in items.OrderBy(p => p).Distinct())
             {
                 if (id < 0 || id >= playList.Count)
@@ -332,13 +333,13 @@ namespace MilaRo.Media
                     Logger.W(TAG, "Move: Wrong ID " + id + "\t PlaylistCount: " + playList.Count);
                     continue;
                 }
-                MediaItem item = playList[id];
+                MediaItem item = playList[id < indexBefore ? id - moved : id];
                 // Removing an item that lies before the target shifts the target left by one, so
                 // it goes in at indexBefore-1. For example ABCDE, move [0] before 3: A is removed,
                 // then inserted at 2, giving BCADE.
                 if (id < indexBefore)
                 {
-                    playList.RemoveAt(id);
+                    playList.RemoveAt(id - moved++);
                     playList.Insert(indexBefore - 1, item);
                 }
                 else

@@ -30,7 +30,7 @@ namespace MilaRo.Media
         
         public MediaItem[] Items
         {
-            get { return playList.ToArray(); }
+            get { lock (playList) { return playList.ToArray(); } }
         }
 
         /// <summary>
@@ -65,9 +65,7 @@ namespace MilaRo.Media
             JsonArray array = new JsonArray();
             foreach (var item in items)
             {
-                JsonObject jobj = new JsonObject();
-                jobj["absolute_url"] = new JsonValue(item);
-                array.Add(jobj);
+                array.Add(new JsonValue(item));
             }
             json["items"] = array;
             string reqUri = CreateUrl("{0}/{1}", "playlist", "move");

@@ -242,7 +242,7 @@ namespace MilaRo.Content
 
             response.ContentType.Value = HttpAPI.ContentTypeHelper.Instance().GetType(ext);
             response.Add(new HttpAPI.Headers.StringHeader("content-disposition",
-                                                          String.Format("attachment; filename={0}", fileName)));
+                                                          String.Format("attachment; filename={0}", HttpUtility.UrlEncode(fileName))));
 
             #endregion
 

@@ -148,7 +148,7 @@ namespace MilaRo.Content
              if (string.IsNullOrEmpty(rootPath))
                  throw new FileNotFoundException();
 
-             string title = info.Name.TrimEnd(info.Extension.ToCharArray());
+             string title = Path.GetFileNameWithoutExtension(info.Name);
              properties.Add("id", id);
              properties.Add("title", title);
              properties.Add("filename", info.Name);
@@ -191,7 +191,7 @@ namespace MilaRo.Content
                     {
                         FileInfo pdt = filePdt[i - containerCount];
                         string id = "/" + pdt.FullName.Substring(rootPath.Length).Replace('\\', '/');
-                        string title = pdt.Name.TrimEnd(pdt.Extension.ToCharArray());
+                        string title = Path.GetFileNameWithoutExtension(pdt.Name);
                         FileItem item = new FileItem(id, title);
                         item.Filename = pdt.Name;
                         item.FileSize = pdt.Length;
@@ -264,7 +264,7 @@ namespace MilaRo.Content
             List<DirectoryInfo> dirs = new List<DirectoryInfo>();
             List<FileInfo> files = new List<FileInfo>();
 
-            Find(dirInfo, SearchType.Item, keyword, ref dirs, ref files);
+            Find(dirInfo, searchType, keyword, ref dirs, ref files);
 
             containerCount = dirs.Count;
             itemCount = files.Count;
@@ -281,7 +281,7 @@ namespace MilaRo.Content
                     {
                         FileInfo pdt = files[i - containerCount];
                         string id = "/" + pdt.FullName.Substring(rootPath.Length).Replace('\\', '/');
-                        string title = pdt.Name.TrimEnd(pdt.Extension.ToCharArray());
+                        string title = Path.GetFileNameWithoutExtension(pdt.Name);
                         FileItem item = new FileItem(id, title);
                         item.Filename = pdt.Name;
                         item.FileSize = pdt.Length;
@@ -430,7 +430,7 @@ namespace MilaRo.Content
             {
                 try
                 {
-                    FileStream fs = new FileStream(p.FullName, FileMode.Open);
+                    FileStream fs = new FileStream(p.FullName, FileMode.Open, FileAccess.Read);
                     fs.Close();
 
                     if (new string[] { ".lnk", ".url" }.Contains(p.Extension))
@@ -467,7 +467,7 @@ namespace MilaRo.Content
             foreach (FileInfo file in dirInfo.GetFiles().Where(p => filter(p)))
             {
                 string fileName = file.FullName.Substring(prefixLength).Replace('\\', '/');
-                string fileTitle = file.Name.TrimEnd(file.Extension.ToCharArray());
+                string fileTitle = Path.GetFileNameWithoutExtension(file.Name);
                 ContentItem item = new ContentItem(fileName, fileTitle);
                 item.Modified = file.LastWriteTime;
                 rootNode.Children.Add(new FileNode(item));

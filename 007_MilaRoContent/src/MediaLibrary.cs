@@ -596,25 +596,25 @@ namespace MilaRo.Content
                         allContainer.TotalItemCount = (int)totalItemCount;
 
                         musicBrowserType = CLContentLibraryLib.BrowserType.BROWSE_MUSIC_BYPLAYLIST;
-                        cyberLink.GetTotalBrowseItemCount(contentType, musicBrowserType, string.Empty, ref totalItemCount);
+                        cyberLink.GetTotalContainerCount(contentType, musicBrowserType, ref totalContainerCount);
                         playlistContainer.TotalContainerCount = (int)totalContainerCount;
                         playlistContainer.TotalItemCount = 0;
 
                         musicBrowserType = CLContentLibraryLib.BrowserType.BROWSE_MUSIC_BYARTIST;
-                        // count 'artist' item counts
-                        cyberLink.GetTotalBrowseItemCount(contentType, musicBrowserType, string.Empty, ref totalItemCount);
+                        // count 'artist' containers
+                        cyberLink.GetTotalContainerCount(contentType, musicBrowserType, ref totalContainerCount);
                         artistContainer.TotalContainerCount = (int)totalContainerCount;
                         artistContainer.TotalItemCount = 0;
 
-                        musicBrowserType = CLContentLibraryLib.BrowserType.BROWSE_PHOTO_ALLALBUMS;
-                        // count 'collection' item counts
-                        cyberLink.GetTotalBrowseItemCount(contentType, musicBrowserType, string.Empty, ref totalItemCount);
+                        musicBrowserType = CLContentLibraryLib.BrowserType.BROWSE_MUSIC_COLLECTION;
+                        // count 'collection' containers
+                        cyberLink.GetTotalContainerCount(contentType, musicBrowserType, ref totalContainerCount);
                         collectionContainer.TotalContainerCount = (int)totalContainerCount;
                         collectionContainer.TotalItemCount = 0;
 
                         musicBrowserType = CLContentLibraryLib.BrowserType.BROWSE_MUSIC_GENRE;
-                        // count 'genre' item counts
-                        cyberLink.GetTotalBrowseItemCount(contentType, musicBrowserType, string.Empty, ref totalItemCount);
+                        // count 'genre' containers
+                        cyberLink.GetTotalContainerCount(contentType, musicBrowserType, ref totalContainerCount);
                         genreContainer.TotalContainerCount = (int)totalContainerCount;
                         genreContainer.TotalItemCount = 0;
 

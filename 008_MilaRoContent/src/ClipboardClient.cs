@@ -113,7 +113,7 @@ namespace MilaRo.Content
             {
                 // Counts are cast to uint here, so a negative value from the reply would wrap to a
                 // large count.
-                return new TaskInfo(taskId)
+                return new TaskInfo(taskId, (TASK_STATE)jr.GetInt("current_state"))
                 {
                     TotalCount = (uint)jr.GetInt("total_items"),
                     TotalSize = jr.GetInt("total_size"),

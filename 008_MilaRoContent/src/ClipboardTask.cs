@@ -181,10 +181,12 @@ namespace MilaRo.Content
 
                 String targetUri = Path.Combine(targetPath, fileName);
 
-                // When the date cannot be parsed, TryParse writes DateTime.MinValue into modified,
-                // so the current-time default does not survive.
-                DateTime modified = DateTime.Now.ToUniversalTime();
-                DateTime.TryParse(pi.ModifiedTime,out modified);
+                // When the date is empty or cannot be parsed, the current time is used.
+                DateTime modified;
+                if (!DateTime.TryParse(pi.ModifiedTime, out modified))
+                {
+                    modified = DateTime.Now.ToUniversalTime();
+                }
 
                 if (targetUri.Length > MAX_FULL_PATH)
                 {
