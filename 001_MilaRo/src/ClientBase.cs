@@ -87,8 +87,8 @@ namespace MilaRo
 
         /// <summary>
         /// Returns the parsed result on success. Empty responses, transport errors and parse errors
-        /// become an UNKNOWN_ERROR result. Only a ServiceInvocationFailedException escapes, and
-        /// only when it is thrown from this outer level.
+        /// become an UNKNOWN_ERROR result. A non-success server code escapes as a
+        /// ServiceInvocationFailedException carrying that code.
         /// </summary>
         protected JsonResult Req(string url, int timeout = Consts.HTTP_REQUEST_TIMEOUT)
         {
@@ -99,9 +99,6 @@ namespace MilaRo
                 {
                     try
                     {
-                        // The inner catch also catches the ServiceInvocationFailedException thrown
-                        // just below, so a non-success server code comes back as an UNKNOWN_ERROR
-                        // result carrying the error text.
                         var result = JsonResult.Parse(resultString);
                         if (result.Result != JsonResult.SUCC)
                         {
@@ -109,6 +106,10 @@ namespace MilaRo
                             throw new ServiceInvocationFailedException(result.Result, result.Error);
                         }
                         return result;
+                    }
+                    catch (ServiceInvocationFailedException)
+                    {
+                        throw;
                     }
                     catch (Exception ex)
                     {

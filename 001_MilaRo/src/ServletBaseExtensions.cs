@@ -83,7 +83,8 @@ namespace MilaRo
                                 }
                                 if (long.TryParse(str.Substring(index + 1), out pos))
                                 {
-                                    to = pos;
+                                    if (index == 0) from = Math.Max(0, file.Length - pos);
+                                    else to = Math.Min(pos, file.Length - 1);
                                 }
                             }
                         }

@@ -167,6 +167,7 @@ namespace MilaRo.Common
                     if (File.Exists(fileName))
                     {
                         NewReleaseInfo = ParseNewReleaseXml(fileName);
+                        _isStarted = true;
                         break;
                     }
                 }

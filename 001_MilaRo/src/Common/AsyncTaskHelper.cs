@@ -38,7 +38,7 @@ namespace MilaRo.Common
         static void Task_Run(object state)
         {
             var para = (TaskParams)state;
-            para.ct.WaitHandle.WaitOne(para.delay);
+            if (para.ct.WaitHandle.WaitOne(para.delay)) return;
             para.doWork(para.state);
             if (para.uiWaitHandle != null)
             {

@@ -33,7 +33,7 @@ namespace MilaRo.Common
 
         public static bool LanFeatures = true;
 
-        public static readonly string APP_UPDATE_XML_URL = "http://update-server.example/upgrade/magicshare.xml";
+        public static readonly string APP_UPDATE_XML_URL = "https://update-server.example/upgrade/magicshare.xml";
 
         public static readonly string CLOUD_ACCESS_REALM = "cloud-realm.example";
 

@@ -219,10 +219,13 @@ namespace MilaRo.Common
                     IntPtr nCredPtr = Marshal.ReadIntPtr(pCredentials, n * IntPtr.Size);
                     CredentialHandle credentialHandle = new CredentialHandle(nCredPtr);
                     Credential cred = credentialHandle.GetCredential();
+                    // Each entry lies inside the one enumeration buffer, which is freed once below.
+                    credentialHandle.SetHandleAsInvalid();
                     // The prefix length is the container name plus one for the underscore, e.g.
                     // "c_key1" with container "c" becomes "key1".
                     results[n] = cred.TargetName.Substring(_container.Length + 1); //strip the prefix off
                 }
+                CredFree(pCredentials);
 
                 return results;
             }

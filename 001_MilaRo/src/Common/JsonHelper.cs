@@ -266,13 +266,17 @@ namespace MilaRo.Common
 
         static void ToString(JsonValue jv, StringBuilder sb)
         {
-            if (jv.IsInt)
+            if (jv._o == null)
+            {
+                sb.Append("null");
+            }
+            else if (jv.IsInt)
             {
                 sb.Append(jv.GetInt().ToString());
             }
             else if (jv.IsDouble)
             {
-                sb.Append(jv.GetDouble().ToString());
+                sb.Append(jv.GetDouble().ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
             }
             else
             {

@@ -43,9 +43,8 @@ namespace MilaRo.Common
         {
             get
             {
-                // A missing key yields null. A key present with a JSON null value reaches
-                // value.GetType() and throws NullReferenceException.
-                if (!_properties.ContainsKey(name))
+                // A missing key and a key present with a JSON null value both yield null.
+                if (!_properties.ContainsKey(name) || _properties[name] == null)
                 {
                     return null;
                 }
@@ -117,12 +116,12 @@ namespace MilaRo.Common
         }
 
         /// <summary>
-        /// A missing key gives 0. A key holding a non-value (object or array) throws
+        /// A missing key or a JSON null gives 0. A key holding a non-value (object or array) throws
         /// InvalidCastException.
         /// </summary>
         public long GetInt(string name)
         {
-            if (!_properties.ContainsKey(name))
+            if (this[name] == null)
             {
                 return 0;
             }
@@ -131,7 +130,7 @@ namespace MilaRo.Common
 
         public double GetDouble(string name)
         {
-            if (!_properties.ContainsKey(name))
+            if (this[name] == null)
             {
                 return 0;
             }
@@ -139,11 +138,11 @@ namespace MilaRo.Common
         }
 
         /// <summary>
-        /// A missing key gives null, which is different from an empty string.
+        /// A missing key or a JSON null gives null, which is different from an empty string.
         /// </summary>
         public string GetString(string name)
         {
-            if (!_properties.ContainsKey(name))
+            if (this[name] == null)
             {
                 return null;
             }

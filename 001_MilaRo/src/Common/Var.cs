@@ -265,6 +265,7 @@ namespace MilaRo.Common
                         Stream requestStream = req.GetRequestStream();
                         long n = left > datas.Length ? datas.Length : left;
                         long read = streamWithRequest.Read(datas, 0, (int)n);
+                        if (read == 0) throw new EndOfStreamException();
                         requestStream.Write(datas, 0, (int)read);
 
                         left -= read;
@@ -974,6 +975,7 @@ namespace MilaRo.Common
             try
             {
                 string result = string.Empty;
+                var errorTask = readError ? System.Threading.Tasks.Task.Factory.StartNew(() => p.StandardError.ReadToEnd()) : null;
                 if (!ignoreReturns)
                 {
                     result += p.StandardOutput.ReadToEnd();
@@ -988,7 +990,7 @@ namespace MilaRo.Common
                 {
                     // Standard error is appended after the trimmed standard output, with no
                     // separator.
-                    result += p.StandardError.ReadToEnd();
+                    result += errorTask.Result;
                     result = result.TrimEnd('\r', '\n');
 
                     if (Logger.IsD)

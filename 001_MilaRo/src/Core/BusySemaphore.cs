@@ -18,9 +18,11 @@ public class BusySemaphore : IBusySemaphore
 
     public void RemoveOne()
     {
-        if (Interlocked.Read(ref _busyCounter) > 0)
+        // Decrements only from the value that was read above zero, so two callers never both pass one.
+        long current;
+        while ((current = Interlocked.Read(ref _busyCounter)) > 0 &&
+               Interlocked.CompareExchange(ref _busyCounter, current - 1, current) != current)
         {
-            Interlocked.Decrement(ref _busyCounter);
         }
     }
 

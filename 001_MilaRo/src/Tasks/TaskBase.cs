@@ -95,6 +95,8 @@ namespace MilaRo.Tasks
             // A fresh TaskInfo has no subscribers, so handlers attached to the old one do not
             // follow it.
             TaskInfo = new TaskInfo(TaskInfo.TaskId);
+            cts = new CancellationTokenSource();
+            CT = cts.Token;
         }
 
         protected void AddNewTaskAction(TaskAction sa)

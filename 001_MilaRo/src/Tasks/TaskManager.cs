@@ -55,9 +55,11 @@ namespace MilaRo.Tasks
         public ITaskInfo GetTaskInfo(string taskId)
         {
             TaskBase task = null;
-            // This read takes no lock, unlike AddTask and DeleteTask.
-            if (Tasks.TryGetValue(taskId, out task))
-                return task.TaskInfo;
+            lock (this)
+            {
+                if (Tasks.TryGetValue(taskId, out task))
+                    return task.TaskInfo;
+            }
 
             return null;
         }
@@ -110,7 +112,10 @@ namespace MilaRo.Tasks
         public void Cancel(string taskId)
         {
             TaskBase task = null;
-            Tasks.TryGetValue(taskId, out task);
+            lock (this)
+            {
+                Tasks.TryGetValue(taskId, out task);
+            }
             if (task != null)
             {
                 task.Cancel();

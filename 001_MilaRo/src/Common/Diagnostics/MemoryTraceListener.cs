@@ -47,8 +47,6 @@ namespace MilaRo.Common.Diagnostics
 
         public void Clear()
         {
-            // Clear takes a lock but Write and WriteLine do not, so a clear can run at the same
-            // time as a write.
             lock (this.ms)
             {
                 logText = string.Empty;
@@ -67,8 +65,11 @@ namespace MilaRo.Common.Diagnostics
         {
             if (!isStarted)
                 return;
-            sw.Write(message);
-            sw.Flush();
+            lock (this.ms)
+            {
+                sw.Write(message);
+                sw.Flush();
+            }
             if (NewTraceEvent != null)
             {
                 NewTraceEvent();
@@ -79,8 +80,11 @@ namespace MilaRo.Common.Diagnostics
         {
             if (!isStarted)
                 return;
-            sw.WriteLine(message);
-            sw.Flush();
+            lock (this.ms)
+            {
+                sw.WriteLine(message);
+                sw.Flush();
+            }
             if (NewTraceEvent != null)
             {
                 NewTraceEvent();

@@ -73,9 +73,7 @@ namespace MilaRo.Common.Diagnostics
         [System.Diagnostics.DebuggerStepThrough]
         public static void NotNEWS(string value, string msg = null)
         {
-            // This passes when value is null, empty or whitespace, which is the opposite of
-            // Assert.NotNEWS.
-            Fail((value ?? "").Trim().Length == 0, msg);
+            Fail((value ?? "").Trim().Length != 0, msg);
         }
 
         [System.Diagnostics.DebuggerStepThrough]

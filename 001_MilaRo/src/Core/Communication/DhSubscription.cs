@@ -106,10 +106,11 @@ namespace MilaRo.Core.Communication
             .GetResult();
       
       /// <summary>
-      /// The seed is a TimedOut error, so at least one attempt always runs.
+      /// The seed is a TimedOut error, so at least one attempt always runs. A timeout above 0 (ms)
+      /// stops the attempts once it has passed; 0 tries until the hub answers.
       /// </summary>
       public Either<Error, IDhResponse> Start(int timeout = 0) => 
-         StartRecursive(new Error { Type = ErrorEnum.TimedOut }, timeout);
+         StartRecursive(new Error { Type = ErrorEnum.TimedOut }, timeout, DateTime.UtcNow.AddMilliseconds(timeout));
 
       /// <summary>
       /// Only Forward messages enter the retry table. Subscribe messages sent through the client
@@ -133,13 +134,13 @@ namespace MilaRo.Core.Communication
 
       /// <summary>
       /// Right results and any error other than TimedOut are returned as they are. Each TimedOut
-      /// error starts another synchronous attempt.
+      /// error before the deadline starts another synchronous attempt.
       /// </summary>
-      private Either<Error, IDhResponse> StartRecursive(Either<Error, IDhResponse> result, int timeout = 0)
+      private Either<Error, IDhResponse> StartRecursive(Either<Error, IDhResponse> result, int timeout, DateTime deadline)
       {
          return result
-            .BindLeft(error => error.Type == ErrorEnum.TimedOut
-               ? StartRecursive(StartSync(), timeout)
+            .BindLeft(error => error.Type == ErrorEnum.TimedOut && (timeout <= 0 || DateTime.UtcNow < deadline)
+               ? StartRecursive(StartSync(), timeout, deadline)
                : error
             );
       }

@@ -47,8 +47,8 @@ namespace MilaRo.Core.Communication
 
     public DhWebsocketClient(Uri url, IDhAckResponseFactory ackResponseFactory, Option<int> pongRateMillis, ITokenManager tokenManager, IBusySemaphore busySemaphore)
     {
-       // Null when no factory is given.
-       _nackSender = ackResponseFactory?.NewNackSender(this);
+       // Without a factory the default one makes the nack sender.
+       _nackSender = (ackResponseFactory ?? new DhAckResponseFactory()).NewNackSender(this);
        _tokenManager = tokenManager;
        _busySemaphore = busySemaphore;
        _disposed = false;
@@ -275,13 +275,17 @@ namespace MilaRo.Core.Communication
          // registered dispatcher.
          if (IsInAKnownFormat(messageText))
          {
-            if (MatchesThisMessageType(messageText, messageType))
+            if (MatchesThisMessageType(messageText, messageType) && !SendNackIfNotAJson(messageType, message, messageText))
             {
-               SendNackIfNotAJson(messageType, message, messageText);
-
                _busySemaphore.AddOne();
-               _adapter.Dispatch(dhDispatcher, messageText);
-               _busySemaphore.RemoveOne();
+               try
+               {
+                  _adapter.Dispatch(dhDispatcher, messageText);
+               }
+               finally
+               {
+                  _busySemaphore.RemoveOne();
+               }
             }
          }
          else
@@ -290,16 +294,21 @@ namespace MilaRo.Core.Communication
          }
       }
 
-      private void SendNackIfNotAJson(DhMessageTypeEnum messageType, ResponseMessage message, string messageText)
+      /// <summary>
+      /// True when the text is not JSON and was nacked, so it is not dispatched.
+      /// </summary>
+      private bool SendNackIfNotAJson(DhMessageTypeEnum messageType, ResponseMessage message, string messageText)
       {
          try
          {
             JObject.Parse(message.Text);
+            return false;
          }
          catch (JsonReaderException e)
          {
             _log.Error($"WEBSOCKET_CLIENT-{messageText} is not a of type {messageType}", e);
             SendNack(messageType, message, e);
+            return true;
          }
       }
 
@@ -315,16 +324,17 @@ namespace MilaRo.Core.Communication
       /// </summary>
       private CancellationToken StopListeningWhenAckOrTimeout<T>(FutureMap<IDhWebsocketResponseMessage, T> waitAck)
       {
-         _subscribeTokenSource = new CancellationTokenSource();
+         var tokenSource = _subscribeTokenSource = new CancellationTokenSource();
 
+         // Each wait cancels only its own listeners, never those of a later Subscribe.
          waitAck.Completed += (sender, args) =>
          {
-            _log.Debug($"WEBSOCKET_CLIENT-Stopping to listen for acks. Has completed: {args.HasCompleted}. Another cancellation in progress: {_subscribeTokenSource.IsCancellationRequested}");
-            if(!_subscribeTokenSource.IsCancellationRequested)
-               _subscribeTokenSource.Cancel();
+            _log.Debug($"WEBSOCKET_CLIENT-Stopping to listen for acks. Has completed: {args.HasCompleted}. Another cancellation in progress: {tokenSource.IsCancellationRequested}");
+            if(!tokenSource.IsCancellationRequested)
+               tokenSource.Cancel();
          };
             
-         return _subscribeTokenSource.Token;
+         return tokenSource.Token;
       }
 
       private bool MatchesThisMessageType(string text, DhMessageTypeEnum messageType) => MessageTypeMatcher.Match(messageType, text);

@@ -55,9 +55,8 @@ namespace Milaro.Core.Helpers
                 Timeout = TimeSpan.FromMilliseconds(timeout),
                 BaseAddress = new Uri(baseAddress)
             };
-            // Every CRLF pair and every space is stripped from the body, including spaces inside
-            // JSON string values.
-            var stringContent = new StringContent(content.Replace("\r\n", "").Replace(" ", ""));
+            // Every CRLF pair is stripped from the body; spaces, also inside JSON string values, stay.
+            var stringContent = new StringContent(content.Replace("\r\n", ""));
             stringContent.Headers.ContentType = new MediaTypeHeaderValue(contentType);
             var response = await httpClient.PostAsync(endpoint, stringContent);
             // A non-success status throws HttpRequestException.

@@ -34,14 +34,15 @@ namespace Milaro.Core.Helpers
             // objects append "name : " to the running text.
             var tab = o is ICollection ? "\n" + tabs : acc + "\n" + tabs + prop.Name + " : ";
 
-            return tab + " " + (IsClass(prop) ? HandleClass(prop, o, tabs) : HandleNotClass(prop, o));
+            return tab + " " + (IsClass(prop) ? HandleClass(prop, o, tabs) : HandleNotClass(prop, o, tabs));
         }
 
-        private object HandleNotClass(PropertyInfo prop, object o)
+        private object HandleNotClass(PropertyInfo prop, object o, string tabs)
         {
+            // A collection of strings or values lists its elements as a collection of classes does.
             if (o is ICollection)
             {
-                return "";
+                return HandleClass(prop, o, tabs);
             }
 
             return GetValue(prop, o);
@@ -68,8 +69,9 @@ namespace Milaro.Core.Helpers
             }
 
             // Recurses into nested properties with three more spaces of indent. A null nested
-            // value throws on GetType.
-            return prop.Name + this.GetPropertiesInStringOf(prop.GetValue(o), tabs + "   ");
+            // value prints as empty, as a null plain value does.
+            var value = prop.GetValue(o);
+            return value == null ? null : prop.Name + this.GetPropertiesInStringOf(value, tabs + "   ");
         }
 
         private object ToStringListElements(ICollection list, string tabs)

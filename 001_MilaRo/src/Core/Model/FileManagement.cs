@@ -74,9 +74,9 @@ public class ImportFileResult : IFileManagementResult
 
     protected bool Equals(ImportFileResult other)
     {
-        // object.Equals on the list compares references, so two results are equal only when they
-        // share one list instance or both are null.
-        return Status == other.Status && NumberOfFiles == other.NumberOfFiles && Equals(FilesDescription, other.FilesDescription);
+        // The lists match when both are null or hold equal descriptions in the same order.
+        return Status == other.Status && NumberOfFiles == other.NumberOfFiles &&
+               (FilesDescription == other.FilesDescription || FilesDescription != null && other.FilesDescription != null && FilesDescription.SequenceEqual(other.FilesDescription));
     }
 
     public override bool Equals(object obj)
@@ -95,8 +95,8 @@ public class ImportFileResult : IFileManagementResult
             // Combines hashes with 397 and XOR; unchecked lets overflow wrap. Example: Status hash
             // 1 and NumberOfFiles 2 give 1*397 ^ 2 = 399.
             hashCode = (hashCode*397) ^ NumberOfFiles;
-            // List hash is reference-based, which matches the reference comparison in Equals.
-            hashCode = (hashCode*397) ^ (FilesDescription != null ? FilesDescription.GetHashCode() : 0);
+            // The list hash folds in its elements, which matches the element comparison in Equals.
+            hashCode = (hashCode*397) ^ (FilesDescription != null ? FilesDescription.Aggregate(0, (hash, file) => (hash*397) ^ (file != null ? file.GetHashCode() : 0)) : 0);
             return hashCode;
         }
     }

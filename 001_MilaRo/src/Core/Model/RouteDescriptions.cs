@@ -34,7 +34,7 @@ namespace Milaro.Core.Model
 
         public override int GetHashCode()
         {
-            return _descriptions != null ? _descriptions.GetHashCode() : 0;
+            return _descriptions != null ? _descriptions.Aggregate(0, (hash, description) => (hash * 397) ^ (description != null ? description.GetHashCode() : 0)) : 0;
         }
 
         public void Add(IRouteDescription routeDescription)

@@ -40,8 +40,8 @@ public class AuthenticationConfiguration
     }
 
     public override string ToString() =>
-        $"{nameof(LoginHash)}: {LoginHash}," +
-        $" {nameof(ClientSecret)}: {ClientSecret}," +
+        $"{nameof(LoginHash)}: *********," +
+        $" {nameof(ClientSecret)}: *********," +
         $" {nameof(ClientId)}: {ClientId}," +
         $" {nameof(Url)}: {Url}";
 

@@ -124,8 +124,8 @@ namespace Milaro.Core.TorleNix
         {
             try
             {
-                // ASCII decoding replaces non-ASCII bytes with '?'.
-                return Encoding.ASCII.GetString(
+                // The claims are UTF-8 JSON.
+                return Encoding.UTF8.GetString(
                     Convert.FromBase64String(jwtValues)
                 );
             }

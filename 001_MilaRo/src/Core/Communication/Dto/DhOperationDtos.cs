@@ -44,7 +44,7 @@ public class DhOperationDtoWithDeviceNames : IDhOperationDto
             int hashCode = (Function != null ? Function.GetHashCode() : 0);
             hashCode = (hashCode * 397) ^ (Description != null ? Description.GetHashCode() : 0);
             hashCode = (hashCode * 397) ^ (Category != null ? Category.GetHashCode() : 0);
-            hashCode = (hashCode * 397) ^ (DeviceNames != null ? DeviceNames.GetHashCode() : 0);
+            hashCode = (hashCode * 397) ^ (DeviceNames != null ? DeviceNames.Aggregate(0, (hash, name) => (hash * 397) ^ (name != null ? name.GetHashCode() : 0)) : 0);
             hashCode = (hashCode * 397) ^ Active.GetHashCode();
             return hashCode;
         }

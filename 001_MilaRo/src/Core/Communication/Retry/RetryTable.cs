@@ -155,9 +155,9 @@ namespace MilaRo.Core.Communication.Retry
             }
 
 
-            // This resends while attempts is at most _maxAttempts, so with a limit of 10 it still
-            // sends at 10.
-            if (attempts <= _maxAttempts)
+            // This resends while attempts is below _maxAttempts, as ShouldRetry does, so with a limit
+            // of 10 it no longer sends at 10.
+            if (attempts < _maxAttempts)
             {
                 await _websocketClient.SendWithoutNotify(message);
             }
