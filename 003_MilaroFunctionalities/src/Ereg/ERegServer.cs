@@ -63,8 +63,8 @@ public class ERegServer : IDisposable
     }
 
     /// <summary>
-    /// The log path is read from the registry at construction time, before SetupSimreg can write
-    /// the SimReg value.
+    /// The log path is read at construction time, before SetupSimreg can write the SimReg value, so
+    /// it is the simulator folder beside the program that SetupSimreg then writes.
     /// </summary>
     public ERegServer() : this(new LogFileWaitStrategy(SimregLogFilename(), "PrinterId --> [SimReg1400]"))
     {
@@ -138,9 +138,9 @@ public class ERegServer : IDisposable
     private void SetupWindowsRegistry()
     {
         var simregDir = Path.Combine(ERegResourcesDir(), "Simreg");
-        // Registry.GetValue returns the "" default when the value is absent; an existing simulator
-        // path is left as is.
-        if ((string) Registry.GetValue(SimregRegistryKey, "SimReg", "") == string.Empty)
+        // Registry.GetValue returns the "" default when the value is absent and null when the key
+        // is; an existing simulator path is left as is.
+        if (string.IsNullOrEmpty((string) Registry.GetValue(SimregRegistryKey, "SimReg", "")))
         {
             CopyAdmin($"r {SimregRegistryKey} SimReg \"{simregDir}\"");
         }
@@ -157,7 +157,8 @@ public class ERegServer : IDisposable
 
     public static string SimregResourcesDir()
     {
-        if (!OperatingSystem.IsWindows()) return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)!, "Resources", "EReg", "Simreg");
+        // Until the SimReg value is written, the folder beside the program, which it will name, is used.
+        if (!OperatingSystem.IsWindows() || string.IsNullOrEmpty((string) Registry.GetValue(SimregRegistryKey, "SimReg", ""))) return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)!, "Resources", "EReg", "Simreg");
         return (string) Registry.GetValue(SimregRegistryKey, "SimReg", "");
     }
 
@@ -167,8 +168,8 @@ public class ERegServer : IDisposable
     }
 
     /// <summary>
-    /// Runs copyadmin.exe elevated through the runas verb, which requires UseShellExecute. The call
-    /// does not wait for the helper to finish.
+    /// Runs copyadmin.exe elevated through the runas verb, which requires UseShellExecute, and waits
+    /// for the helper to finish.
     /// </summary>
     private void CopyAdmin(string args)
     {
@@ -178,7 +179,7 @@ public class ERegServer : IDisposable
             Verb = "runas",
             UseShellExecute = true
         };
-        Process.Start(processInfo);
+        Process.Start(processInfo)?.WaitForExit();
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ public class MilaRoClientConfig
         Version = "0.0.0.0";
         WaitPlaygroundPort = false;
         ServerInternalApiPrefix = "int-";
-        _toStringProperties = new ToStringProperties(new List<string> { nameof(AuthenticationConfiguration.ClientSecret) });
+        _toStringProperties = new ToStringProperties(new List<string> { nameof(AuthenticationConfiguration.ClientSecret), nameof(AuthenticationConfiguration.LoginHash) });
     }
 
     public bool UseFiscalPrinters { get; set; }

@@ -1,3 +1,4 @@
+using System.Security.Cryptography;
 using Milaro.Functionalities.Contracts.Encryption;
 using Milaro.Functionalities.Models.Encryption;
 
@@ -13,8 +14,8 @@ namespace Milaro.Functionalities.Services
         }
 
         /// <summary>
-        /// On failure this returns the error message in place of plain text, so callers get a
-        /// string either way.
+        /// On failure this throws with the error message, so no caller takes it for plain text; an
+        /// empty text (no secret set) stays empty.
         /// </summary>
         public string Decrypt(string encryptedText)
         {
@@ -22,17 +23,17 @@ namespace Milaro.Functionalities.Services
 
             return decryptionResult.Match(
                  res => res.PlainText,
-                 err => err.Message);
+                 err => string.IsNullOrEmpty(encryptedText) ? encryptedText : throw new CryptographicException(err.Message));
         }
 
         public string Encrypt(string plainText)
         {
-            // As with Decrypt, a failed encryption returns the error message instead of cipher
-            // text.
+            // As with Decrypt, a failed encryption throws with the error message instead of
+            // returning it as cipher text.
             var encryptionResult = _encryption.Encrypt(plainText, "<encryption-key>");
             return encryptionResult.Match(
                 Right: res => res.EncryptedText,
-                Left: err => err.Message);
+                Left: err => throw new CryptographicException(err.Message));
         }
     }
 }

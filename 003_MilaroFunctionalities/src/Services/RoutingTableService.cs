@@ -201,6 +201,10 @@ public class RoutingTableService
         var newVersion = Path.Combine(folder, filename + ".new");
         var backup = Path.Combine(folder, filename + ".bck");
 
+        // Without a staged update there is nothing to put in place.
+        if (!File.Exists(newVersion))
+            return;
+
         //Backup the actual batch
         if (File.Exists(current))
             File.Copy(current, backup, true);

@@ -13,8 +13,12 @@ namespace Milaro.Functionalities.Services
         /// </summary>
         private Option<RestRequest> AddLogDataToTheRequest(RestRequest request)
         {
-            var data = _listLogData.ToArray();
-            _listLogData.Clear();
+            LogDataDto[] data;
+            lock (_listLogData)
+            {
+                data = _listLogData.ToArray();
+                _listLogData.Clear();
+            }
             if (data.Length == 0) return None;
 
             request.AddJsonBody(new LogDataArrayDto { data = data });

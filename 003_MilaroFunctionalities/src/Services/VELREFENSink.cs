@@ -35,8 +35,8 @@ namespace Milaro.Functionalities.Services
         private int _g3BackendLogTimeout = 30000;
 
         /// <summary>
-        /// Shared by Emit and the timer callback, which can run on a thread-pool thread, with no
-        /// locking around it.
+        /// Shared by Emit and the timer callback, which can run on a thread-pool thread; adding and
+        /// taking entries lock on the list.
         /// </summary>
         private readonly List<LogDataDto> _listLogData = new List<LogDataDto>();
 
@@ -74,7 +74,7 @@ namespace Milaro.Functionalities.Services
             try
             {
                 var baseLogMessage = CreateBaseLogMessage(logEvent);
-                _listLogData.Add(baseLogMessage);
+                lock (_listLogData) _listLogData.Add(baseLogMessage);
                 // Flushes once the batch reaches the configured size, for example on the tenth
                 // event when the size is 10.
                 if (_listLogData.Count >= _g3BackendLogArraySize) GetTokenAndSendLogToBackend();

@@ -241,6 +241,26 @@ public class ShutdownTests : IClassFixture<InstalledProgramFixture>
 }
 
 /// <summary>
+/// A graceful shutdown with no staged release keeps the start batch and only stops the program.
+/// </summary>
+public class ShutdownWithoutUpdateTests : IClassFixture<InstalledProgramFixture>
+{
+    private readonly InstalledProgramFixture _f;
+
+    public ShutdownWithoutUpdateTests(InstalledProgramFixture fixture) => _f = fixture;
+
+    [Fact]
+    public async Task Gracefully_shutdown_without_a_staged_release_keeps_the_start_batch_and_stops()
+    {
+        Assert.Equal(202, (int)(await _f.Command("milaroclient.onSuccess.gracefullyShutdown", "\"\"", "?noAnswer=true")).StatusCode);
+
+        Assert.True(_f.Program.WaitForExit(20000));
+        Assert.Equal("cd dhc.1.0.0\r\nstart milaro-client.exe", File.ReadAllText(Path.Combine(_f.Root, "DHC.bat")));
+        Assert.False(File.Exists(Path.Combine(_f.Root, "DHC.bat.bck")));
+    }
+}
+
+/// <summary>
 /// StartServerLocal starts the device-hub server as a Docker container (MilaRoServer) before the
 /// client; without Docker the start ends with Docker's error.
 /// </summary>

@@ -108,7 +108,7 @@ public class FailedStartTests
     {
         var shortCycle = new Dictionary<string, string> { ["AuthenticationConfiguration__G3TokenRequestCycleMaxTimeMs"] = "1" };
         var refused = Start(new[] { "--as", $"http://127.0.0.1:{_program.HubPort}/oauth/token", "--ses", "false" },
-            new Dictionary<string, string>(shortCycle) { ["AuthenticationConfiguration__ClientSecret"] = "wrong" });
+            new Dictionary<string, string>(shortCycle) { ["AuthenticationConfiguration__ClientSecret"] = new EncryptionService(new AesEncryption()).Encrypt("wrong") });
         var unreachable = Start(new[] { "--as", $"http://127.0.0.1:{FreePort()}/oauth/token", "--ses", "false" }, shortCycle);
 
         Assert.Equal(0, (await refused).code);
@@ -118,16 +118,19 @@ public class FailedStartTests
     }
 
     [Fact]
-    public async Task A_config_file_that_is_not_valid_xml_ends_the_start_with_minus_one_and_its_error_in_the_log()
+    public async Task A_config_file_that_is_not_valid_xml_or_a_secret_that_is_not_encrypted_ends_the_start_with_minus_one_and_its_error_in_the_log()
     {
         var file = Path.Combine(Directory.CreateTempSubdirectory("milaro-cfg-").FullName, "vat.xml");
         File.WriteAllText(file, "<VatDepartments><VatDep");
 
         var (code, log) = await Start(new[] { "--cfgvat", file });
+        var plainSecret = await Start(new[] { "--ses", "false" }, new Dictionary<string, string> { ["AuthenticationConfiguration__ClientSecret"] = "milaro-secret" });
 
         // -1, as the system reports it.
         Assert.Equal(255, code & 0xFF);
         Assert.Contains($"Error Reading XML file with path : {file}. There is an error in XML document", log);
+        Assert.Equal(255, plainSecret.code & 0xFF);
+        Assert.Contains("Decryption failed", plainSecret.log);
     }
 }
 

@@ -275,5 +275,19 @@ public class TiRouteTests(TiFixture ti) : IClassFixture<TiFixture>
         await ProgramFixture.WaitUntil(async () => (await ti.Sink("eventSink")).Count(e => ((string)e["body"]).Contains("BOOTUP")) >= 2);
         await Task.Delay(1000);
         Assert.Single(CardSubscriptions(await ti.KonnektorState()));
+
+        // An event whose header and payload arrive in two segments is still read whole.
+        var payload = Encoding.UTF8.GetBytes("<Event xmlns=\"http://ws.gematik.de/conn/EventService/v7.2\"><Topic>CT/CONNECTED</Topic><Type>Operation</Type></Event>");
+        using (var connector = new System.Net.Sockets.TcpClient())
+        {
+            await connector.ConnectAsync("127.0.0.1", ti.EventPort);
+            var header = new byte[8];
+            Encoding.ASCII.GetBytes("CETP").CopyTo(header, 0);
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), payload.Length);
+            await connector.GetStream().WriteAsync(header);
+            await Task.Delay(300);
+            await connector.GetStream().WriteAsync(payload);
+        }
+        await ProgramFixture.WaitUntil(async () => (await ti.Sink("eventSink")).Any(e => ((string)e["body"]).Contains("CT/CONNECTED")));
     }
 }

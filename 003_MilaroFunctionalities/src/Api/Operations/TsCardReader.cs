@@ -70,6 +70,7 @@ namespace Milaro.Functionalities.Api.Operations
                 string[] items = outMsg.Split(";");
                 result.PIN = items.ElementAtOrDefault(1);
                 result.FiscalCode = items.ElementAtOrDefault(2);
+                result.ErrorMessage = null;
             }
             else
             {

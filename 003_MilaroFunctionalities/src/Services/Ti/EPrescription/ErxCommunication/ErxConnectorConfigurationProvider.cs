@@ -4,6 +4,7 @@ using GematikAdapter.TiCommunication.Implementation.Configuration;
 using GematikAdapter.TiCommunication.Implementation.Configuration.Models;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
 
 namespace Milaro.Functionalities.Services.Ti.EPrescription.ErxCommunication;
 
@@ -37,8 +38,8 @@ public class ErxConnectorConfigurationProvider : ITiConnectorConfigurationProvid
     }
 
     /// <summary>
-    /// The cached object is changed in place with the current async-flow user context, so later
-    /// callers get whatever context was applied last.
+    /// The current async-flow user context is applied to a copy, so the cached object stays the
+    /// same for every caller.
     /// </summary>
     public async Task<TiConnectorConfiguration> GetConfiguration()
     {
@@ -46,6 +47,7 @@ public class ErxConnectorConfigurationProvider : ITiConnectorConfigurationProvid
 
         if (_userContextProvider.CurrentContext is not null)
         {
+            configuration = JsonConvert.DeserializeObject<TiConnectorConfiguration>(JsonConvert.SerializeObject(configuration));
             configuration.UpdateWith(_userContextProvider.CurrentContext);
         }
 

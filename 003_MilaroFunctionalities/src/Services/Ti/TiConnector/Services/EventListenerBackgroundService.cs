@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -118,6 +119,10 @@ public class EventListenerBackgroundService : BackgroundService
         int offset = 0, zeroCount = 0;
         do
         {
+            // A payload larger than the buffer grows it.
+            if (offset == buffer.Length)
+                Array.Resize(ref buffer, buffer.Length * 2);
+
             var bytesRead =
                 await stream.ReadAsync(buffer.AsMemory(offset, buffer.Length - offset), stoppingToken);
 
@@ -133,7 +138,8 @@ public class EventListenerBackgroundService : BackgroundService
             }
 
             _logger.LogTrace($"Offset: {offset} BytesRead: {bytesRead} ZeroCount: {zeroCount}");
-        } while (offset < 4 && zeroCount < 4);
+        // Reads on until the header and the whole payload it announces have arrived.
+        } while ((offset < CetpHeaderOffset || offset < CetpHeaderOffset + BinaryPrimitives.ReadInt32BigEndian(buffer.AsSpan(4, 4))) && zeroCount < 4);
 
         await ReadCetpEvent(buffer, offset);
     }
