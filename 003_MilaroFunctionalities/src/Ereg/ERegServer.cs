@@ -158,8 +158,8 @@ public class ERegServer : IDisposable
     public static string SimregResourcesDir()
     {
         // Until the SimReg value is written, the folder beside the program, which it will name, is used.
-        if (!OperatingSystem.IsWindows() || string.IsNullOrEmpty((string) Registry.GetValue(SimregRegistryKey, "SimReg", ""))) return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)!, "Resources", "EReg", "Simreg");
-        return (string) Registry.GetValue(SimregRegistryKey, "SimReg", "");
+        var simregDir = OperatingSystem.IsWindows() ? (string) Registry.GetValue(SimregRegistryKey, "SimReg", "") : null;
+        return string.IsNullOrEmpty(simregDir) ? Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)!, "Resources", "EReg", "Simreg") : simregDir;
     }
 
     private string ERegServerExecutable()

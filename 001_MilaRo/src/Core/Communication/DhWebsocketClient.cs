@@ -73,8 +73,7 @@ namespace MilaRo.Core.Communication
        _log = Log.Logger.ForContext<DhWebsocketClient>();
     }
 
-    public DhWebsocketClient(Uri url, Option<int> pongRateMillis, ITokenManager tokenManager) : this(url, null, pongRateMillis, tokenManager, new BusySemaphore()) 
-       => _nackSender = new DhAckResponseFactory().NewNackSender(this);
+    public DhWebsocketClient(Uri url, Option<int> pongRateMillis, ITokenManager tokenManager) : this(url, null, pongRateMillis, tokenManager, new BusySemaphore()) { }
 
     public DhWebsocketClient(Uri url)
        : this(url, None, new NoneTokenManager()) { }
