@@ -121,11 +121,11 @@ public class ERegGenericPrinter
 
     public string GetPaymentType(string paymentTypeExternalValue)
     {
-        var deviceId = _client.FiscalPrinterName;
+        var printerName = _client.FiscalPrinterName;
         
         // The printer model is matched against the initialised printer name; if no entry matches,
         // this throws instead of returning an error.
-        var printerModelConfig = _client.PrinterModelConfigs.PrinterModelConfig.Find(config => config.PrinterModel == deviceId);
+        var printerModelConfig = _client.PrinterModelConfigs.PrinterModelConfig.Find(config => config.PrinterModel == printerName);
 
         if (printerModelConfig != null)
         {
