@@ -48,10 +48,10 @@ public class ERegNonFiscalPrinter
     {
         // All stops at the first line that fails; an empty comment list gives a receipt with no
         // lines.
-        return nonFiscalDto.comments.All(BuildFiscalMessage);
+        return nonFiscalDto.comments.All(BuildNonFiscalMessage);
     }
 
-    private bool BuildFiscalMessage(string message)
+    private bool BuildNonFiscalMessage(string message)
     {
         return _wgClient.beginNonFiscalLine() && _wgClient.addNonFiscalMessage(message) &&
                _wgClient.endNonFiscalLine();

@@ -42,7 +42,7 @@ public class ERegPickUpPrinter
     {
         // The sections are printed in the order they are chained here, and the first failure stops
         // the rest.
-        return (_wgClient.beginNonFiscalReceipt() && BuildHeader(pickUpDto) && BuildFiscalMessages(pickUpDto) &&
+        return (_wgClient.beginNonFiscalReceipt() && BuildHeader(pickUpDto) && BuildArticleMessages(pickUpDto) &&
                 BuildFinalTotal(pickUpDto) && _wgClient.endNonFiscalReceipt()).ToEither($"There was an error with {_configuration.Server} while trying to build the pickUp receipt");
     }
 
@@ -58,14 +58,14 @@ public class ERegPickUpPrinter
                _wgClient.endNonFiscalLine();
     }
 
-    private bool BuildFiscalMessages(PickUpDto pickUpDto)
+    private bool BuildArticleMessages(PickUpDto pickUpDto)
     {
         // With no articles the slip has only the header and the totals; the first failed article
         // stops the build.
-        return pickUpDto.ArticleInfos.All(BuildFiscalMessage);
+        return pickUpDto.ArticleInfos.All(BuildArticleMessage);
     }
 
-    private bool BuildFiscalMessage(ArticleInfo articleInfo)
+    private bool BuildArticleMessage(ArticleInfo articleInfo)
     {
         return _wgClient.beginNonFiscalLine() &&
                 _wgClient.addNonFiscalMessage(articleInfo.Description + " " + articleInfo.MissingQuantity) &&
