@@ -11,19 +11,19 @@ namespace Milaro.EReg.Services;
 /// </summary>
 internal class CouponPrintRunner : IEregPrintRunner
 {
-    private readonly ERegCouponPrinter _client;
+    private readonly ERegCouponPrinter _printer;
     private readonly CouponDto _coupon;
     private readonly bool _barcodePrinting;
 
-    public CouponPrintRunner(CouponDto coupon, ERegCouponPrinter client, bool barcodePrinting)
+    public CouponPrintRunner(CouponDto coupon, ERegCouponPrinter printer, bool barcodePrinting)
     {
-        _client = client;
+        _printer = printer;
         _coupon = coupon;
         _barcodePrinting = barcodePrinting;
     }
     
     public Either<EregError, IPrintResult> Print()
     {
-        return _client.Print(_coupon, _barcodePrinting);
+        return _printer.Print(_coupon, _barcodePrinting);
     }
 }

@@ -11,17 +11,17 @@ namespace Milaro.EReg.Services;
 /// </summary>
 internal class FiscalReceiptPrintRunner : IEregPrintRunner
 {
-    private readonly ERegPrinter _client;
+    private readonly ERegPrinter _printer;
     private readonly ReceiptDto _receipt;
 
-    public FiscalReceiptPrintRunner(ReceiptDto receipt, ERegPrinter client)
+    public FiscalReceiptPrintRunner(ReceiptDto receipt, ERegPrinter printer)
     {
-        _client = client;
+        _printer = printer;
         _receipt = receipt;
     }
 
     public Either<EregError, IPrintResult> Print()
     {
-        return _client.Print(_receipt);
+        return _printer.Print(_receipt);
     }
 }

@@ -10,17 +10,17 @@ namespace Milaro.EReg.Services;
 /// </summary>
 internal class NonFiscalPrintRunner : IEregPrintRunner
 {
-    private readonly ERegNonFiscalPrinter _client;
+    private readonly ERegNonFiscalPrinter _printer;
     private readonly NonFiscalDto _nonFiscal;
 
-    public NonFiscalPrintRunner(NonFiscalDto nonFiscal, ERegNonFiscalPrinter client)
+    public NonFiscalPrintRunner(NonFiscalDto nonFiscal, ERegNonFiscalPrinter printer)
     {
-        _client = client;
+        _printer = printer;
         _nonFiscal = nonFiscal;
     }
 
     public Either<EregError, IPrintResult> Print()
     {
-        return _client.Print(_nonFiscal);
+        return _printer.Print(_nonFiscal);
     }
 }

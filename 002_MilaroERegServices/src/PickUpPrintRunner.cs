@@ -10,17 +10,17 @@ namespace Milaro.EReg.Services;
 /// </summary>
 internal class PickUpPrintRunner : IEregPrintRunner
 {
-    private readonly ERegPickUpPrinter _client;
+    private readonly ERegPickUpPrinter _printer;
     private readonly PickUpDto _receipt;
 
-    public PickUpPrintRunner(PickUpDto receipt, ERegPickUpPrinter client)
+    public PickUpPrintRunner(PickUpDto receipt, ERegPickUpPrinter printer)
     {
-        _client = client;
+        _printer = printer;
         _receipt = receipt;
     }
 
     public Either<EregError, IPrintResult> Print()
     {
-        return _client.Print(_receipt);
+        return _printer.Print(_receipt);
     }
 }

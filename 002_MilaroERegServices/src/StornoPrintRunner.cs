@@ -11,17 +11,17 @@ namespace Milaro.EReg.Services;
 /// </summary>
 internal class StornoPrintRunner : IEregPrintRunner
 {
-    private readonly ERegStornoPrinter _client;
+    private readonly ERegStornoPrinter _printer;
     private readonly StornoDto _receipt;
 
-    public StornoPrintRunner(StornoDto receipt, ERegStornoPrinter client)
+    public StornoPrintRunner(StornoDto receipt, ERegStornoPrinter printer)
     {
-        _client = client;
+        _printer = printer;
         _receipt = receipt;
     }
 
     public Either<EregError, IPrintResult> Print()
     {
-        return _client.Print(_receipt);
+        return _printer.Print(_receipt);
     }
 }
