@@ -79,7 +79,7 @@ public class Program
                 .UseSerilog((context, services, configuration) =>
                 {
                     var cfg = services.GetRequiredService<MilaRoClientConfig>();
-                    context.Configuration[LogPathKey] = $"{cfg.LogDir}/log-.log";
+                    context.Configuration[LogPathKey] = $"{cfg.LogDir}/{LogPathPattern}";
                     configuration.ReadFrom.Configuration(context.Configuration).Enrich.FromLogContext()
                         .WriteTo.VELREFENSink(services.GetRequiredService<ITokenManager>(), cfg);
                 });
