@@ -3,8 +3,8 @@ using MilaRo.Core.Communication.Dto;
 using Milaro.Core.Models;
 using Microsoft.AspNetCore.Mvc;
 using Milaro.Functionalities.Api.Dto.Ti.EPrescription.EPrescription;
+using Milaro.Functionalities;
 using Milaro.Functionalities.Models;
-using PayLoad = Milaro.Core.Models.PublishCommand;
 
 
 namespace Milaro.Main.Playground.Controllers;
@@ -26,7 +26,7 @@ public class PublishCommandController: ControllerBase
     {
         var addressDto = new DhAddressDto(_milaRoClientConfig.AuthenticationConfiguration.LocalizationCode,_milaRoClientConfig.AuthenticationConfiguration.TenantId,_milaRoClientConfig.AuthenticationConfiguration.DeviceId);
         var payLoadDto = GetPayLoad();
-        PayLoad publishCommand = new(Guid.NewGuid().ToString(), payLoadDto, "ePrescriptionExchange", "prescriptionRoutingKey", addressDto, payLoadDto.PayLoadType);
+        PublishCommand publishCommand = new(Guid.NewGuid().ToString(), payLoadDto, RabbitMqBindings.ErxExchange, RabbitMqBindings.ErxRoutingKey, addressDto, payLoadDto.PayLoadType);
         await _publishCommandService.Send(publishCommand);
         return StatusCode(202);
     }
