@@ -6,6 +6,7 @@ using Milaro.Functionalities.Services;
 using Milaro.Functionalities.Models;
 using Milaro.Core.Developing;
 using Milaro.Core.Helpers;
+using Milaro.Main.Playground.Controllers;
 
 namespace Milaro.Main;
 
@@ -72,7 +73,7 @@ public class App : IApp
     private void WaitPlaygroundPortToBeFree()
     {
         _logger.LogInformation($"Should wait playground port to be free: {_config.WaitPlaygroundPort}");
-        while (_config.WaitPlaygroundPort && ApiHelper.ResponseContains($"http://localhost:{_config.PlaygroundPort}", "api/health", "UP", 1000))
+        while (_config.WaitPlaygroundPort && ApiHelper.ResponseContains($"http://localhost:{_config.PlaygroundPort}", $"{ApiConstants.Api}/health", "UP", 1000))
         {
             _logger.LogInformation($"playground port {_config.PlaygroundPort} is still busy");
             Thread.Sleep(1000);
