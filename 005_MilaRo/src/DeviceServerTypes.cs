@@ -21,7 +21,7 @@ namespace MilaRo
         //账号登录云端失败
         public const int EVRITRA_ACCOUNT_LOGIN_FAIL = 10006;
 
-        // for CommonUI.cs
+        // for the UI
 
         public const int SUCC = 1000;
         public const int NOT_LOGGED_IN = 10005;
