@@ -54,12 +54,12 @@ namespace MilaRo
         {
             Assert.NotNull(_cloudEngine);
 
-            if (_cloudEngine == null) return 9;
+            if (_cloudEngine == null) return ResultCode.FAIL;
 
             try
             {
                 // Locate urls for all account related services
-                if (!ServiceUrls.LocateAllUrls()) return 3;
+                if (!ServiceUrls.LocateAllUrls()) return ResultCode.LOCATE_SERVICE_URLS_FAILED;
 
                 // check if device account is registered
                 DeviceAccount deviceAccount = DeviceAccountHelper.Load();
@@ -67,17 +67,17 @@ namespace MilaRo
                 {
                     // if not, register device firstly
                     deviceAccount = CloudEngineHelper.RegisterDeviceAccount(_localDevice, cancelRequested);
-                    if (deviceAccount == null) return 1;
+                    if (deviceAccount == null) return ResultCode.REGISTER_DEVICE_ACCOUNT_FAILED;
 
                     deviceAccount.Save();
                 }
 
                 EvritraAccount evritraAccount = CloudEngineHelper.VerifyEvritraAccount(userName, password, _localDevice, deviceAccount, cancelRequested);
-                if (evritraAccount == null) return 2;
+                if (evritraAccount == null) return ResultCode.VERIFY_EVRITRA_ACCOUNT_FAILED;
 
                 _cloudEngine.BindAccount(evritraAccount, deviceAccount);
                 _cloudEngine.Start();
-                return 1000;
+                return ResultCode.SUCC;
             }
             catch (Exception e)
             {
@@ -99,7 +99,7 @@ namespace MilaRo
             catch (Exception e)
             {
                 Logger.E(TAG, e);
-                throw new CloudException("999");
+                throw new CloudException(CloudError.UNKNOWN);
             }
         }
 

@@ -45,7 +45,7 @@ namespace MilaRo.DeviceDiscovery.Cloud
             {
                 Ticket tgt, pt;
                 if (!EvritraAccountHelper.Login(accountId, accountPassword, deviceAccount, out tgt, out pt, cancelRequested))
-                    throw new CloudException(10006.ToString());
+                    throw new CloudException(ResultCode.EVRITRA_ACCOUNT_LOGIN_FAIL.ToString());
 
                 string groupId = System.Environment.UserDomainName;
                 EldeTiaAccount.SetDeviceStatus(groupId, pt, deviceAccount.Id, DEVICE_EVENT.OFFLINE, false, cancelRequested);
