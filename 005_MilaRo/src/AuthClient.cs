@@ -45,13 +45,13 @@ namespace MilaRo
                         );
 
                 //
-                string response = DiscoveryHttp.DevicePost(requestUrl, null, 900, null, _ct.WaitHandle);
+                string response = DiscoveryHttp.DevicePost(requestUrl, null, Consts.HTTP_REQUEST_TIMEOUT, null, _ct.WaitHandle);
 
                 //
                 JsonResult jsonResult = JsonResult.Parse(response);
                 // 检查是否重绑定等等
                 if (jsonResult.Result == ErrorApplyDeclined)
-                    throw new CloudException("DC-002");
+                    throw new CloudException(CloudError.USER_REFUSE);
                 //
                 if (jsonResult.Result != Succeeded)
                     // Error, return null;
@@ -82,12 +82,12 @@ namespace MilaRo
                     challengeResponse);
 
                 //
-                response = DiscoveryHttp.DevicePost(requestUrl2, null, 900, null, _ct.WaitHandle);
+                response = DiscoveryHttp.DevicePost(requestUrl2, null, Consts.HTTP_REQUEST_TIMEOUT, null, _ct.WaitHandle);
                 //
                 jsonResult = JsonResult.Parse(response);
                 // check if unpair/unbind?
                 if (jsonResult.Result == ErrorApplyDeclined)
-                    throw new CloudException("DC-002");
+                    throw new CloudException(CloudError.USER_REFUSE);
                 //
                 if (jsonResult.Result != Succeeded)
                     // Error, return null;
@@ -119,7 +119,7 @@ namespace MilaRo
                     HttpUtility.UrlEncode(appliedToken)
                     );
                 //
-                string response = DiscoveryHttp.DevicePost(requestUrl, null, 900, null, _ct.WaitHandle);
+                string response = DiscoveryHttp.DevicePost(requestUrl, null, Consts.HTTP_REQUEST_TIMEOUT, null, _ct.WaitHandle);
                 //
                 if (String.IsNullOrEmpty(response))
                     throw new CloudException("verify applied token failed");
