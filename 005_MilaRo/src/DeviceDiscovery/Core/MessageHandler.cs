@@ -122,7 +122,7 @@ namespace MilaRo.DeviceDiscovery.Core
                             sessionId = pe.SessionId.ToString();
 
                         if (msg.Route == CONNECTION_TYPE.INTRANET)
-                            sessionId = string.Format("{0}&{1}", "lan", pe.DeviceInfo.DeviceId);
+                            sessionId = string.Format("{0}&{1}", DetectDeviceSession.LanDetectSessionPrefix, pe.DeviceInfo.DeviceId);
 
                         // For any other route sessionId stays null, and the dictionary lookup
                         // throws ArgumentNullException, which is logged. A response with no

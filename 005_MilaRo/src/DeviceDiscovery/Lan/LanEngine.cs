@@ -131,7 +131,7 @@ namespace MilaRo.DeviceDiscovery.Lan
                     //
                     // 由DeviceId构建Session Key
                     //
-                    string key = string.Format("{0}&{1}", "lan", device.Info.DeviceId);
+                    string key = string.Format("{0}&{1}", DetectDeviceSession.LanDetectSessionPrefix, device.Info.DeviceId);
 
                     // When a device loses its intranet link, its session is dropped; otherwise a
                     // session is created only if one does not already exist.
