@@ -48,7 +48,7 @@ namespace MilaRo.DeviceDiscovery.Core
         public override void Start()
         {
             if (timeOut > 0)
-                timer = new System.Threading.Timer(new System.Threading.TimerCallback(OnTimeout), TargetDevice, timeOut, -1);
+                timer = new System.Threading.Timer(new System.Threading.TimerCallback(OnTimeout), TargetDevice, timeOut, System.Threading.Timeout.Infinite);
         }
 
         private bool IsHttpServerAlive()
@@ -107,7 +107,7 @@ namespace MilaRo.DeviceDiscovery.Core
         public void ResetTimer(int timeOut)
         {
             if (timer != null)
-                timer.Change(this.timeOut, -1);
+                timer.Change(this.timeOut, System.Threading.Timeout.Infinite);
         }
     }
 }
