@@ -131,7 +131,7 @@ namespace MilaRo
 
             // response challenge
             JsonResult json = JsonResult.Create();
-            json["challenge"] = new JsonValue(authSession.Challenge.ToString());
+            json["challenge"] = new JsonValue(authSession.Challenge);
             ServletBaseExtensions.SendBytes(null, context, response, json.ToBytes());
         }
         static private string CreateChallengeNonce()

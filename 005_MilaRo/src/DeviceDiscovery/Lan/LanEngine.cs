@@ -334,7 +334,7 @@ namespace MilaRo.DeviceDiscovery.Lan
                         string strMsg = null;
                         string from = null;
                         IPEndPoint remoteIpEndPoint = new IPEndPoint(IPAddress.Any, 0);
-                        EndPoint remoteEndpoint = (EndPoint)remoteIpEndPoint;
+                        EndPoint remoteEndpoint = remoteIpEndPoint;
                         // Datagrams larger than the 2048-byte buffer make ReceiveFrom throw, which
                         // restarts the socket.
                         var read = _multicastListenerSocket.ReceiveFrom(buffer, ref remoteEndpoint);
@@ -418,7 +418,7 @@ namespace MilaRo.DeviceDiscovery.Lan
                         string strMsg = null;
                         string from = null;
                         IPEndPoint remoteIpEndPoint = new IPEndPoint(IPAddress.Any, 0);
-                        EndPoint remoteEndpoint = (EndPoint)remoteIpEndPoint;
+                        EndPoint remoteEndpoint = remoteIpEndPoint;
                         var read = _broadcastListenerSocket.ReceiveFrom(buffer, ref remoteEndpoint);
                         if (read > 0)
                         {
