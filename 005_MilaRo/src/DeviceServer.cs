@@ -640,16 +640,14 @@ namespace MilaRo
             //get permanent issued device
             foreach (KeyValuePair<string, string> pair in PermanentIssuedTokens)
             {
-                KeyValuePair<string, string> item = pair;
-                var device = GetDevice(item.Key, true);
+                var device = GetDevice(pair.Key, true);
                 tokenIssuedDeviceList.Add(device);
             }
 
             //get temporary issued device
             foreach (KeyValuePair<string, string> pair in TemporaryIssuedTokens)
             {
-                KeyValuePair<string, string> item = pair;
-                var device = GetDevice(item.Key, true);
+                var device = GetDevice(pair.Key, true);
                 tokenIssuedDeviceList.Add(device);
             }
 

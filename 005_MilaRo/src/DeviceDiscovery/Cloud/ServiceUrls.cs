@@ -32,10 +32,7 @@ namespace MilaRo.DeviceDiscovery.Cloud
             if (String.IsNullOrEmpty(response))
                 return null;
 
-            Services serviceUrls = XmlUilities.ReadXml<Services>(response);
-            if (serviceUrls == null) return null;
-
-            return serviceUrls;
+            return XmlUilities.ReadXml<Services>(response);
         }
 
         public static bool LocateAllUrls()

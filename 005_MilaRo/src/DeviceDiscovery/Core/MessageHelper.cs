@@ -115,9 +115,7 @@ namespace MilaRo.DeviceDiscovery.Core
                 parameters.Add("size", jr.GetInt("size").ToString());
                 parameters.Add("temp_url", jr.GetString("temp_url"));
 
-                CloudPushMessage msg = new CloudPushMessage(null, "upload", parameters);
-
-                return msg;
+                return new CloudPushMessage(null, "upload", parameters);
             }
             catch(Exception e)
             {
