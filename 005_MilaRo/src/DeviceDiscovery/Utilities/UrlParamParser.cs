@@ -25,21 +25,21 @@ namespace MilaRo.DeviceDiscovery.Utilities
             NameValueCollection result = new NameValueCollection(StringComparer.OrdinalIgnoreCase);
 			if (!string.IsNullOrEmpty(queryString))
 			{
-				int num = queryString.Length;
-				for (int i = 0; i < num; i++)
+				int length = queryString.Length;
+				for (int i = 0; i < length; i++)
 				{
 					int startIndex = i;
-					int num2 = -1;
-					while (i < num)
+					int equalsIndex = -1;
+					while (i < length)
 					{
 						char c = queryString[i];
                         if (c == '=')
 						{
                             // Only the first '=' splits name from value, so "a=b=c" gives name "a"
                             // and value "b=c".
-                            if (num2 < 0)
+                            if (equalsIndex < 0)
                             {
-                                num2 = i;
+                                equalsIndex = i;
                             }
 						}
 						else if (c == '&')
@@ -50,10 +50,10 @@ namespace MilaRo.DeviceDiscovery.Utilities
 					}
 					string name = null;
 					string value = null;
-					if (num2 >= 0)
+					if (equalsIndex >= 0)
 					{
-						name = queryString.Substring(startIndex, num2 - startIndex);
-                        value = queryString.Substring(num2 + 1, i - num2 - 1);
+						name = queryString.Substring(startIndex, equalsIndex - startIndex);
+                        value = queryString.Substring(equalsIndex + 1, i - equalsIndex - 1);
                     }
 					else
 					{
@@ -69,7 +69,7 @@ namespace MilaRo.DeviceDiscovery.Utilities
 						result[name] = value;
                     }
 					// A trailing '&' adds an empty value under a null name, so "a=1&" keeps a="1".
-					if (i == num - 1 && queryString[i] == '&')
+					if (i == length - 1 && queryString[i] == '&')
 					{
 						result[null] = string.Empty;
 					}
