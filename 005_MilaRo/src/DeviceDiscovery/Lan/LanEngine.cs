@@ -346,8 +346,8 @@ namespace MilaRo.DeviceDiscovery.Lan
                                 strMsg = Encoding.UTF8.GetString(buffer, 0, read);
                                 from = ((IPEndPoint)remoteEndpoint).Address.ToString();
 
-                                bool isJsonFormat;
-                                var deviceInfoMsg = MessageHelper.ParseDevicePresenseMessage(strMsg, CONNECTION_TYPE.INTRANET, from, out isJsonFormat);
+                                bool sentByLocalDevice;
+                                var deviceInfoMsg = MessageHelper.ParseDevicePresenseMessage(strMsg, CONNECTION_TYPE.INTRANET, from, out sentByLocalDevice);
                                 if (deviceInfoMsg != null)
                                 {
                                     if (Logger.IsD)
@@ -359,9 +359,9 @@ namespace MilaRo.DeviceDiscovery.Lan
                                 }
                                 else
                                 {
-                                    // A null result in JSON format is ignored silently; only a
-                                    // non-JSON payload is logged as a failure.
-                                    if(!isJsonFormat)
+                                    // A null result for a message this device sent itself is ignored
+                                    // silently; any other null result is logged as a failure.
+                                    if(!sentByLocalDevice)
                                         throw new Exception("parse json failed");
                                 }
                             }
@@ -428,8 +428,8 @@ namespace MilaRo.DeviceDiscovery.Lan
                                 strMsg = Encoding.UTF8.GetString(buffer, 0, read);
                                 from = ((IPEndPoint)remoteEndpoint).Address.ToString();
 
-                                bool isJsonFormat;
-                                var deviceInfoMsg = MessageHelper.ParseDevicePresenseMessage(strMsg, CONNECTION_TYPE.INTRANET, from, out isJsonFormat);
+                                bool sentByLocalDevice;
+                                var deviceInfoMsg = MessageHelper.ParseDevicePresenseMessage(strMsg, CONNECTION_TYPE.INTRANET, from, out sentByLocalDevice);
                                 if (deviceInfoMsg != null)
                                 {
                                     if (Logger.IsD)
@@ -441,7 +441,7 @@ namespace MilaRo.DeviceDiscovery.Lan
                                 }
                                 else
                                 {
-                                    if (!isJsonFormat)
+                                    if (!sentByLocalDevice)
                                         throw new Exception("parse json failed");
                                 }
                             }
