@@ -35,12 +35,12 @@ namespace MilaRo.DeviceDiscovery.Core
 
             Add(device);
 
-            bool local = device.Info.Status == DEVICE_STATUS.ONLINE;
-            device.Info.ChangeConnectionType(connectionType, local);
+            bool online = device.Info.Status == DEVICE_STATUS.ONLINE;
+            device.Info.ChangeConnectionType(connectionType, online);
 
-            if (local) CacheDeviceInfo(device);
+            if (online) CacheDeviceInfo(device);
 
-            DEVICE_EVENT type = local ? DEVICE_EVENT.ONLINE : DEVICE_EVENT.OFFLINE;
+            DEVICE_EVENT type = online ? DEVICE_EVENT.ONLINE : DEVICE_EVENT.OFFLINE;
 
             DeviceServer.Instance.RaiseDeviceEvent(new DeviceEventArgs(
                 type,
@@ -180,8 +180,8 @@ namespace MilaRo.DeviceDiscovery.Core
 
         private static void MergeDeviceInfo(Device targetDevice, Device tempDevice)
         {
-            bool local = tempDevice.Info.Status == DEVICE_STATUS.ONLINE;
-            targetDevice.Info.ChangeConnectionType(tempDevice.Info.ConnectionType, local);
+            bool online = tempDevice.Info.Status == DEVICE_STATUS.ONLINE;
+            targetDevice.Info.ChangeConnectionType(tempDevice.Info.ConnectionType, online);
         }
 
         Settings _cachedDevices = new Settings(Common.Consts.DEVICE_CACHE_SETTINGS);
