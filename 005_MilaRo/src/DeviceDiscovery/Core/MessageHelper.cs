@@ -174,12 +174,12 @@ namespace MilaRo.DeviceDiscovery.Core
                 Extensions = "builtin-server"
             };
 
-            DeviceInfoModel pmbm;
-            ServiceModel[] sm;
-            if (MessageHelper.GeneratePresenceBodyMessageModel(LocalDevice.Instance,null, out pmbm, out sm))
+            DeviceInfoModel deviceInfo;
+            ServiceModel[] services;
+            if (MessageHelper.GeneratePresenceBodyMessageModel(LocalDevice.Instance,null, out deviceInfo, out services))
             {
-                dm.deviceInfoModel = pmbm;
-                dm.services = sm;
+                dm.deviceInfoModel = deviceInfo;
+                dm.services = services;
             }
 
             return dm.ToString();
