@@ -6,12 +6,12 @@ namespace MilaRo.DeviceDiscovery.Cloud
 {
     public class TicketsStore
     {
-        public static void Save(string key,  Ticket tgt)
+        public static void Save(string key,  Ticket ticket)
         {
             try
             {
                 var set = new CredStringMap(Consts.CRED_SETTINGS_PREFIX + "Tickets");
-                var value = string.Format("{0}&{1}&{2}",tgt.Value, tgt.BeginTime.ToString("s"),tgt.TTL.ToString());
+                var value = string.Format("{0}&{1}&{2}",ticket.Value, ticket.BeginTime.ToString("s"),ticket.TTL.ToString());
                 
                 set.Set(key, value);
             }
@@ -28,18 +28,18 @@ namespace MilaRo.DeviceDiscovery.Cloud
                 var value = set.Get(key);
                 if (string.IsNullOrEmpty(value)) return null;
 
-                Ticket tgt = new Ticket();
-                string [] arry = value.Split('&');
-                if (string.IsNullOrEmpty(arry[0])) return null;
-                tgt.Value = arry[0];
+                Ticket ticket = new Ticket();
+                string [] fields = value.Split('&');
+                if (string.IsNullOrEmpty(fields[0])) return null;
+                ticket.Value = fields[0];
                 
-                if (string.IsNullOrEmpty(arry[1])) return null;
-                tgt.BeginTime = DateTime.Parse(arry[1]);
+                if (string.IsNullOrEmpty(fields[1])) return null;
+                ticket.BeginTime = DateTime.Parse(fields[1]);
                 
-                if (string.IsNullOrEmpty(arry[2])) return null;
-                tgt.TTL = System.Convert.ToUInt32(arry[2]);
+                if (string.IsNullOrEmpty(fields[2])) return null;
+                ticket.TTL = System.Convert.ToUInt32(fields[2]);
 
-                return tgt;
+                return ticket;
             }
             catch (Exception)
             {
