@@ -199,7 +199,7 @@ namespace MilaRo.DeviceDiscovery.Core
         /// device and sessionId are not used. The response carries a fresh session id from
         /// BuildDeviceMessage, not the requester's.
         /// </summary>
-        public static string BuildResponseMessage(global::MilaRo.DeviceDiscovery.Core.Device device, String sessionId)
+        public static string BuildResponseMessage(Device device, String sessionId)
         {
             return MessageHelper.BuildDeviceMessage(DeviceMessageType.RESPONSE);
         }
