@@ -167,7 +167,7 @@ namespace MilaRo
 
         bool IsIssuedTokenValid(string token);
 
-        bool IsAppliedTokenValid(string token, string deviceId, CancellationToken ct);
+        bool IsAppliedTokenValid(string remoteDeviceId, string appliedToken, CancellationToken ct);
 
         void RevokeIssuedToken(string remoteDeviceId);
 
