@@ -115,9 +115,7 @@ namespace MilaRo.DeviceDiscovery.Core
                 parameters.Add("size", jr.GetInt("size").ToString());
                 parameters.Add("temp_url", jr.GetString("temp_url"));
 
-                CloudPushMessage msg = new CloudPushMessage(null, "upload", parameters);
-
-                return msg;
+                return new CloudPushMessage(null, "upload", parameters);
             }
             catch(Exception e)
             {
@@ -176,12 +174,12 @@ namespace MilaRo.DeviceDiscovery.Core
                 Extensions = "builtin-server"
             };
 
-            DeviceInfoModel pmbm;
-            ServiceModel[] sm;
-            if (MessageHelper.GeneratePresenceBodyMessageModel(LocalDevice.Instance,null, out pmbm, out sm))
+            DeviceInfoModel deviceInfo;
+            ServiceModel[] services;
+            if (MessageHelper.GeneratePresenceBodyMessageModel(LocalDevice.Instance,null, out deviceInfo, out services))
             {
-                dm.deviceInfoModel = pmbm;
-                dm.services = sm;
+                dm.deviceInfoModel = deviceInfo;
+                dm.services = services;
             }
 
             return dm.ToString();
@@ -201,7 +199,7 @@ namespace MilaRo.DeviceDiscovery.Core
         /// device and sessionId are not used. The response carries a fresh session id from
         /// BuildDeviceMessage, not the requester's.
         /// </summary>
-        public static string BuildResponseMessage(global::MilaRo.DeviceDiscovery.Core.Device device, String sessionId)
+        public static string BuildResponseMessage(Device device, String sessionId)
         {
             return MessageHelper.BuildDeviceMessage(DeviceMessageType.RESPONSE);
         }

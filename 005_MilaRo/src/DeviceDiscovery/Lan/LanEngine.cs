@@ -131,7 +131,7 @@ namespace MilaRo.DeviceDiscovery.Lan
                     //
                     // 由DeviceId构建Session Key
                     //
-                    string key = string.Format("{0}&{1}", "lan", device.Info.DeviceId);
+                    string key = string.Format("{0}&{1}", DetectDeviceSession.LanDetectSessionPrefix, device.Info.DeviceId);
 
                     // When a device loses its intranet link, its session is dropped; otherwise a
                     // session is created only if one does not already exist.
@@ -334,7 +334,7 @@ namespace MilaRo.DeviceDiscovery.Lan
                         string strMsg = null;
                         string from = null;
                         IPEndPoint remoteIpEndPoint = new IPEndPoint(IPAddress.Any, 0);
-                        EndPoint remoteEndpoint = (EndPoint)remoteIpEndPoint;
+                        EndPoint remoteEndpoint = remoteIpEndPoint;
                         // Datagrams larger than the 2048-byte buffer make ReceiveFrom throw, which
                         // restarts the socket.
                         var read = _multicastListenerSocket.ReceiveFrom(buffer, ref remoteEndpoint);
@@ -346,8 +346,8 @@ namespace MilaRo.DeviceDiscovery.Lan
                                 strMsg = Encoding.UTF8.GetString(buffer, 0, read);
                                 from = ((IPEndPoint)remoteEndpoint).Address.ToString();
 
-                                bool isJsonFormat;
-                                var deviceInfoMsg = MessageHelper.ParseDevicePresenseMessage(strMsg, CONNECTION_TYPE.INTRANET, from, out isJsonFormat);
+                                bool sentByLocalDevice;
+                                var deviceInfoMsg = MessageHelper.ParseDevicePresenseMessage(strMsg, CONNECTION_TYPE.INTRANET, from, out sentByLocalDevice);
                                 if (deviceInfoMsg != null)
                                 {
                                     if (Logger.IsD)
@@ -359,9 +359,9 @@ namespace MilaRo.DeviceDiscovery.Lan
                                 }
                                 else
                                 {
-                                    // A null result in JSON format is ignored silently; only a
-                                    // non-JSON payload is logged as a failure.
-                                    if(!isJsonFormat)
+                                    // A null result for a message this device sent itself is ignored
+                                    // silently; any other null result is logged as a failure.
+                                    if(!sentByLocalDevice)
                                         throw new Exception("parse json failed");
                                 }
                             }
@@ -418,7 +418,7 @@ namespace MilaRo.DeviceDiscovery.Lan
                         string strMsg = null;
                         string from = null;
                         IPEndPoint remoteIpEndPoint = new IPEndPoint(IPAddress.Any, 0);
-                        EndPoint remoteEndpoint = (EndPoint)remoteIpEndPoint;
+                        EndPoint remoteEndpoint = remoteIpEndPoint;
                         var read = _broadcastListenerSocket.ReceiveFrom(buffer, ref remoteEndpoint);
                         if (read > 0)
                         {
@@ -428,8 +428,8 @@ namespace MilaRo.DeviceDiscovery.Lan
                                 strMsg = Encoding.UTF8.GetString(buffer, 0, read);
                                 from = ((IPEndPoint)remoteEndpoint).Address.ToString();
 
-                                bool isJsonFormat;
-                                var deviceInfoMsg = MessageHelper.ParseDevicePresenseMessage(strMsg, CONNECTION_TYPE.INTRANET, from, out isJsonFormat);
+                                bool sentByLocalDevice;
+                                var deviceInfoMsg = MessageHelper.ParseDevicePresenseMessage(strMsg, CONNECTION_TYPE.INTRANET, from, out sentByLocalDevice);
                                 if (deviceInfoMsg != null)
                                 {
                                     if (Logger.IsD)
@@ -441,7 +441,7 @@ namespace MilaRo.DeviceDiscovery.Lan
                                 }
                                 else
                                 {
-                                    if (!isJsonFormat)
+                                    if (!sentByLocalDevice)
                                         throw new Exception("parse json failed");
                                 }
                             }
