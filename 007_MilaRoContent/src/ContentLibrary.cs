@@ -21,7 +21,7 @@ namespace MilaRo.Content
         /// Holds the subscribers added through ContentChanged. Only media library changes are
         /// forwarded to them; the file library is never wired to this handler.
         /// </summary>
-        private ContentChangedHandler h;
+        private ContentChangedHandler contentChanged;
 
         /// <summary>
         /// Private so that instances only come from Instance. The media library comes from the
@@ -37,9 +37,9 @@ namespace MilaRo.Content
         private void mediaLibrary_ContentChanged(ContentEventType eventType, ContentEventAction action, string srcPath, string desPath)
         {
             // Copy-free null check: with no subscribers the media library event is simply dropped.
-            if (h != null)
+            if (contentChanged != null)
             {
-                h(eventType, action, srcPath, desPath);
+                contentChanged(eventType, action, srcPath, desPath);
             }
         }
 
@@ -132,8 +132,8 @@ namespace MilaRo.Content
         /// </summary>
         public event ContentChangedHandler ContentChanged
         {
-            add { h += value; }
-            remove { h -= value; }
+            add { contentChanged += value; }
+            remove { contentChanged -= value; }
         }
 
         #endregion
