@@ -30,7 +30,7 @@ namespace MilaRo.Content
         /// </summary>
         private ContentLibrary()
         {
-            mediaLibrary = (MediaLibrary)Factory.Get("MediaLibrary");
+            mediaLibrary = (MediaLibrary)Factory.Get(Factory.MEDIA_LIBRARY);
             this.mediaLibrary.ContentChanged += new ContentChangedHandler(this.mediaLibrary_ContentChanged);
         }
 
