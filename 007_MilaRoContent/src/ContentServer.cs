@@ -96,7 +96,7 @@ namespace MilaRo.Content
                             default:
                                 // Result codes used in replies: 0 success, 100 invalid arguments,
                                 // 104 not found, 106 unsupported, 999 any other failure.
-                                jsonObject["result"] = new JsonValue(106L);
+                                jsonObject["result"] = new JsonValue(JsonResult.NOT_SUPPORTED);
                                 jsonObject["error"] = new JsonValue(String.Empty);
                                 break;
                         }
@@ -108,19 +108,19 @@ namespace MilaRo.Content
                         // be null.
                         var filePath = request.Parameters["id"];
                         response.Status = HttpStatusCode.NotFound;
-                        jsonObject["result"] = new JsonValue(104L);
+                        jsonObject["result"] = new JsonValue(JsonResult.NOT_FOUND);
                         jsonObject["error"] = new JsonValue(String.Format("File not found: {0}", filePath));
                     }
                     catch (FileNotFoundException)
                     {
                         var filePath = request.Parameters["id"];
                         response.Status = HttpStatusCode.NotFound;
-                        jsonObject["result"] = new JsonValue(104L);
+                        jsonObject["result"] = new JsonValue(JsonResult.NOT_FOUND);
                         jsonObject["error"] = new JsonValue(String.Format("File not found: {0}", filePath));
                     }
                     catch (NotSupportedException ex)
                     {
-                        jsonObject["result"] = new JsonValue(106L);
+                        jsonObject["result"] = new JsonValue(JsonResult.NOT_SUPPORTED);
                         Exception ex2 = ex;
                         // Walks down to the innermost exception so the client sees the root cause
                         // message, not a wrapper's.
@@ -132,7 +132,7 @@ namespace MilaRo.Content
                     }
                     catch (ArgumentException ex)
                     {
-                        jsonObject["result"] = new JsonValue(100L);
+                        jsonObject["result"] = new JsonValue(JsonResult.INVALID_ARGUMENT);
                         Exception ex2 = ex;
                         while (ex2.InnerException != null)
                         {
@@ -142,7 +142,7 @@ namespace MilaRo.Content
                     }
                     catch (Exception ex)
                     {
-                        jsonObject["result"] = new JsonValue(999L);
+                        jsonObject["result"] = new JsonValue(JsonResult.UNKNOWN_ERROR);
                         Exception ex2 = ex;
                         while (ex2.InnerException != null)
                         {
@@ -324,7 +324,7 @@ namespace MilaRo.Content
         private void ProccessGetVersion(ref JsonObject jsonObject, ContentCategory category)
         {
             string version = cl.GetVersion(category);
-            jsonObject["result"] = new JsonValue(0L);
+            jsonObject["result"] = new JsonValue(JsonResult.SUCC);
             jsonObject["version"] = new JsonValue(version);
         }
 
@@ -336,7 +336,7 @@ namespace MilaRo.Content
         public void RenderInvalidArgumentJson(JsonObject jsonObject, string errorMessage = null)
         {
             // An empty errorMessage is treated like null and falls back to the generic text.
-            jsonObject["result"] = new JsonValue(100L);
+            jsonObject["result"] = new JsonValue(JsonResult.INVALID_ARGUMENT);
             jsonObject["error"] = new JsonValue(string.IsNullOrEmpty(errorMessage) ? "Invalid arguments" : errorMessage);
         }
 
@@ -349,7 +349,7 @@ namespace MilaRo.Content
         {
             JsonObject jsonObject = new JsonObject();
 
-            jsonObject["result"] = new JsonValue(0L);
+            jsonObject["result"] = new JsonValue(JsonResult.SUCC);
             // Counts are totals for the whole result, not the size of the returned page, so
             // clients can page with start and count.
             jsonObject["total_containers_count"] = new JsonValue((long)result.TotalContainerCount);
@@ -503,7 +503,7 @@ namespace MilaRo.Content
         public static JsonObject GetContentDetailJsonObject(ContentProperties details)
         {
             JsonObject jsonObject = new JsonObject();
-            jsonObject["result"] = new JsonValue(0L);
+            jsonObject["result"] = new JsonValue(JsonResult.SUCC);
 
             foreach (var kv in details)
             {
