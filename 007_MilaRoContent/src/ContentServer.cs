@@ -169,7 +169,7 @@ namespace MilaRo.Content
                                         HttpAPI.IResponse response, ref JsonObject jsonObject, ContentCategory category)
         {
             string id = request.Parameters["id"];
-            string u = "";
+            string contentUrl = "";
 
             if (string.IsNullOrEmpty(id))
             {
@@ -179,17 +179,17 @@ namespace MilaRo.Content
 
             // Local providers return a file system path here, which is why File.Exists and
             // SendFile can take it directly.
-            u = cl.GetContentUrl(category, id);
+            contentUrl = cl.GetContentUrl(category, id);
 
-            if (!File.Exists(u))
+            if (!File.Exists(contentUrl))
             {
-                throw new FileNotFoundException("file not found: " + u);
+                throw new FileNotFoundException("file not found: " + contentUrl);
             }
 
             #region HTTP headers
 
-            string ext = Path.GetExtension(u);
-            string fileName = Path.GetFileName(u);
+            string ext = Path.GetExtension(contentUrl);
+            string fileName = Path.GetFileName(contentUrl);
             response.ContentType.Value = HttpAPI.ContentTypeHelper.Instance().GetType(ext);
             // The name is URL-encoded so spaces and non-ASCII characters survive in the header;
             // for example "my clip.mp4" becomes "my+clip.mp4".
@@ -199,7 +199,7 @@ namespace MilaRo.Content
 
             #endregion
 
-            this.SendFile(context, response, u);
+            this.SendFile(context, response, contentUrl);
 
             return true;
         }
