@@ -32,29 +32,29 @@ namespace MilaRo.Content
             // concurrent subscribers are never lost.
             add
             {
-                ContentChangedHandler h1;
-                ContentChangedHandler h2 = this._contentChanged;
+                ContentChangedHandler snapshot;
+                ContentChangedHandler current = this._contentChanged;
                 do
                 {
-                    h1 = h2;
-                    ContentChangedHandler h3 = (ContentChangedHandler)Delegate.Combine(h1, value);
-                    h2 = Interlocked.CompareExchange<ContentChangedHandler>(ref this._contentChanged, h3, h1);
+                    snapshot = current;
+                    ContentChangedHandler updated = (ContentChangedHandler)Delegate.Combine(snapshot, value);
+                    current = Interlocked.CompareExchange<ContentChangedHandler>(ref this._contentChanged, updated, snapshot);
                 }
-                while (!ReferenceEquals(h2, h1));
+                while (!ReferenceEquals(current, snapshot));
             }
             // Same compare-and-swap loop as add, so a removal racing with another add or remove is
             // retried rather than overwritten.
             remove
             {
-                ContentChangedHandler h1;
-                ContentChangedHandler h2 = this._contentChanged;
+                ContentChangedHandler snapshot;
+                ContentChangedHandler current = this._contentChanged;
                 do
                 {
-                    h1 = h2;
-                    ContentChangedHandler h3 = (ContentChangedHandler)Delegate.Remove(h1, value);
-                    h2 = Interlocked.CompareExchange<ContentChangedHandler>(ref this._contentChanged, h3, h1);
+                    snapshot = current;
+                    ContentChangedHandler updated = (ContentChangedHandler)Delegate.Remove(snapshot, value);
+                    current = Interlocked.CompareExchange<ContentChangedHandler>(ref this._contentChanged, updated, snapshot);
                 }
-                while (!ReferenceEquals(h2, h1));
+                while (!ReferenceEquals(current, snapshot));
             }
         }
 
