@@ -142,9 +142,9 @@ namespace MilaRo.Content
             // might be null
             if (foldersFromCyberlink != null)
             {
-                foreach (string i in foldersFromCyberlink)
+                foreach (string folder in foldersFromCyberlink)
                 {
-                    folders.Add(i);
+                    folders.Add(folder);
                 }
             }
 
@@ -961,18 +961,18 @@ namespace MilaRo.Content
 
             if (items != null)
             {
-                foreach (string i in items)
+                foreach (string deletedId in items)
                 {
                     CLContentLibraryLib.Item item = new Item();
                     // Filled through the ref argument; only its content type is used for
                     // filtering.
-                    cyberLink.GetDeletedItem(i, ref item);
+                    cyberLink.GetDeletedItem(deletedId, ref item);
 
                     if (item.content_type == ct)
                     {
                         // Returned in the client '/' form; DeleteItemsPermanently converts them
                         // back.
-                        deletedItemIds.Add(i.Replace('\\', '/'));
+                        deletedItemIds.Add(deletedId.Replace('\\', '/'));
                     }
                 }
             }
