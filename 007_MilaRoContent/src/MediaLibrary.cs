@@ -945,17 +945,17 @@ namespace MilaRo.Content
 
             // Other categories keep CONTENT_TYPE_INTERNAL_BEGIN, so only items of that type would
             // match.
-            __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001 ct = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_INTERNAL_BEGIN;
+            __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001 contentType = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_INTERNAL_BEGIN;
             switch (category)
             {
                 case ContentCategory.Photo:
-                    ct = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_PHOTO;
+                    contentType = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_PHOTO;
                     break;
                 case ContentCategory.Music:
-                    ct = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_MUSIC;
+                    contentType = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_MUSIC;
                     break;
                 case ContentCategory.Video:
-                    ct = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_VIDEO;
+                    contentType = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_VIDEO;
                     break;
             }
 
@@ -968,7 +968,7 @@ namespace MilaRo.Content
                     // filtering.
                     cyberLink.GetDeletedItem(deletedId, ref item);
 
-                    if (item.content_type == ct)
+                    if (item.content_type == contentType)
                     {
                         // Returned in the client '/' form; DeleteItemsPermanently converts them
                         // back.
