@@ -999,7 +999,6 @@ namespace MilaRo.Content
         public List<string> ListItemsBySyncState(ContentCategory category, int state)
         {
             List<string> itemIds = new List<string>();
-            ContentType type = GetMediaType(category);
             // Sync state is queried through the category's search type, which throws for
             // unsupported categories.
             CLContentLibraryLib.BrowserType cyberlinkCategory = GetSearchType(category);
