@@ -554,25 +554,25 @@ namespace MilaRo.Content
             int i = 0, j = 0;
             while (i < libFileList.Count || j < sysFileList.Count)
             {
-                ContentItem j1 = i < libFileList.Count ? libFileList[i] : null;
-                ContentItem j2 = j < sysFileList.Count ? sysFileList[j] : null;
+                ContentItem libFile = i < libFileList.Count ? libFileList[i] : null;
+                ContentItem sysFile = j < sysFileList.Count ? sysFileList[j] : null;
 
-                switch (CompareFiles(j1, j2))
+                switch (CompareFiles(libFile, sysFile))
                 {
                     case 0:
                         i++;
                         j++;
                         break;
                     case 1:
-                        deleteList.Add(ProcessFileNode(j1.ID, j1.Modified));
+                        deleteList.Add(ProcessFileNode(libFile.ID, libFile.Modified));
                         i++;
                         break;
                     case 2:
-                        addList.Add(ProcessFileNode(j2.ID, j2.Modified));
+                        addList.Add(ProcessFileNode(sysFile.ID, sysFile.Modified));
                         j++;
                         break;
                     case 3:
-                        updateList.Add(ProcessFileNode(j2.ID, j2.Modified));
+                        updateList.Add(ProcessFileNode(sysFile.ID, sysFile.Modified));
                         i++;
                         j++;
                         break;
@@ -588,14 +588,14 @@ namespace MilaRo.Content
             j = 0;
             while (i < libDirList.Count || j < sysDirList.Count)
             {
-                FileNode j1 = i < libDirList.Count ? libDirList[i] : null;
-                FileNode j2 = j < sysDirList.Count ? sysDirList[j] : null;
+                FileNode libDir = i < libDirList.Count ? libDirList[i] : null;
+                FileNode sysDir = j < sysDirList.Count ? sysDirList[j] : null;
 
-                switch (CompareDirectories(j1, j2))
+                switch (CompareDirectories(libDir, sysDir))
                 {
                     case 0:
                         List<ContentItem> a, u, d;
-                        FindDifference(j1, j2, out a, out u, out d);
+                        FindDifference(libDir, sysDir, out a, out u, out d);
                         addList.AddRange(a);
                         updateList.AddRange(u);
                         deleteList.AddRange(d);
@@ -603,11 +603,11 @@ namespace MilaRo.Content
                         j++;
                         break;
                     case 1:
-                        deleteList.AddRange(MarkDirectory(j1));
+                        deleteList.AddRange(MarkDirectory(libDir));
                         i++;
                         break;
                     case 2:
-                        addList.AddRange(MarkDirectory(j2));
+                        addList.AddRange(MarkDirectory(sysDir));
                         j++;
                         break;
                     default:
