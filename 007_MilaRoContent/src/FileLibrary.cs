@@ -173,11 +173,11 @@ namespace MilaRo.Content
             int containerCount = 0;
             int itemCount = 0;
 
-            DirectoryInfo dirInfoPdt = new DirectoryInfo(searchPath);
-            DirectoryInfo[] dirPdt = dirInfoPdt.GetDirectories().Where(p => filter(p)).OrderBy(p => p.Name).ToArray();
-            FileInfo[] filePdt = dirInfoPdt.GetFiles().Where(p => filter(p)).OrderBy(p => p.Name).ToArray();
-            containerCount = dirPdt.Length;
-            itemCount = filePdt.Length;
+            DirectoryInfo dirInfo = new DirectoryInfo(searchPath);
+            DirectoryInfo[] dirs = dirInfo.GetDirectories().Where(p => filter(p)).OrderBy(p => p.Name).ToArray();
+            FileInfo[] files = dirInfo.GetFiles().Where(p => filter(p)).OrderBy(p => p.Name).ToArray();
+            containerCount = dirs.Length;
+            itemCount = files.Length;
             for (int i = start; i < start + count; i++)
             {
                 if (i > containerCount + itemCount)
@@ -189,25 +189,25 @@ namespace MilaRo.Content
                 {
                     if (i < itemCount + containerCount)
                     {
-                        FileInfo pdt = filePdt[i - containerCount];
-                        string id = "/" + pdt.FullName.Substring(rootPath.Length).Replace('\\', '/');
-                        string title = Path.GetFileNameWithoutExtension(pdt.Name);
+                        FileInfo file = files[i - containerCount];
+                        string id = "/" + file.FullName.Substring(rootPath.Length).Replace('\\', '/');
+                        string title = Path.GetFileNameWithoutExtension(file.Name);
                         FileItem item = new FileItem(id, title);
-                        item.Filename = pdt.Name;
-                        item.FileSize = pdt.Length;
-                        item.Modified = pdt.LastWriteTime;
+                        item.Filename = file.Name;
+                        item.FileSize = file.Length;
+                        item.Modified = file.LastWriteTime;
                         item.Mimetype = string.Empty;
                         result.Items.Add(item);
                     }
                     continue;
                 }
 
-                DirectoryInfo conPdt = dirPdt[i];
-                string conID = "/" + conPdt.FullName.Substring(rootPath.Length).Replace('\\', '/') + "/";
-                string conTile = conPdt.Name;
-                ContentContainer container = new ContentContainer(conID, conTile);
-                container.TotalContainerCount = conPdt.GetDirectories().Where<DirectoryInfo>(p => filter(p)).ToArray<DirectoryInfo>().Length;
-                container.TotalItemCount = conPdt.GetFiles().Where<FileInfo>(p => filter(p)).ToArray<FileInfo>().Length;
+                DirectoryInfo conDir = dirs[i];
+                string conID = "/" + conDir.FullName.Substring(rootPath.Length).Replace('\\', '/') + "/";
+                string conTitle = conDir.Name;
+                ContentContainer container = new ContentContainer(conID, conTitle);
+                container.TotalContainerCount = conDir.GetDirectories().Where<DirectoryInfo>(p => filter(p)).ToArray<DirectoryInfo>().Length;
+                container.TotalItemCount = conDir.GetFiles().Where<FileInfo>(p => filter(p)).ToArray<FileInfo>().Length;
                 result.Containers.Add(container);
             }
             result.TotalItemCount = itemCount;
@@ -279,25 +279,25 @@ namespace MilaRo.Content
                 {
                     if (i < itemCount + containerCount)
                     {
-                        FileInfo pdt = files[i - containerCount];
-                        string id = "/" + pdt.FullName.Substring(rootPath.Length).Replace('\\', '/');
-                        string title = Path.GetFileNameWithoutExtension(pdt.Name);
+                        FileInfo file = files[i - containerCount];
+                        string id = "/" + file.FullName.Substring(rootPath.Length).Replace('\\', '/');
+                        string title = Path.GetFileNameWithoutExtension(file.Name);
                         FileItem item = new FileItem(id, title);
-                        item.Filename = pdt.Name;
-                        item.FileSize = pdt.Length;
-                        item.Modified = pdt.LastWriteTime;
+                        item.Filename = file.Name;
+                        item.FileSize = file.Length;
+                        item.Modified = file.LastWriteTime;
                         item.Mimetype = string.Empty;
                         result.Items.Add(item);
                     }
                     continue;
                 }
 
-                DirectoryInfo conPdt = dirs[i];
-                string conID = "/" + conPdt.FullName.Substring(rootPath.Length).Replace('\\', '/') + "/";
-                string conTile = conPdt.Name;
-                ContentContainer container = new ContentContainer(conID, conTile);
-                container.TotalContainerCount = conPdt.GetDirectories().Length;
-                container.TotalItemCount = conPdt.GetFiles().Length;
+                DirectoryInfo conDir = dirs[i];
+                string conID = "/" + conDir.FullName.Substring(rootPath.Length).Replace('\\', '/') + "/";
+                string conTitle = conDir.Name;
+                ContentContainer container = new ContentContainer(conID, conTitle);
+                container.TotalContainerCount = conDir.GetDirectories().Length;
+                container.TotalItemCount = conDir.GetFiles().Length;
                 result.Containers.Add(container);
             }
             result.TotalItemCount = itemCount;
@@ -327,19 +327,19 @@ namespace MilaRo.Content
 
         public void Findfolder(DirectoryInfo root, string keyword, ref List<DirectoryInfo> folders)
         {
-            DirectoryInfo[] pdts = root.GetDirectories().Where(p => filter(p) && p.Name.ToLower().Contains(keyword.ToLower())).ToArray<DirectoryInfo>();
-            folders.AddRange(pdts);
+            DirectoryInfo[] matches = root.GetDirectories().Where(p => filter(p) && p.Name.ToLower().Contains(keyword.ToLower())).ToArray<DirectoryInfo>();
+            folders.AddRange(matches);
 
-            foreach (DirectoryInfo pdt in pdts)
+            foreach (DirectoryInfo folder in matches)
             {
-                Findfolder(pdt, keyword, ref folders);
+                Findfolder(folder, keyword, ref folders);
             }
 
         }
         public void FindFile(DirectoryInfo root, string keyword, ref List<FileInfo> files)
         {
-            FileInfo[] pdts = root.GetFiles().Where(p => filter(p) && p.Name.ToLower().Contains(keyword.ToLower())).ToArray<FileInfo>();
-            files.AddRange(pdts);
+            FileInfo[] matches = root.GetFiles().Where(p => filter(p) && p.Name.ToLower().Contains(keyword.ToLower())).ToArray<FileInfo>();
+            files.AddRange(matches);
             DirectoryInfo[] dirs = root.GetDirectories().Where(p => filter(p)).ToArray<DirectoryInfo>();
             foreach (DirectoryInfo dir in dirs)
             {
