@@ -307,9 +307,9 @@ namespace MilaRo.Content
 
 
 
-        public void Find(DirectoryInfo root, SearchType searType,string keyword, ref List<DirectoryInfo> folders, ref List<FileInfo> files)
+        public void Find(DirectoryInfo root, SearchType searchType,string keyword, ref List<DirectoryInfo> folders, ref List<FileInfo> files)
         {
-             switch (searType)
+             switch (searchType)
 	        {
                 case SearchType.Container:
                          Findfolder(root, keyword, ref folders);
