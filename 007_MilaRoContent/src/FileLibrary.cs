@@ -390,10 +390,7 @@ namespace MilaRo.Content
 
         public List<string> ListItemsBySyncState(ContentCategory category, int state)
         {
-            List<string> list = new List<string>();
-            list = fdb.ListIdsByState(state);
-
-            return list;
+            return fdb.ListIdsByState(state);
         }
 
         public void SetItemsSyncState(ContentCategory category, List<string> itemIds, int state)
@@ -419,7 +416,7 @@ namespace MilaRo.Content
             {
                 try
                 {
-                    var temp = (p as DirectoryInfo).GetDirectories();
+                    (p as DirectoryInfo).GetDirectories();
                 }
                 catch
                 {
