@@ -205,12 +205,12 @@ namespace MilaRo.Content
                 return mediaLibrary.GetVersion(category);
         }
 
-        public byte[] GetThumbnail(ContentCategory category, string id, int type)
+        public byte[] GetThumbnail(ContentCategory category, string id, int sizeKind)
         {
             if (category == ContentCategory.File)
-                return fileLibrary.GetThumbnail(category, id, type);
+                return fileLibrary.GetThumbnail(category, id, sizeKind);
             else
-                return mediaLibrary.GetThumbnail(category, id, type);
+                return mediaLibrary.GetThumbnail(category, id, sizeKind);
         }
 
         public string GetThumbnailUrl(ContentCategory category, string id, int sizeKind)

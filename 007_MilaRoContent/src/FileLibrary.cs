@@ -102,7 +102,7 @@ namespace MilaRo.Content
             return DateTime.Now.Ticks.ToString();
         }
 
-        public byte[] GetThumbnail(ContentCategory category, string id, int type)
+        public byte[] GetThumbnail(ContentCategory category, string id, int sizeKind)
         {
             throw new NotSupportedException();
         }

@@ -287,9 +287,9 @@ namespace MilaRo.Content
         /// </summary>
         /// <param name="category">The category.</param>
         /// <param name="id">The identifier.id might be directory path</param>
-        /// <param name="type">The type.</param>
+        /// <param name="sizeKind">The size kind.</param>
         /// <returns></returns>
-        public byte[] GetThumbnail(ContentCategory category, string id, int type)
+        public byte[] GetThumbnail(ContentCategory category, string id, int sizeKind)
         {
             // if it is a container got the first item of it. and generate the thumbnail with from cyberlink generate
             // album cover
@@ -306,7 +306,7 @@ namespace MilaRo.Content
                         // Start 0 and count 1 fetch only the first item.
                         var result = Browse(category, id, 0, 1);
                         ContentItem item = result.Items[0];
-                        var thumbnailPath = GetThumbnailUrl(category, item.ID, type);
+                        var thumbnailPath = GetThumbnailUrl(category, item.ID, sizeKind);
 
                         using (Image originalThumb = Image.FromFile(thumbnailPath))
                         {
@@ -330,7 +330,7 @@ namespace MilaRo.Content
                 }
             }
 
-            var path = GetThumbnailUrl(category, id, type);
+            var path = GetThumbnailUrl(category, id, sizeKind);
             // The library may return paths with '/' separators, so they are normalized before the
             // existence check.
             path = path.Replace('/', '\\');
