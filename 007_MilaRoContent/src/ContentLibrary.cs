@@ -21,7 +21,7 @@ namespace MilaRo.Content
         /// Holds the subscribers added through ContentChanged. Only media library changes are
         /// forwarded to them; the file library is never wired to this handler.
         /// </summary>
-        private ContentChangedHandler h;
+        private ContentChangedHandler contentChanged;
 
         /// <summary>
         /// Private so that instances only come from Instance. The media library comes from the
@@ -30,16 +30,16 @@ namespace MilaRo.Content
         /// </summary>
         private ContentLibrary()
         {
-            mediaLibrary = (MediaLibrary)Factory.Get("MediaLibrary");
+            mediaLibrary = (MediaLibrary)Factory.Get(Factory.MEDIA_LIBRARY);
             this.mediaLibrary.ContentChanged += new ContentChangedHandler(this.mediaLibrary_ContentChanged);
         }
 
         private void mediaLibrary_ContentChanged(ContentEventType eventType, ContentEventAction action, string srcPath, string desPath)
         {
             // Copy-free null check: with no subscribers the media library event is simply dropped.
-            if (h != null)
+            if (contentChanged != null)
             {
-                h(eventType, action, srcPath, desPath);
+                contentChanged(eventType, action, srcPath, desPath);
             }
         }
 
@@ -132,8 +132,8 @@ namespace MilaRo.Content
         /// </summary>
         public event ContentChangedHandler ContentChanged
         {
-            add { h += value; }
-            remove { h -= value; }
+            add { contentChanged += value; }
+            remove { contentChanged -= value; }
         }
 
         #endregion
@@ -205,12 +205,12 @@ namespace MilaRo.Content
                 return mediaLibrary.GetVersion(category);
         }
 
-        public byte[] GetThumbnail(ContentCategory category, string id, int type)
+        public byte[] GetThumbnail(ContentCategory category, string id, int sizeKind)
         {
             if (category == ContentCategory.File)
-                return fileLibrary.GetThumbnail(category, id, type);
+                return fileLibrary.GetThumbnail(category, id, sizeKind);
             else
-                return mediaLibrary.GetThumbnail(category, id, type);
+                return mediaLibrary.GetThumbnail(category, id, sizeKind);
         }
 
         public string GetThumbnailUrl(ContentCategory category, string id, int sizeKind)

@@ -102,7 +102,7 @@ namespace MilaRo.Content
             return DateTime.Now.Ticks.ToString();
         }
 
-        public byte[] GetThumbnail(ContentCategory category, string id, int type)
+        public byte[] GetThumbnail(ContentCategory category, string id, int sizeKind)
         {
             throw new NotSupportedException();
         }
@@ -173,11 +173,11 @@ namespace MilaRo.Content
             int containerCount = 0;
             int itemCount = 0;
 
-            DirectoryInfo dirInfoPdt = new DirectoryInfo(searchPath);
-            DirectoryInfo[] dirPdt = dirInfoPdt.GetDirectories().Where(p => filter(p)).OrderBy(p => p.Name).ToArray();
-            FileInfo[] filePdt = dirInfoPdt.GetFiles().Where(p => filter(p)).OrderBy(p => p.Name).ToArray();
-            containerCount = dirPdt.Length;
-            itemCount = filePdt.Length;
+            DirectoryInfo dirInfo = new DirectoryInfo(searchPath);
+            DirectoryInfo[] dirs = dirInfo.GetDirectories().Where(p => filter(p)).OrderBy(p => p.Name).ToArray();
+            FileInfo[] files = dirInfo.GetFiles().Where(p => filter(p)).OrderBy(p => p.Name).ToArray();
+            containerCount = dirs.Length;
+            itemCount = files.Length;
             for (int i = start; i < start + count; i++)
             {
                 if (i > containerCount + itemCount)
@@ -189,25 +189,25 @@ namespace MilaRo.Content
                 {
                     if (i < itemCount + containerCount)
                     {
-                        FileInfo pdt = filePdt[i - containerCount];
-                        string id = "/" + pdt.FullName.Substring(rootPath.Length).Replace('\\', '/');
-                        string title = Path.GetFileNameWithoutExtension(pdt.Name);
+                        FileInfo file = files[i - containerCount];
+                        string id = "/" + file.FullName.Substring(rootPath.Length).Replace('\\', '/');
+                        string title = Path.GetFileNameWithoutExtension(file.Name);
                         FileItem item = new FileItem(id, title);
-                        item.Filename = pdt.Name;
-                        item.FileSize = pdt.Length;
-                        item.Modified = pdt.LastWriteTime;
+                        item.Filename = file.Name;
+                        item.FileSize = file.Length;
+                        item.Modified = file.LastWriteTime;
                         item.Mimetype = string.Empty;
                         result.Items.Add(item);
                     }
                     continue;
                 }
 
-                DirectoryInfo conPdt = dirPdt[i];
-                string conID = "/" + conPdt.FullName.Substring(rootPath.Length).Replace('\\', '/') + "/";
-                string conTile = conPdt.Name;
-                ContentContainer container = new ContentContainer(conID, conTile);
-                container.TotalContainerCount = conPdt.GetDirectories().Where<DirectoryInfo>(p => filter(p)).ToArray<DirectoryInfo>().Length;
-                container.TotalItemCount = conPdt.GetFiles().Where<FileInfo>(p => filter(p)).ToArray<FileInfo>().Length;
+                DirectoryInfo conDir = dirs[i];
+                string conID = "/" + conDir.FullName.Substring(rootPath.Length).Replace('\\', '/') + "/";
+                string conTitle = conDir.Name;
+                ContentContainer container = new ContentContainer(conID, conTitle);
+                container.TotalContainerCount = conDir.GetDirectories().Where<DirectoryInfo>(p => filter(p)).ToArray<DirectoryInfo>().Length;
+                container.TotalItemCount = conDir.GetFiles().Where<FileInfo>(p => filter(p)).ToArray<FileInfo>().Length;
                 result.Containers.Add(container);
             }
             result.TotalItemCount = itemCount;
@@ -279,25 +279,25 @@ namespace MilaRo.Content
                 {
                     if (i < itemCount + containerCount)
                     {
-                        FileInfo pdt = files[i - containerCount];
-                        string id = "/" + pdt.FullName.Substring(rootPath.Length).Replace('\\', '/');
-                        string title = Path.GetFileNameWithoutExtension(pdt.Name);
+                        FileInfo file = files[i - containerCount];
+                        string id = "/" + file.FullName.Substring(rootPath.Length).Replace('\\', '/');
+                        string title = Path.GetFileNameWithoutExtension(file.Name);
                         FileItem item = new FileItem(id, title);
-                        item.Filename = pdt.Name;
-                        item.FileSize = pdt.Length;
-                        item.Modified = pdt.LastWriteTime;
+                        item.Filename = file.Name;
+                        item.FileSize = file.Length;
+                        item.Modified = file.LastWriteTime;
                         item.Mimetype = string.Empty;
                         result.Items.Add(item);
                     }
                     continue;
                 }
 
-                DirectoryInfo conPdt = dirs[i];
-                string conID = "/" + conPdt.FullName.Substring(rootPath.Length).Replace('\\', '/') + "/";
-                string conTile = conPdt.Name;
-                ContentContainer container = new ContentContainer(conID, conTile);
-                container.TotalContainerCount = conPdt.GetDirectories().Length;
-                container.TotalItemCount = conPdt.GetFiles().Length;
+                DirectoryInfo conDir = dirs[i];
+                string conID = "/" + conDir.FullName.Substring(rootPath.Length).Replace('\\', '/') + "/";
+                string conTitle = conDir.Name;
+                ContentContainer container = new ContentContainer(conID, conTitle);
+                container.TotalContainerCount = conDir.GetDirectories().Length;
+                container.TotalItemCount = conDir.GetFiles().Length;
                 result.Containers.Add(container);
             }
             result.TotalItemCount = itemCount;
@@ -307,9 +307,9 @@ namespace MilaRo.Content
 
 
 
-        public void Find(DirectoryInfo root, SearchType searType,string keyword, ref List<DirectoryInfo> folders, ref List<FileInfo> files)
+        public void Find(DirectoryInfo root, SearchType searchType,string keyword, ref List<DirectoryInfo> folders, ref List<FileInfo> files)
         {
-             switch (searType)
+             switch (searchType)
 	        {
                 case SearchType.Container:
                          Findfolder(root, keyword, ref folders);
@@ -327,19 +327,19 @@ namespace MilaRo.Content
 
         public void Findfolder(DirectoryInfo root, string keyword, ref List<DirectoryInfo> folders)
         {
-            DirectoryInfo[] pdts = root.GetDirectories().Where(p => filter(p) && p.Name.ToLower().Contains(keyword.ToLower())).ToArray<DirectoryInfo>();
-            folders.AddRange(pdts);
+            DirectoryInfo[] matches = root.GetDirectories().Where(p => filter(p) && p.Name.ToLower().Contains(keyword.ToLower())).ToArray<DirectoryInfo>();
+            folders.AddRange(matches);
 
-            foreach (DirectoryInfo pdt in pdts)
+            foreach (DirectoryInfo folder in matches)
             {
-                Findfolder(pdt, keyword, ref folders);
+                Findfolder(folder, keyword, ref folders);
             }
 
         }
         public void FindFile(DirectoryInfo root, string keyword, ref List<FileInfo> files)
         {
-            FileInfo[] pdts = root.GetFiles().Where(p => filter(p) && p.Name.ToLower().Contains(keyword.ToLower())).ToArray<FileInfo>();
-            files.AddRange(pdts);
+            FileInfo[] matches = root.GetFiles().Where(p => filter(p) && p.Name.ToLower().Contains(keyword.ToLower())).ToArray<FileInfo>();
+            files.AddRange(matches);
             DirectoryInfo[] dirs = root.GetDirectories().Where(p => filter(p)).ToArray<DirectoryInfo>();
             foreach (DirectoryInfo dir in dirs)
             {
@@ -390,10 +390,7 @@ namespace MilaRo.Content
 
         public List<string> ListItemsBySyncState(ContentCategory category, int state)
         {
-            List<string> list = new List<string>();
-            list = fdb.ListIdsByState(state);
-
-            return list;
+            return fdb.ListIdsByState(state);
         }
 
         public void SetItemsSyncState(ContentCategory category, List<string> itemIds, int state)
@@ -419,7 +416,7 @@ namespace MilaRo.Content
             {
                 try
                 {
-                    var temp = (p as DirectoryInfo).GetDirectories();
+                    (p as DirectoryInfo).GetDirectories();
                 }
                 catch
                 {
@@ -554,25 +551,25 @@ namespace MilaRo.Content
             int i = 0, j = 0;
             while (i < libFileList.Count || j < sysFileList.Count)
             {
-                ContentItem j1 = i < libFileList.Count ? libFileList[i] : null;
-                ContentItem j2 = j < sysFileList.Count ? sysFileList[j] : null;
+                ContentItem libFile = i < libFileList.Count ? libFileList[i] : null;
+                ContentItem sysFile = j < sysFileList.Count ? sysFileList[j] : null;
 
-                switch (CompareFiles(j1, j2))
+                switch (CompareFiles(libFile, sysFile))
                 {
                     case 0:
                         i++;
                         j++;
                         break;
                     case 1:
-                        deleteList.Add(ProcessFileNode(j1.ID, j1.Modified));
+                        deleteList.Add(ProcessFileNode(libFile.ID, libFile.Modified));
                         i++;
                         break;
                     case 2:
-                        addList.Add(ProcessFileNode(j2.ID, j2.Modified));
+                        addList.Add(ProcessFileNode(sysFile.ID, sysFile.Modified));
                         j++;
                         break;
                     case 3:
-                        updateList.Add(ProcessFileNode(j2.ID, j2.Modified));
+                        updateList.Add(ProcessFileNode(sysFile.ID, sysFile.Modified));
                         i++;
                         j++;
                         break;
@@ -588,14 +585,14 @@ namespace MilaRo.Content
             j = 0;
             while (i < libDirList.Count || j < sysDirList.Count)
             {
-                FileNode j1 = i < libDirList.Count ? libDirList[i] : null;
-                FileNode j2 = j < sysDirList.Count ? sysDirList[j] : null;
+                FileNode libDir = i < libDirList.Count ? libDirList[i] : null;
+                FileNode sysDir = j < sysDirList.Count ? sysDirList[j] : null;
 
-                switch (CompareDirectories(j1, j2))
+                switch (CompareDirectories(libDir, sysDir))
                 {
                     case 0:
                         List<ContentItem> a, u, d;
-                        FindDifference(j1, j2, out a, out u, out d);
+                        FindDifference(libDir, sysDir, out a, out u, out d);
                         addList.AddRange(a);
                         updateList.AddRange(u);
                         deleteList.AddRange(d);
@@ -603,11 +600,11 @@ namespace MilaRo.Content
                         j++;
                         break;
                     case 1:
-                        deleteList.AddRange(MarkDirectory(j1));
+                        deleteList.AddRange(MarkDirectory(libDir));
                         i++;
                         break;
                     case 2:
-                        addList.AddRange(MarkDirectory(j2));
+                        addList.AddRange(MarkDirectory(sysDir));
                         j++;
                         break;
                     default:

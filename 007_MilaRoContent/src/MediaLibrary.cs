@@ -32,29 +32,29 @@ namespace MilaRo.Content
             // concurrent subscribers are never lost.
             add
             {
-                ContentChangedHandler h1;
-                ContentChangedHandler h2 = this._contentChanged;
+                ContentChangedHandler snapshot;
+                ContentChangedHandler current = this._contentChanged;
                 do
                 {
-                    h1 = h2;
-                    ContentChangedHandler h3 = (ContentChangedHandler)Delegate.Combine(h1, value);
-                    h2 = Interlocked.CompareExchange<ContentChangedHandler>(ref this._contentChanged, h3, h1);
+                    snapshot = current;
+                    ContentChangedHandler updated = (ContentChangedHandler)Delegate.Combine(snapshot, value);
+                    current = Interlocked.CompareExchange<ContentChangedHandler>(ref this._contentChanged, updated, snapshot);
                 }
-                while (!ReferenceEquals(h2, h1));
+                while (!ReferenceEquals(current, snapshot));
             }
             // Same compare-and-swap loop as add, so a removal racing with another add or remove is
             // retried rather than overwritten.
             remove
             {
-                ContentChangedHandler h1;
-                ContentChangedHandler h2 = this._contentChanged;
+                ContentChangedHandler snapshot;
+                ContentChangedHandler current = this._contentChanged;
                 do
                 {
-                    h1 = h2;
-                    ContentChangedHandler h3 = (ContentChangedHandler)Delegate.Remove(h1, value);
-                    h2 = Interlocked.CompareExchange<ContentChangedHandler>(ref this._contentChanged, h3, h1);
+                    snapshot = current;
+                    ContentChangedHandler updated = (ContentChangedHandler)Delegate.Remove(snapshot, value);
+                    current = Interlocked.CompareExchange<ContentChangedHandler>(ref this._contentChanged, updated, snapshot);
                 }
-                while (!ReferenceEquals(h2, h1));
+                while (!ReferenceEquals(current, snapshot));
             }
         }
 
@@ -142,9 +142,9 @@ namespace MilaRo.Content
             // might be null
             if (foldersFromCyberlink != null)
             {
-                foreach (string i in foldersFromCyberlink)
+                foreach (string folder in foldersFromCyberlink)
                 {
-                    folders.Add(i);
+                    folders.Add(folder);
                 }
             }
 
@@ -287,9 +287,9 @@ namespace MilaRo.Content
         /// </summary>
         /// <param name="category">The category.</param>
         /// <param name="id">The identifier.id might be directory path</param>
-        /// <param name="type">The type.</param>
+        /// <param name="sizeKind">The size kind.</param>
         /// <returns></returns>
-        public byte[] GetThumbnail(ContentCategory category, string id, int type)
+        public byte[] GetThumbnail(ContentCategory category, string id, int sizeKind)
         {
             // if it is a container got the first item of it. and generate the thumbnail with from cyberlink generate
             // album cover
@@ -306,7 +306,7 @@ namespace MilaRo.Content
                         // Start 0 and count 1 fetch only the first item.
                         var result = Browse(category, id, 0, 1);
                         ContentItem item = result.Items[0];
-                        var thumbnailPath = GetThumbnailUrl(category, item.ID, type);
+                        var thumbnailPath = GetThumbnailUrl(category, item.ID, sizeKind);
 
                         using (Image originalThumb = Image.FromFile(thumbnailPath))
                         {
@@ -330,7 +330,7 @@ namespace MilaRo.Content
                 }
             }
 
-            var path = GetThumbnailUrl(category, id, type);
+            var path = GetThumbnailUrl(category, id, sizeKind);
             // The library may return paths with '/' separators, so they are normalized before the
             // existence check.
             path = path.Replace('/', '\\');
@@ -945,34 +945,34 @@ namespace MilaRo.Content
 
             // Other categories keep CONTENT_TYPE_INTERNAL_BEGIN, so only items of that type would
             // match.
-            __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001 ct = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_INTERNAL_BEGIN;
+            __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001 contentType = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_INTERNAL_BEGIN;
             switch (category)
             {
                 case ContentCategory.Photo:
-                    ct = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_PHOTO;
+                    contentType = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_PHOTO;
                     break;
                 case ContentCategory.Music:
-                    ct = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_MUSIC;
+                    contentType = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_MUSIC;
                     break;
                 case ContentCategory.Video:
-                    ct = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_VIDEO;
+                    contentType = __MIDL___MIDL_itf_CLContentLibrary_0000_0000_0001.CONTENT_TYPE_VIDEO;
                     break;
             }
 
             if (items != null)
             {
-                foreach (string i in items)
+                foreach (string deletedId in items)
                 {
                     CLContentLibraryLib.Item item = new Item();
                     // Filled through the ref argument; only its content type is used for
                     // filtering.
-                    cyberLink.GetDeletedItem(i, ref item);
+                    cyberLink.GetDeletedItem(deletedId, ref item);
 
-                    if (item.content_type == ct)
+                    if (item.content_type == contentType)
                     {
                         // Returned in the client '/' form; DeleteItemsPermanently converts them
                         // back.
-                        deletedItemIds.Add(i.Replace('\\', '/'));
+                        deletedItemIds.Add(deletedId.Replace('\\', '/'));
                     }
                 }
             }
@@ -999,7 +999,6 @@ namespace MilaRo.Content
         public List<string> ListItemsBySyncState(ContentCategory category, int state)
         {
             List<string> itemIds = new List<string>();
-            ContentType type = GetMediaType(category);
             // Sync state is queried through the category's search type, which throws for
             // unsupported categories.
             CLContentLibraryLib.BrowserType cyberlinkCategory = GetSearchType(category);
