@@ -47,7 +47,7 @@ namespace MilaRo.Media
                 idArray.Add(new JsonValue(id));
             }
             json["items"] = idArray;
-            string reqUri = CreateUrl("{0}/{1}", "playlist", "delete");
+            string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Delete);
             var jobj = PostReq(reqUri, json, timeout);
             if (jobj.Result != 0)
             {
@@ -68,7 +68,7 @@ namespace MilaRo.Media
                 array.Add(new JsonValue(item));
             }
             json["items"] = array;
-            string reqUri = CreateUrl("{0}/{1}", "playlist", "move");
+            string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Move);
             var jobj2 = PostReq(reqUri, json, timeout);
             if (jobj2.Result != 0)
             {
@@ -86,7 +86,7 @@ namespace MilaRo.Media
             // The local index is reset before the request, so it stays -1 even if the request then
             // fails.
             CurrentIndex = -1;
-            string reqUri = CreateUrl("{0}/{1}", "playlist", "clear");
+            string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Clear);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -153,7 +153,7 @@ namespace MilaRo.Media
 
             json["items"] = items;
 
-            string reqUri = CreateUrl("{0}/{1}", "playlist", "insert");
+            string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Insert);
             var result = PostReq(reqUri, json, timeout);
             if (result.Result != 0)
             {

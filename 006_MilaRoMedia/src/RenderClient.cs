@@ -39,7 +39,7 @@ namespace MilaRo.Media
 
         public void Play(int startIndex)
         {
-            var reqUri = CreateUrl("play?index={0}", startIndex);
+            var reqUri = CreateUrl("{0}?index={1}", CmdConst.Render.Play, startIndex);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -49,7 +49,7 @@ namespace MilaRo.Media
 
         public void Pause()
         {
-            var reqUri = CreateUrl("{0}", "pause");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Pause);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -59,7 +59,7 @@ namespace MilaRo.Media
 
         public void Resume()
         {
-            var reqUri = CreateUrl("{0}", "resume");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Resume);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -70,7 +70,7 @@ namespace MilaRo.Media
 
         public void Stop()
         {
-            var reqUri = CreateUrl("{0}", "stop");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Stop);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -80,7 +80,7 @@ namespace MilaRo.Media
 
         public void Next()
         {
-            var reqUri = CreateUrl("{0}", "next");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Next);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -91,7 +91,7 @@ namespace MilaRo.Media
 
         public void Prev()
         {
-            var reqUri = CreateUrl("{0}", "previous");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Prev);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -147,7 +147,7 @@ namespace MilaRo.Media
         {
             try
             {
-                var result = Req(CreateUrl("{0}", "status"), timeout);
+                var result = Req(CreateUrl("{0}", CmdConst.Render.Status), timeout);
                 if (result.Result == 0)
                 {
                     string state = result.GetString("state");
@@ -248,7 +248,7 @@ namespace MilaRo.Media
 
         public PlaylistGetResult GetRemotePlaylist()
         {
-            var reqUri = CreateUrl("{0}/{1}", "playlist", "get");
+            var reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Get);
             if (Logger.IsD)
             {
                 Logger.D(TAG, "GetRemotePlaylist/ reqUri = " + reqUri);
@@ -291,7 +291,7 @@ namespace MilaRo.Media
             }
             set
             {
-                var reqUri = CreateUrl("{0}?value={1}", "seek", value);
+                var reqUri = CreateUrl("{0}?value={1}", CmdConst.Render.Seek, value);
                 var result = Req(reqUri);
                 if (result.Result != 0)
                 {
@@ -321,7 +321,7 @@ namespace MilaRo.Media
             }
             set
             {
-                var reqUri = CreateUrl("{0}?value={1}", "volume", value);
+                var reqUri = CreateUrl("{0}?value={1}", CmdConst.Render.Volume, value);
                 var result = Req(reqUri);
                 if (result.Result != 0)
                 {
@@ -341,7 +341,7 @@ namespace MilaRo.Media
             set
             {
                 // The mute value is sent as "1" or "0".
-                var reqUri = CreateUrl("{0}?value={1}", "mute", value ? "1" : "0");
+                var reqUri = CreateUrl("{0}?value={1}", CmdConst.Render.Mute, value ? "1" : "0");
                 var result = Req(reqUri);
                 if (result.Result != 0)
                 {
@@ -361,7 +361,7 @@ namespace MilaRo.Media
 
         public void Closed()
         {
-            var reqUri = CreateUrl("{0}", "closed");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Closed);
             var result = Req(reqUri);
             if (result.Result != 0)
             {
@@ -372,7 +372,7 @@ namespace MilaRo.Media
 
         public void RotateLeft()
         {
-            var reqUri = CreateUrl("{0}", "rotateLeft");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.RotateLeft);
             var result = Req(reqUri);
             if (result.Result != 0)
             {
@@ -382,7 +382,7 @@ namespace MilaRo.Media
 
         public void RotateRight()
         {
-            var reqUri = CreateUrl("{0}", "rotateRight");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.RotateRight);
             var result = Req(reqUri);
             if (result.Result != 0)
             {

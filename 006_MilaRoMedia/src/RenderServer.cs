@@ -53,29 +53,29 @@ namespace MilaRo.Media {
             // 999 with the exception message, so clients always get a JSON body.
             try {
                 switch (method) {
-                    case "play": data = PlayerPlay(request); break;
-                    case "resume": data = PlayerResume(); break;
-                    case "pause": data = PlayerPause(); break;
-                    case "stop": data = PlayerStop(); break;
-                    case "status": data = PlayerStaus(); break;
-                    case "seek": data = PlayerSeek(request); break;
-                    case "volume": data = PlayerVolume(request); break;
-                    case "mute": data = PlayerMute(request); break;
-                    case "next": data = PlayerNext(); break;
-                    case "previous": data = PlayerPrev(); break;
-                    case "closed": data = PlayerClosed(); break;
+                    case CmdConst.Render.Play: data = PlayerPlay(request); break;
+                    case CmdConst.Render.Resume: data = PlayerResume(); break;
+                    case CmdConst.Render.Pause: data = PlayerPause(); break;
+                    case CmdConst.Render.Stop: data = PlayerStop(); break;
+                    case CmdConst.Render.Status: data = PlayerStaus(); break;
+                    case CmdConst.Render.Seek: data = PlayerSeek(request); break;
+                    case CmdConst.Render.Volume: data = PlayerVolume(request); break;
+                    case CmdConst.Render.Mute: data = PlayerMute(request); break;
+                    case CmdConst.Render.Next: data = PlayerNext(); break;
+                    case CmdConst.Render.Prev: data = PlayerPrev(); break;
+                    case CmdConst.Render.Closed: data = PlayerClosed(); break;
                     case "rotateleft": data = RotateLeft(); break;
                     case "rotateright": data = RotateRight(); break;
-                    case "playlist":
+                    case CmdConst.Render.Playlist:
                         // A request to "/v1/player/playlist" with no submethod makes parts[1]
                         // throw here, and the client receives the 999 error.
                         string submethod = parts[1];
                         switch (submethod) {
-                            case "get": data = PlaylistGet(); break;
-                            case "clear": data = PlaylistClear(); break;
-                            case "insert": data = PlaylistInsert(request); break;
-                            case "delete": data = PlaylistDelete(request); break;
-                            case "move": data = PlaylistMove(request); break;
+                            case CmdConst.Playlist.Get: data = PlaylistGet(); break;
+                            case CmdConst.Playlist.Clear: data = PlaylistClear(); break;
+                            case CmdConst.Playlist.Insert: data = PlaylistInsert(request); break;
+                            case CmdConst.Playlist.Delete: data = PlaylistDelete(request); break;
+                            case CmdConst.Playlist.Move: data = PlaylistMove(request); break;
                             default:
                                 // Code 106 marks an unknown method. The 200-style JSON reply is
                                 // still sent, not an HTTP error status.
