@@ -102,7 +102,7 @@ namespace MilaRo.Media
                     {
                         try
                         {
-                            if (mediaRender.PlayingList.CurrentMediaType == "music")
+                            if (mediaRender.PlayingList.CurrentMediaType == MediaType.Music)
                             {
                                 mediaRender.ResetRender();//重置媒体状态
                             }
@@ -118,7 +118,7 @@ namespace MilaRo.Media
                     {
                         try
                         {
-                            if (mediaRender.PlayingList.CurrentMediaType == "photo")
+                            if (mediaRender.PlayingList.CurrentMediaType == MediaType.Photo)
                             {
                                 mediaRender.ResetRender();
                             }
@@ -134,7 +134,7 @@ namespace MilaRo.Media
                     {
                         try
                         {
-                            if (mediaRender.PlayingList.CurrentMediaType == "video")
+                            if (mediaRender.PlayingList.CurrentMediaType == MediaType.Video)
                             {
                                 mediaRender.ResetRender();
                             }

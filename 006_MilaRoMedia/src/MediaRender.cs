@@ -164,15 +164,15 @@ namespace MilaRo.Media
 			try
 			{
                 //通过当前的媒体类型，返回对应的播放状态
-				if (PlayingList.CurrentMediaType == "video")
+				if (PlayingList.CurrentMediaType == MediaType.Video)
 				{
 					return videoPlayer.playState;
 				}
-				else if (PlayingList.CurrentMediaType == "music")
+				else if (PlayingList.CurrentMediaType == MediaType.Music)
 				{
 					return audioPlayer.playState;
 				}
-				else if (PlayingList.CurrentMediaType == "photo")
+				else if (PlayingList.CurrentMediaType == MediaType.Photo)
 				{
 					return photoPlayer.playState;
 				}
@@ -207,7 +207,7 @@ namespace MilaRo.Media
 				PlayingList.CurrentIndex = startIndex;
 
                 //通过媒体类型播放
-				if (PlayingList.CurrentMediaType == "video")
+				if (PlayingList.CurrentMediaType == MediaType.Video)
 				{
 					// The index is set before play so the player opens the item the caller chose;
 					// a player in unknown state is skipped, yet CurrentState still becomes
@@ -222,7 +222,7 @@ namespace MilaRo.Media
 						Logger.D(TAG, "Video Play!");
 					}
 				}
-				else if (PlayingList.CurrentMediaType == "music")
+				else if (PlayingList.CurrentMediaType == MediaType.Music)
 				{
 					if (audioPlayer.playState != CLPlayState.CLPlayStateUnknow)
 					{
@@ -234,7 +234,7 @@ namespace MilaRo.Media
 						Logger.D(TAG, "Music Play!");
 					}
 				}
-				else if (PlayingList.CurrentMediaType == "photo")
+				else if (PlayingList.CurrentMediaType == MediaType.Photo)
 				{
 					if (photoPlayer.playState != CLPlayState.CLPlayStateUnknow)
 					{
@@ -268,7 +268,7 @@ namespace MilaRo.Media
 			}
 			try
 			{
-				if (PlayingList.CurrentMediaType == "video")
+				if (PlayingList.CurrentMediaType == MediaType.Video)
 				{
 					videoPlayer.pause();
 					if (Logger.IsD)
@@ -276,7 +276,7 @@ namespace MilaRo.Media
 						Logger.D(TAG, "Video Pause!");
 					}
 				}
-				else if (PlayingList.CurrentMediaType == "music")
+				else if (PlayingList.CurrentMediaType == MediaType.Music)
 				{
 					audioPlayer.pause();
 					if (Logger.IsD)
@@ -284,7 +284,7 @@ namespace MilaRo.Media
 						Logger.D(TAG, "Music Pause!");
 					}
 				}
-				else if (PlayingList.CurrentMediaType == "photo")
+				else if (PlayingList.CurrentMediaType == MediaType.Photo)
 				{
 					photoPlayer.pause();
 					if (Logger.IsD)
@@ -311,15 +311,15 @@ namespace MilaRo.Media
 			{
 				switch (PlayingList.CurrentMediaType)
 				{
-					case "video":
+					case MediaType.Video:
 						if (videoPlayer != null)
 							videoPlayer.play();
 						break;
-					case "music":
+					case MediaType.Music:
 						if (audioPlayer != null)
 							audioPlayer.play();
 						break;
-					case "photo":
+					case MediaType.Photo:
 						if (photoPlayer != null)
 							photoPlayer.play();
 						break;
@@ -350,15 +350,15 @@ namespace MilaRo.Media
                 //通过媒体类型断开
 				switch (PlayingList.CurrentMediaType)
 				{
-					case "video":
+					case MediaType.Video:
 						if (videoPlayer != null)
 							videoPlayer.stop();
 						break;
-					case "music":
+					case MediaType.Music:
 						if (audioPlayer != null)
 							audioPlayer.stop();
 						break;
-					case "photo":
+					case MediaType.Photo:
 						if (photoPlayer != null)
 							photoPlayer.stop();
 						break;
@@ -401,7 +401,7 @@ namespace MilaRo.Media
                 //检查对应的播放器状态
 				switch (type)
 				{
-					case "video":
+					case MediaType.Video:
 						if (videoPlayer.playState != CLPlayState.CLPlayStateUnknow)
 						{
                             if (Logger.IsD)
@@ -411,7 +411,7 @@ namespace MilaRo.Media
 							videoPlayer.closePlayer();
 						}
 						break;
-					case "music":
+					case MediaType.Music:
 						if (audioPlayer.playState != CLPlayState.CLPlayStateUnknow)
 						{
 							if (Logger.IsD)
@@ -421,7 +421,7 @@ namespace MilaRo.Media
 							audioPlayer.closePlayer();
 						}
 						break;
-					case "photo":
+					case MediaType.Photo:
 						if (photoPlayer.playState != CLPlayState.CLPlayStateUnknow)
 						{
 							if (Logger.IsD)
@@ -472,15 +472,15 @@ namespace MilaRo.Media
 			try
 			{
                 //通过媒体类型执行下一项操作
-				if (PlayingList.CurrentMediaType == "video")
+				if (PlayingList.CurrentMediaType == MediaType.Video)
 				{
 					videoPlayer.next();
 				}
-				else if (PlayingList.CurrentMediaType == "music")
+				else if (PlayingList.CurrentMediaType == MediaType.Music)
 				{
 					audioPlayer.next();
 				}
-				else if (PlayingList.CurrentMediaType == "photo")
+				else if (PlayingList.CurrentMediaType == MediaType.Photo)
 				{
 					photoPlayer.next();
 				}
@@ -503,15 +503,15 @@ namespace MilaRo.Media
 			}
 			try
 			{
-				if (PlayingList.CurrentMediaType == "video")
+				if (PlayingList.CurrentMediaType == MediaType.Video)
 				{
 					videoPlayer.previous();
 				}
-				else if (PlayingList.CurrentMediaType == "music")
+				else if (PlayingList.CurrentMediaType == MediaType.Music)
 				{
 					audioPlayer.previous();
 				}
-				else if (PlayingList.CurrentMediaType == "photo")
+				else if (PlayingList.CurrentMediaType == MediaType.Photo)
 				{
 					photoPlayer.previous();
 				}
@@ -535,7 +535,7 @@ namespace MilaRo.Media
 			}
 			try
 			{
-				if (PlayingList.CurrentMediaType == "photo")
+				if (PlayingList.CurrentMediaType == MediaType.Photo)
 				{
 					photoPlayer.rotateLeft();
 				}
@@ -553,7 +553,7 @@ namespace MilaRo.Media
 			}
 			try
 			{
-				if (PlayingList.CurrentMediaType == "photo")
+				if (PlayingList.CurrentMediaType == MediaType.Photo)
 				{
 					photoPlayer.rotateRight();
 				}
@@ -574,11 +574,11 @@ namespace MilaRo.Media
 				}
 				try
 				{
-					if (PlayingList.CurrentMediaType == "video")
+					if (PlayingList.CurrentMediaType == MediaType.Video)
 					{
 						return videoPlayer.volume;
 					}
-					else if (PlayingList.CurrentMediaType == "music")
+					else if (PlayingList.CurrentMediaType == MediaType.Music)
 					{
 						return audioPlayer.volume;
 					}
@@ -599,14 +599,14 @@ namespace MilaRo.Media
 				{
 					// The setter skips the state checks used by the getter; writing only when the
 					// value differs avoids a redundant player call and its volume callback.
-					if (PlayingList.CurrentMediaType == "video")
+					if (PlayingList.CurrentMediaType == MediaType.Video)
 					{
 						if (videoPlayer.volume != value)
 						{
 							videoPlayer.volume = value;
 						}
 					}
-					else if (PlayingList.CurrentMediaType == "music")
+					else if (PlayingList.CurrentMediaType == MediaType.Music)
 					{
 						if (audioPlayer.volume != value)
 						{
@@ -634,11 +634,11 @@ namespace MilaRo.Media
 				}
 				try
 				{
-					if (PlayingList.CurrentMediaType == "video")
+					if (PlayingList.CurrentMediaType == MediaType.Video)
 					{
 						return videoPlayer.mute;
 					}
-					else if (PlayingList.CurrentMediaType == "music")
+					else if (PlayingList.CurrentMediaType == MediaType.Music)
 					{
 						return audioPlayer.mute;
 					}
@@ -657,11 +657,11 @@ namespace MilaRo.Media
 			{
 				try
 				{
-					if (PlayingList.CurrentMediaType == "video")
+					if (PlayingList.CurrentMediaType == MediaType.Video)
 					{
 						videoPlayer.mute = value;
 					}
-					else if (PlayingList.CurrentMediaType == "music")
+					else if (PlayingList.CurrentMediaType == MediaType.Music)
 					{
 						audioPlayer.mute = value;
 					}
@@ -691,11 +691,11 @@ namespace MilaRo.Media
 				}
 				try
 				{
-					if (PlayingList.CurrentMediaType == "video")
+					if (PlayingList.CurrentMediaType == MediaType.Video)
 					{
 						return videoPlayer.duration;
 					}
-					else if (PlayingList.CurrentMediaType == "music")
+					else if (PlayingList.CurrentMediaType == MediaType.Music)
 					{
 						return audioPlayer.duration;
 					}
@@ -722,11 +722,11 @@ namespace MilaRo.Media
 				}
 				try
 				{
-					if (PlayingList.CurrentMediaType == "video")
+					if (PlayingList.CurrentMediaType == MediaType.Video)
 					{
 						return videoPlayer.currentPosition;
 					}
-					else if (PlayingList.CurrentMediaType == "music")
+					else if (PlayingList.CurrentMediaType == MediaType.Music)
 					{
 						return audioPlayer.currentPosition;
 					}
@@ -745,12 +745,12 @@ namespace MilaRo.Media
 			{
 				try
 				{
-					if (PlayingList.CurrentMediaType == "video")
+					if (PlayingList.CurrentMediaType == MediaType.Video)
 					{
 						// Cast to int: positions beyond int range wrap rather than fail.
 						videoPlayer.currentPosition = (int)value;
 					}
-					else if (PlayingList.CurrentMediaType == "music")
+					else if (PlayingList.CurrentMediaType == MediaType.Music)
 					{
 						audioPlayer.currentPosition = (int)value;
 					}

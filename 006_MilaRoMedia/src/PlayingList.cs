@@ -72,13 +72,13 @@ namespace MilaRo.Media
                 // matches no case and leaves every player untouched.
                 switch (CurrentMediaType)
                 {
-                    case "music":
+                    case MediaType.Music:
                         mediaRender.audioPlayer.clearPlaylist();
                         break;
-                    case "photo":
+                    case MediaType.Photo:
                         mediaRender.photoPlayer.clearPlaylist();
                         break;
-                    case "video":
+                    case MediaType.Video:
                         mediaRender.videoPlayer.clearPlaylist();
                         break;
                 }
@@ -116,15 +116,15 @@ namespace MilaRo.Media
                     }
                     else
                     {
-                        if (CurrentMediaType == "music")
+                        if (CurrentMediaType == MediaType.Music)
                         {
                             current = mediaRender.audioPlayer.currentIndex;
                         }
-                        else if (CurrentMediaType == "video")
+                        else if (CurrentMediaType == MediaType.Video)
                         {
                             current = mediaRender.videoPlayer.currentIndex;
                         }
-                        else if (CurrentMediaType == "photo")
+                        else if (CurrentMediaType == MediaType.Photo)
                         {
                             current = mediaRender.photoPlayer.currentIndex;
                         }
@@ -205,7 +205,7 @@ namespace MilaRo.Media
                 // 将列表内容刷新至媒体播放库
                 try
                 {
-                    if (CurrentMediaType == "music")
+                    if (CurrentMediaType == MediaType.Music)
                     {
                         mediaRender.audioPlayer.clearPlaylist();
                         foreach (var item in medias)
@@ -228,7 +228,7 @@ namespace MilaRo.Media
                         // every item has been appended.
                         mediaRender.audioPlayer.openPlaylist();
                     }
-                    else if (CurrentMediaType == "video")
+                    else if (CurrentMediaType == MediaType.Video)
                     {
                         mediaRender.videoPlayer.clearPlaylist();
                         foreach (var item in medias)
@@ -245,7 +245,7 @@ namespace MilaRo.Media
                         }
                         mediaRender.videoPlayer.openPlaylist();
                     }
-                    else if (CurrentMediaType == "photo")
+                    else if (CurrentMediaType == MediaType.Photo)
                     {
                         mediaRender.photoPlayer.clearPlaylist();
                         foreach (var item in medias)
