@@ -48,10 +48,10 @@ namespace MilaRo.Media
             }
             json["items"] = idArray;
             string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Delete);
-            var jobj = PostReq(reqUri, json, timeout);
-            if (jobj.Result != 0)
+            var result = PostReq(reqUri, json, timeout);
+            if (result.Result != 0)
             {
-                throw new ServiceInvocationFailedException(jobj);
+                throw new ServiceInvocationFailedException(result);
             }
         }
 
@@ -62,17 +62,17 @@ namespace MilaRo.Media
             json["version"] = new JsonValue(Version ?? "");
             json["index_before"] = new JsonValue(indexBefore);
 
-            JsonArray array = new JsonArray();
+            JsonArray idArray = new JsonArray();
             foreach (var item in items)
             {
-                array.Add(new JsonValue(item));
+                idArray.Add(new JsonValue(item));
             }
-            json["items"] = array;
+            json["items"] = idArray;
             string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Move);
-            var jobj2 = PostReq(reqUri, json, timeout);
-            if (jobj2.Result != 0)
+            var result = PostReq(reqUri, json, timeout);
+            if (result.Result != 0)
             {
-                throw new ServiceInvocationFailedException(jobj2);
+                throw new ServiceInvocationFailedException(result);
             }
         }
 
