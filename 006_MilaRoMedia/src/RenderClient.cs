@@ -229,20 +229,20 @@ namespace MilaRo.Media
         [MethodImpl(MethodImplOptions.Synchronized)]
         public void UpdatePlaylist()
         {
-            var m_Playlist = GetRemotePlaylist();
+            var playlist = GetRemotePlaylist();
             // No response means the local copy is kept as it is.
-            if (m_Playlist == null)
+            if (playlist == null)
             {
                 return;
             }
 
-            if (m_Playlist.Result == 0)
+            if (playlist.Result == 0)
             {
-                ((PlaylistClient)(this.PlayingList)).UpdateSelf(m_Playlist);
+                ((PlaylistClient)(this.PlayingList)).UpdateSelf(playlist);
             }
             else
             {
-                MilaRo.Common.Diagnostics.Logger.W(TAG, "Failed to get remote playlist, the result is " + m_Playlist.Result);
+                MilaRo.Common.Diagnostics.Logger.W(TAG, "Failed to get remote playlist, the result is " + playlist.Result);
             }
         }
 
