@@ -185,7 +185,7 @@ namespace MilaRo.Media
                         // 远程播放进度同步至本地
                         PlayingList.CurrentIndex = Convert.ToInt32(result.GetInt("current_index"));
                         Duration = result.GetInt("duration");
-                        position = Convert.ToInt64(result.GetInt("position"));
+                        position = result.GetInt("position");
                         string versionOfRemote = result.GetString("playlist_version") ?? string.Empty;
                         // The versions are compared without regard to case. A missing remote
                         // version counts as empty, so it differs from any non-empty local version.
@@ -253,8 +253,7 @@ namespace MilaRo.Media
             {
                 Logger.D(TAG, "GetRemotePlaylist/ reqUri = " + reqUri);
             }
-            var list = Http.JsonCall<PlaylistGetResult>(reqUri, timeout);
-            return list;
+            return Http.JsonCall<PlaylistGetResult>(reqUri, timeout);
 
         }
 
