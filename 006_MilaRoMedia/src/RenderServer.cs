@@ -57,7 +57,7 @@ namespace MilaRo.Media {
                     case CmdConst.Render.Resume: data = PlayerResume(); break;
                     case CmdConst.Render.Pause: data = PlayerPause(); break;
                     case CmdConst.Render.Stop: data = PlayerStop(); break;
-                    case CmdConst.Render.Status: data = PlayerStaus(); break;
+                    case CmdConst.Render.Status: data = PlayerStatus(); break;
                     case CmdConst.Render.Seek: data = PlayerSeek(request); break;
                     case CmdConst.Render.Volume: data = PlayerVolume(request); break;
                     case CmdConst.Render.Mute: data = PlayerMute(request); break;
@@ -139,7 +139,7 @@ namespace MilaRo.Media {
             return jr.ToBytes();
         }
 
-        private byte[] PlayerStaus() {
+        private byte[] PlayerStatus() {
             JsonResult jr = JsonResult.Create(0, null);
             try {
                 if (player == null) {
