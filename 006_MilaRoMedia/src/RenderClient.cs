@@ -207,7 +207,7 @@ namespace MilaRo.Media
                     MilaRo.Common.Diagnostics.Logger.W(TAG, "Failed to get remote player status, the result is " + result.Result);
                     // Result 999 stops polling only if the device is unknown or offline; otherwise
                     // polling goes on.
-                    if (result.Result == 999)
+                    if (result.Result == JsonResult.UNKNOWN_ERROR)
                     {
                    
                         Device device = DeviceServer.DeviceServer.Instance.GetDevice(_deviceId, false);

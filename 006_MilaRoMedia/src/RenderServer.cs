@@ -79,19 +79,19 @@ namespace MilaRo.Media {
                             default:
                                 // Code 106 marks an unknown method. The 200-style JSON reply is
                                 // still sent, not an HTTP error status.
-                                JsonResult jr = JsonResult.Create(106, "Not support method: " + method + "/" + submethod);
+                                JsonResult jr = JsonResult.Create(JsonResult.NOT_SUPPORTED, "Not support method: " + method + "/" + submethod);
                                 data = jr.ToBytes();
                                 break;
                         }
                         break;
                     default:
-                        JsonResult jr2 = JsonResult.Create(106, "Not support method: " + method);
+                        JsonResult jr2 = JsonResult.Create(JsonResult.NOT_SUPPORTED, "Not support method: " + method);
                         data = jr2.ToBytes();
                         break;
                 }
             } catch (Exception ex) {
                 Logger.W(TAG, ex);
-                JsonResult jr = JsonResult.Create(999, ex.Message);
+                JsonResult jr = JsonResult.Create(JsonResult.UNKNOWN_ERROR, ex.Message);
                 data = jr.ToBytes();
             }
 
@@ -117,7 +117,7 @@ namespace MilaRo.Media {
                 player.Play(startIndex);
                 jr = JsonResult.Create(0, null);
             } else {
-                jr = JsonResult.Create(100, startIndexStr + "is a availd argument");
+                jr = JsonResult.Create(JsonResult.INVALID_ARGUMENT, startIndexStr + "is a availd argument");
             }
             return jr.ToBytes();
         }
@@ -143,7 +143,7 @@ namespace MilaRo.Media {
             JsonResult jr = JsonResult.Create(0, null);
             try {
                 if (player == null) {
-                    jr = JsonResult.Create(999, "Player is null reference");
+                    jr = JsonResult.Create(JsonResult.UNKNOWN_ERROR, "Player is null reference");
                     return jr.ToBytes();
                 }
                 // Status fields are read one at a time from the live player, so values can come
@@ -168,7 +168,7 @@ namespace MilaRo.Media {
 
             } catch (Exception ex) {
                 Logger.W(TAG, ex);
-                jr = JsonResult.Create(999, ex.Message);
+                jr = JsonResult.Create(JsonResult.UNKNOWN_ERROR, ex.Message);
             }
             return jr.ToBytes();
         }
@@ -183,7 +183,7 @@ namespace MilaRo.Media {
                 player.Position = seek;
                 jr = JsonResult.Create(0, null);
             } else {
-                jr = JsonResult.Create(100, seekStr + "is a availd argument");
+                jr = JsonResult.Create(JsonResult.INVALID_ARGUMENT, seekStr + "is a availd argument");
             }
             return jr.ToBytes();
         }
@@ -202,7 +202,7 @@ namespace MilaRo.Media {
                 player.Volume = volume;
                 jr = JsonResult.Create(0, null);
             } else {
-                jr = JsonResult.Create(100, volumeStr + "is out of the volume range");
+                jr = JsonResult.Create(JsonResult.INVALID_ARGUMENT, volumeStr + "is out of the volume range");
             }
             return jr.ToBytes();
         }
@@ -291,7 +291,7 @@ namespace MilaRo.Media {
                 jr["version"] = new JsonValue(player.PlayingList.Version);
             } else {
                 Logger.W(TAG, "PlaylistInsert Version Change");
-                jr = JsonResult.Create(102, null);//version change
+                jr = JsonResult.Create(JsonResult.CHANGED, null);//version change
             }
             return jr.ToBytes();
 
@@ -314,7 +314,7 @@ namespace MilaRo.Media {
                 jr = JsonResult.Create(0, null);
                 jr["version"] = new JsonValue(player.PlayingList.Version);
             } else {
-                jr = JsonResult.Create(102, null);//version change
+                jr = JsonResult.Create(JsonResult.CHANGED, null);//version change
             }
             return jr.ToBytes();
         }
@@ -328,7 +328,7 @@ namespace MilaRo.Media {
             // An empty or missing move list is rejected with code 100 before the version is
             // compared.
             if (args.Items == null || args.Items.Count() <= 0) { 
-                jr = JsonResult.Create(100, null);
+                jr = JsonResult.Create(JsonResult.INVALID_ARGUMENT, null);
                 return jr.ToBytes();
             } else if (player.PlayingList.Version.Equals(args.Version)) { 
                 if (args.Items != null || args.Items.Count() > 0) { 
@@ -340,7 +340,7 @@ namespace MilaRo.Media {
                 // stands after the move, for its next edit.
                 jr["version"] = new JsonValue(player.PlayingList.Version);
             } else {
-                jr = JsonResult.Create(102, null);//version change
+                jr = JsonResult.Create(JsonResult.CHANGED, null);//version change
             }
             return jr.ToBytes();
         }
