@@ -47,11 +47,11 @@ namespace MilaRo.Media
                 idArray.Add(new JsonValue(id));
             }
             json["items"] = idArray;
-            string reqUri = CreateUrl("{0}/{1}", "playlist", "delete");
-            var jobj = PostReq(reqUri, json, timeout);
-            if (jobj.Result != 0)
+            string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Delete);
+            var result = PostReq(reqUri, json, timeout);
+            if (result.Result != 0)
             {
-                throw new ServiceInvocationFailedException(jobj);
+                throw new ServiceInvocationFailedException(result);
             }
         }
 
@@ -62,17 +62,17 @@ namespace MilaRo.Media
             json["version"] = new JsonValue(Version ?? "");
             json["index_before"] = new JsonValue(indexBefore);
 
-            JsonArray array = new JsonArray();
+            JsonArray idArray = new JsonArray();
             foreach (var item in items)
             {
-                array.Add(new JsonValue(item));
+                idArray.Add(new JsonValue(item));
             }
-            json["items"] = array;
-            string reqUri = CreateUrl("{0}/{1}", "playlist", "move");
-            var jobj2 = PostReq(reqUri, json, timeout);
-            if (jobj2.Result != 0)
+            json["items"] = idArray;
+            string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Move);
+            var result = PostReq(reqUri, json, timeout);
+            if (result.Result != 0)
             {
-                throw new ServiceInvocationFailedException(jobj2);
+                throw new ServiceInvocationFailedException(result);
             }
         }
 
@@ -86,7 +86,7 @@ namespace MilaRo.Media
             // The local index is reset before the request, so it stays -1 even if the request then
             // fails.
             CurrentIndex = -1;
-            string reqUri = CreateUrl("{0}/{1}", "playlist", "clear");
+            string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Clear);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -153,7 +153,7 @@ namespace MilaRo.Media
 
             json["items"] = items;
 
-            string reqUri = CreateUrl("{0}/{1}", "playlist", "insert");
+            string reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Insert);
             var result = PostReq(reqUri, json, timeout);
             if (result.Result != 0)
             {

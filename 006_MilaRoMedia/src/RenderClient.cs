@@ -39,7 +39,7 @@ namespace MilaRo.Media
 
         public void Play(int startIndex)
         {
-            var reqUri = CreateUrl("play?index={0}", startIndex);
+            var reqUri = CreateUrl("{0}?index={1}", CmdConst.Render.Play, startIndex);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -49,7 +49,7 @@ namespace MilaRo.Media
 
         public void Pause()
         {
-            var reqUri = CreateUrl("{0}", "pause");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Pause);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -59,7 +59,7 @@ namespace MilaRo.Media
 
         public void Resume()
         {
-            var reqUri = CreateUrl("{0}", "resume");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Resume);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -70,7 +70,7 @@ namespace MilaRo.Media
 
         public void Stop()
         {
-            var reqUri = CreateUrl("{0}", "stop");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Stop);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -80,7 +80,7 @@ namespace MilaRo.Media
 
         public void Next()
         {
-            var reqUri = CreateUrl("{0}", "next");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Next);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -91,7 +91,7 @@ namespace MilaRo.Media
 
         public void Prev()
         {
-            var reqUri = CreateUrl("{0}", "previous");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Prev);
             var result = Req(reqUri, timeout);
             if (result.Result != 0)
             {
@@ -147,7 +147,7 @@ namespace MilaRo.Media
         {
             try
             {
-                var result = Req(CreateUrl("{0}", "status"), timeout);
+                var result = Req(CreateUrl("{0}", CmdConst.Render.Status), timeout);
                 if (result.Result == 0)
                 {
                     string state = result.GetString("state");
@@ -185,7 +185,7 @@ namespace MilaRo.Media
                         // 远程播放进度同步至本地
                         PlayingList.CurrentIndex = Convert.ToInt32(result.GetInt("current_index"));
                         Duration = result.GetInt("duration");
-                        position = Convert.ToInt64(result.GetInt("position"));
+                        position = result.GetInt("position");
                         string versionOfRemote = result.GetString("playlist_version") ?? string.Empty;
                         // The versions are compared without regard to case. A missing remote
                         // version counts as empty, so it differs from any non-empty local version.
@@ -207,7 +207,7 @@ namespace MilaRo.Media
                     MilaRo.Common.Diagnostics.Logger.W(TAG, "Failed to get remote player status, the result is " + result.Result);
                     // Result 999 stops polling only if the device is unknown or offline; otherwise
                     // polling goes on.
-                    if (result.Result == 999)
+                    if (result.Result == JsonResult.UNKNOWN_ERROR)
                     {
                    
                         Device device = DeviceServer.DeviceServer.Instance.GetDevice(_deviceId, false);
@@ -229,32 +229,31 @@ namespace MilaRo.Media
         [MethodImpl(MethodImplOptions.Synchronized)]
         public void UpdatePlaylist()
         {
-            var m_Playlist = GetRemotePlaylist();
+            var playlist = GetRemotePlaylist();
             // No response means the local copy is kept as it is.
-            if (m_Playlist == null)
+            if (playlist == null)
             {
                 return;
             }
 
-            if (m_Playlist.Result == 0)
+            if (playlist.Result == 0)
             {
-                ((PlaylistClient)(this.PlayingList)).UpdateSelf(m_Playlist);
+                ((PlaylistClient)(this.PlayingList)).UpdateSelf(playlist);
             }
             else
             {
-                MilaRo.Common.Diagnostics.Logger.W(TAG, "Failed to get remote playlist, the result is " + m_Playlist.Result);
+                MilaRo.Common.Diagnostics.Logger.W(TAG, "Failed to get remote playlist, the result is " + playlist.Result);
             }
         }
 
         public PlaylistGetResult GetRemotePlaylist()
         {
-            var reqUri = CreateUrl("{0}/{1}", "playlist", "get");
+            var reqUri = CreateUrl("{0}/{1}", CmdConst.Render.Playlist, CmdConst.Playlist.Get);
             if (Logger.IsD)
             {
                 Logger.D(TAG, "GetRemotePlaylist/ reqUri = " + reqUri);
             }
-            var list = Http.JsonCall<PlaylistGetResult>(reqUri, timeout);
-            return list;
+            return Http.JsonCall<PlaylistGetResult>(reqUri, timeout);
 
         }
 
@@ -291,7 +290,7 @@ namespace MilaRo.Media
             }
             set
             {
-                var reqUri = CreateUrl("{0}?value={1}", "seek", value);
+                var reqUri = CreateUrl("{0}?value={1}", CmdConst.Render.Seek, value);
                 var result = Req(reqUri);
                 if (result.Result != 0)
                 {
@@ -321,7 +320,7 @@ namespace MilaRo.Media
             }
             set
             {
-                var reqUri = CreateUrl("{0}?value={1}", "volume", value);
+                var reqUri = CreateUrl("{0}?value={1}", CmdConst.Render.Volume, value);
                 var result = Req(reqUri);
                 if (result.Result != 0)
                 {
@@ -341,7 +340,7 @@ namespace MilaRo.Media
             set
             {
                 // The mute value is sent as "1" or "0".
-                var reqUri = CreateUrl("{0}?value={1}", "mute", value ? "1" : "0");
+                var reqUri = CreateUrl("{0}?value={1}", CmdConst.Render.Mute, value ? "1" : "0");
                 var result = Req(reqUri);
                 if (result.Result != 0)
                 {
@@ -361,7 +360,7 @@ namespace MilaRo.Media
 
         public void Closed()
         {
-            var reqUri = CreateUrl("{0}", "closed");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.Closed);
             var result = Req(reqUri);
             if (result.Result != 0)
             {
@@ -372,7 +371,7 @@ namespace MilaRo.Media
 
         public void RotateLeft()
         {
-            var reqUri = CreateUrl("{0}", "rotateLeft");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.RotateLeft);
             var result = Req(reqUri);
             if (result.Result != 0)
             {
@@ -382,7 +381,7 @@ namespace MilaRo.Media
 
         public void RotateRight()
         {
-            var reqUri = CreateUrl("{0}", "rotateRight");
+            var reqUri = CreateUrl("{0}", CmdConst.Render.RotateRight);
             var result = Req(reqUri);
             if (result.Result != 0)
             {
