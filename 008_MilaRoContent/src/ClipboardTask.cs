@@ -96,7 +96,7 @@ namespace MilaRo.Content
             // 10 GB against 10 GB free; no space is kept back.
             if(this.TaskInfo.TotalSize >= dr.AvailableFreeSpace)
             {
-                TaskInfo.ChangeState(TASK_STATE.La_Failed, 103);
+                TaskInfo.ChangeState(TASK_STATE.ERROR, 103);
             }
         }
 
@@ -255,7 +255,7 @@ namespace MilaRo.Content
                 TaskAction sa = TaskActions[i];
                 // Only pending actions run, so actions already done or skipped are not downloaded
                 // again.
-                if (sa.CurrentState != ActionState.Le_Pending)
+                if (sa.CurrentState != ActionState.Waiting)
                 {
                     continue;
                 }
@@ -419,7 +419,7 @@ namespace MilaRo.Content
             {
                 lock (sa)
                 {
-                    if (sa.CurrentState == ActionState.Lf_Actived && !this.hasError)
+                    if (sa.CurrentState == ActionState.Working && !this.hasError)
                     {
                         this.OnTaskActionProgressChanged(sa, args.BytesReceived, sa.TotalSize);
                     }
@@ -499,7 +499,7 @@ namespace MilaRo.Content
                 sa.TransferredSize = currentTransferred;
             }
 
-            if (sa.CurrentState == ActionState.Lf_Actived)
+            if (sa.CurrentState == ActionState.Working)
             {
                 base.TaskInfo.OnTaskActionExecuteProgress(sa, 0, newTransferred);
             }

@@ -46,7 +46,7 @@ namespace MilaRo.Content
                     Logger.W(TAG, "CreateDirectory Failed: TargetPath = " + task.GetTargetPath() + ", Exception = " + exp.ToString());
                     // Error 109 means the category folder could not be created.
                     errorCode = 109;
-                    task.TaskInfo.ChangeState(TASK_STATE.La_Failed, errorCode);
+                    task.TaskInfo.ChangeState(TASK_STATE.ERROR, errorCode);
                     return false;
                 }
             }
@@ -64,8 +64,8 @@ namespace MilaRo.Content
                 totalSize = task.TaskInfo.TotalSize;
 
                 // Resolve leaves the task in a failed state, for example 103 when free space is
-                // too small; only a task still running is executed.
-                if (task.TaskInfo.CurrentState == TASK_STATE.Lb_Running)
+                // too small; only a task left RESOLVED is executed.
+                if (task.TaskInfo.CurrentState == TASK_STATE.RESOLVED)
                 {
                     return task.BeginExecute();
                 }
