@@ -157,7 +157,7 @@ namespace MilaRo.Content
                 }
 
 
-                SingleFileTaskAction ta = new SingleFileTaskAction(sourceUri, targetUri, ci.FileSize, ci.Modified, SyncOperation.Create);
+                SingleFileTaskAction ta = new SingleFileTaskAction(sourceUri, targetUri, ci.FileSize, ci.Modified, SyncOperation.Add);
                 this.AddNewTaskAction(ta);
             }
             foreach (ContentContainer cc in crs.Containers)
@@ -199,7 +199,7 @@ namespace MilaRo.Content
                     throw new IOException("Invalid file name: " + pi.FileName);
                 }
 
-                SingleFileTaskAction ta = new SingleFileTaskAction(sourceUri, targetUri, length, modified, SyncOperation.Create);
+                SingleFileTaskAction ta = new SingleFileTaskAction(sourceUri, targetUri, length, modified, SyncOperation.Add);
                 this.AddNewTaskAction(ta);
             }
         }
@@ -295,7 +295,7 @@ namespace MilaRo.Content
 
         protected override void ExecuteAction(TaskAction sa)
         {
-            Assert.IsTrue(sa.Operation == SyncOperation.Create);
+            Assert.IsTrue(sa.Operation == SyncOperation.Add);
             Assert.IsTrue(sa.TransferredSize == 0);
             Assert.IsTrue(sa is SingleFileTaskAction);
 
