@@ -81,8 +81,8 @@ namespace MilaRo.Content
             
 
             // Resolving a job on the far side walks every container before replying, so the
-            // request gets a long timeout of 15 * 60 = 900 seconds.
-            JsonResult jr = base.PostReq(url, jo, 15 * 60);
+            // request gets the long timeout Consts.HTTP_REQUEST_TIMEOUT, 900 seconds.
+            JsonResult jr = base.PostReq(url, jo, Consts.HTTP_REQUEST_TIMEOUT);
 
             if (jr.Result == 0)
             {
@@ -101,13 +101,13 @@ namespace MilaRo.Content
         {
             String url = base.CreateUrl("cancel?taskid={0}", taskId);
             // The reply is not checked, so a failed cancel is silent to the caller.
-            JsonResult jr = base.Req(url, 15 * 60);
+            JsonResult jr = base.Req(url, Consts.HTTP_REQUEST_TIMEOUT);
         }
 
         public ITaskInfo GetTaskInfo(String taskId)
         {
             String url = base.CreateUrl("progress?taskid={0}", taskId);
-            JsonResult jr = base.Req(url, 15 * 60);
+            JsonResult jr = base.Req(url, Consts.HTTP_REQUEST_TIMEOUT);
             // A non-zero result turns into null, so callers must handle a null task info.
             if (jr.Result == 0)
             {

@@ -138,7 +138,7 @@ namespace MilaRo.Content
             {
                 // Every exception, including an unknown action or a malformed body, becomes result
                 // 999 with the exception text as the message.
-                JsonObject jr = JsonResult.Create(999, exp.ToString());
+                JsonObject jr = JsonResult.Create(JsonResult.UNKNOWN_ERROR, exp.ToString());
                 this.SendBytes(context, response, jr.ToBytes());
             }
         }

@@ -72,7 +72,7 @@ namespace MilaRo.Content
             String serverUrl = d.Services[DeviceServer.DHMS];
             IContentProvider cp = new ContentClient(serverUrl, this._token, this._sourceDeviceId);
 
-            ContentLibrary cl = (ContentLibrary)Factory.Get("ContentLibrary");
+            ContentLibrary cl = (ContentLibrary)Factory.Get(Factory.CONTENT_LIBRARY);
 
             String targetPath = this.GetTargetPath();
 
@@ -96,7 +96,7 @@ namespace MilaRo.Content
             // 10 GB against 10 GB free; no space is kept back.
             if(this.TaskInfo.TotalSize >= dr.AvailableFreeSpace)
             {
-                TaskInfo.ChangeState(TASK_STATE.ERROR, 103);
+                TaskInfo.ChangeState(TASK_STATE.ERROR, JsonResult.NO_ENOUGH_RESOURCE);
             }
         }
 

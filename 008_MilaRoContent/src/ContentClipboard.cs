@@ -45,7 +45,7 @@ namespace MilaRo.Content
                 {
                     Logger.W(TAG, "CreateDirectory Failed: TargetPath = " + task.GetTargetPath() + ", Exception = " + exp.ToString());
                     // Error 109 means the category folder could not be created.
-                    errorCode = 109;
+                    errorCode = JsonResult.FORBIDDEN;
                     task.TaskInfo.ChangeState(TASK_STATE.ERROR, errorCode);
                     return false;
                 }
@@ -80,7 +80,7 @@ namespace MilaRo.Content
             {
                 // Error 999 covers any exception during resolving, including rejected file or
                 // folder names.
-                errorCode = 999;
+                errorCode = JsonResult.UNKNOWN_ERROR;
                 Logger.E(TAG, exp);
                 return false;
             }
