@@ -43,8 +43,7 @@ namespace MilaRo.Content
             String url = base.CreateUrl("paste?taskid={0}", taskId);
             JsonObject jo = new JsonObject();
             jo["source_device_id"] = new JsonValue(sourceDeviceId);
-            String type = category.GetString();
-            jo["content_type"] = new JsonValue(type);
+            jo["content_type"] = new JsonValue(category.GetString());
             jo["source_device_token"] = new JsonValue(token);
 
             
@@ -101,7 +100,7 @@ namespace MilaRo.Content
         {
             String url = base.CreateUrl("cancel?taskid={0}", taskId);
             // The reply is not checked, so a failed cancel is silent to the caller.
-            JsonResult jr = base.Req(url, Consts.HTTP_REQUEST_TIMEOUT);
+            base.Req(url, Consts.HTTP_REQUEST_TIMEOUT);
         }
 
         public ITaskInfo GetTaskInfo(String taskId)

@@ -85,8 +85,8 @@ namespace MilaRo.Content
                             if (ret)
                             {
                                 jr = JsonResult.Create();
-                                jr["total_items"] = new JsonValue((long)totalItems);
-                                jr["total_size"] = new JsonValue((long)totalSize);
+                                jr["total_items"] = new JsonValue(totalItems);
+                                jr["total_size"] = new JsonValue(totalSize);
                             }
                             else
                             {
@@ -114,13 +114,13 @@ namespace MilaRo.Content
 
                             JsonObject jr = JsonResult.Create();
                             jr["total_items"] = new JsonValue((long)taskInfo.TotalCount);
-                            jr["total_size"] = new JsonValue((long)taskInfo.TotalSize);
+                            jr["total_size"] = new JsonValue(taskInfo.TotalSize);
                             jr["transferring_items"] = new JsonValue((long)taskInfo.TransferingCount);
-                            jr["transferring_size"] = new JsonValue((long)taskInfo.TransferingSize);
+                            jr["transferring_size"] = new JsonValue(taskInfo.TransferingSize);
                             jr["completed_items"] = new JsonValue((long)taskInfo.CompletedCount);
-                            jr["completed_size"] = new JsonValue((long)taskInfo.CompletedSize);
+                            jr["completed_size"] = new JsonValue(taskInfo.CompletedSize);
                             jr["skipped_items"] = new JsonValue((long)taskInfo.SkippedCount);
-                            jr["skipped_size"] = new JsonValue((long)taskInfo.SkippedSize);
+                            jr["skipped_size"] = new JsonValue(taskInfo.SkippedSize);
                             // current_state goes out as its numeric enum value, so the numbering
                             // of TASK_STATE is part of the wire format.
                             jr["current_state"] = new JsonValue((long)taskInfo.CurrentState);
