@@ -33,13 +33,13 @@ namespace MilaRo.Content
         private PasteItem[] _items;
 
         public ClipboardTask(String taskId, String sourceDeviceId, ContentCategory contentCategory,
-            ContentObject[] containers, PasteItem[] itemIds, String token)
+            ContentObject[] containers, PasteItem[] items, String token)
             : base(taskId)
         {
             this._sourceDeviceId = sourceDeviceId;
             this._contentCategory = contentCategory;
             this._containers = containers;
-            this._items = itemIds;
+            this._items = items;
             this._token = token;
         }
 
@@ -217,14 +217,14 @@ namespace MilaRo.Content
                 || fullPath.StartsWith(fullFolder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
         }
 
-        private static String ConvertNameToFolder(String containerId)
+        private static String ConvertNameToFolder(String containerName)
         {
-            Assert.IsTrue(!String.IsNullOrEmpty(containerId));
+            Assert.IsTrue(!String.IsNullOrEmpty(containerName));
 
             // Only '/' splits here; the caller already split on both slash kinds when it derived
             // the name from the ID.
             char[] charSpliters = { '/'};
-            String[] tokens = containerId.Split(charSpliters, StringSplitOptions.RemoveEmptyEntries);
+            String[] tokens = containerName.Split(charSpliters, StringSplitOptions.RemoveEmptyEntries);
             String collectionName = tokens[tokens.Length - 1];
 
             List<char> invalidChars = new List<char>();
@@ -450,10 +450,10 @@ namespace MilaRo.Content
             String extension = System.IO.Path.GetExtension(path);
 
             String targetFile = path;
-            int handle = 1;
+            int copyNumber = 1;
             // Tries the plain name, then numbered names, until a free name or a matching file is
             // found.
-            while (handle < int.MaxValue)
+            while (copyNumber < int.MaxValue)
             {
                 if (!File.Exists(targetFile))
                 {
@@ -470,8 +470,8 @@ namespace MilaRo.Content
                 }
                 catch { }
 
-                handle++;
-                targetFile = Path.Combine(directory, fileName + " (" + handle + ")" + extension);
+                copyNumber++;
+                targetFile = Path.Combine(directory, fileName + " (" + copyNumber + ")" + extension);
             }
 
             return path;

@@ -11,7 +11,7 @@ namespace MilaRo.Content
     {
         bool Paste(String taskId, String sourceDeviceId, 
             ContentCategory contentCategory, 
-            ContentObject[] containerIds, PasteItem[] itemIds, String token,
+            ContentObject[] containers, PasteItem[] items, String token,
             out long totalItems, out long totalSize, out int errorCode);
 
         void Cancel(String taskId);
