@@ -33,13 +33,13 @@ namespace MilaRo.Content
         private PasteItem[] _items;
 
         public ClipboardTask(String taskId, String sourceDeviceId, ContentCategory contentCategory,
-            ContentObject[] containers, PasteItem[] itemIds, String token)
+            ContentObject[] containers, PasteItem[] items, String token)
             : base(taskId)
         {
             this._sourceDeviceId = sourceDeviceId;
             this._contentCategory = contentCategory;
             this._containers = containers;
-            this._items = itemIds;
+            this._items = items;
             this._token = token;
         }
 
@@ -72,7 +72,7 @@ namespace MilaRo.Content
             String serverUrl = d.Services[DeviceServer.DHMS];
             IContentProvider cp = new ContentClient(serverUrl, this._token, this._sourceDeviceId);
 
-            ContentLibrary cl = (ContentLibrary)Factory.Get("ContentLibrary");
+            ContentLibrary cl = (ContentLibrary)Factory.Get(Factory.CONTENT_LIBRARY);
 
             String targetPath = this.GetTargetPath();
 
@@ -96,7 +96,7 @@ namespace MilaRo.Content
             // 10 GB against 10 GB free; no space is kept back.
             if(this.TaskInfo.TotalSize >= dr.AvailableFreeSpace)
             {
-                TaskInfo.ChangeState(TASK_STATE.La_Failed, 103);
+                TaskInfo.ChangeState(TASK_STATE.ERROR, JsonResult.NO_ENOUGH_RESOURCE);
             }
         }
 
@@ -157,7 +157,7 @@ namespace MilaRo.Content
                 }
 
 
-                SingleFileTaskAction ta = new SingleFileTaskAction(sourceUri, targetUri, ci.FileSize, ci.Modified, SyncOperation.Create);
+                SingleFileTaskAction ta = new SingleFileTaskAction(sourceUri, targetUri, ci.FileSize, ci.Modified, SyncOperation.Add);
                 this.AddNewTaskAction(ta);
             }
             foreach (ContentContainer cc in crs.Containers)
@@ -199,7 +199,7 @@ namespace MilaRo.Content
                     throw new IOException("Invalid file name: " + pi.FileName);
                 }
 
-                SingleFileTaskAction ta = new SingleFileTaskAction(sourceUri, targetUri, length, modified, SyncOperation.Create);
+                SingleFileTaskAction ta = new SingleFileTaskAction(sourceUri, targetUri, length, modified, SyncOperation.Add);
                 this.AddNewTaskAction(ta);
             }
         }
@@ -217,14 +217,14 @@ namespace MilaRo.Content
                 || fullPath.StartsWith(fullFolder + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
         }
 
-        private static String ConvertNameToFolder(String containerId)
+        private static String ConvertNameToFolder(String containerName)
         {
-            Assert.IsTrue(!String.IsNullOrEmpty(containerId));
+            Assert.IsTrue(!String.IsNullOrEmpty(containerName));
 
             // Only '/' splits here; the caller already split on both slash kinds when it derived
             // the name from the ID.
             char[] charSpliters = { '/'};
-            String[] tokens = containerId.Split(charSpliters, StringSplitOptions.RemoveEmptyEntries);
+            String[] tokens = containerName.Split(charSpliters, StringSplitOptions.RemoveEmptyEntries);
             String collectionName = tokens[tokens.Length - 1];
 
             List<char> invalidChars = new List<char>();
@@ -255,7 +255,7 @@ namespace MilaRo.Content
                 TaskAction sa = TaskActions[i];
                 // Only pending actions run, so actions already done or skipped are not downloaded
                 // again.
-                if (sa.CurrentState != ActionState.Le_Pending)
+                if (sa.CurrentState != ActionState.Waiting)
                 {
                     continue;
                 }
@@ -295,7 +295,7 @@ namespace MilaRo.Content
 
         protected override void ExecuteAction(TaskAction sa)
         {
-            Assert.IsTrue(sa.Operation == SyncOperation.Create);
+            Assert.IsTrue(sa.Operation == SyncOperation.Add);
             Assert.IsTrue(sa.TransferredSize == 0);
             Assert.IsTrue(sa is SingleFileTaskAction);
 
@@ -419,7 +419,7 @@ namespace MilaRo.Content
             {
                 lock (sa)
                 {
-                    if (sa.CurrentState == ActionState.Lf_Actived && !this.hasError)
+                    if (sa.CurrentState == ActionState.Working && !this.hasError)
                     {
                         this.OnTaskActionProgressChanged(sa, args.BytesReceived, sa.TotalSize);
                     }
@@ -450,10 +450,10 @@ namespace MilaRo.Content
             String extension = System.IO.Path.GetExtension(path);
 
             String targetFile = path;
-            int handle = 1;
+            int copyNumber = 1;
             // Tries the plain name, then numbered names, until a free name or a matching file is
             // found.
-            while (handle < int.MaxValue)
+            while (copyNumber < int.MaxValue)
             {
                 if (!File.Exists(targetFile))
                 {
@@ -470,8 +470,8 @@ namespace MilaRo.Content
                 }
                 catch { }
 
-                handle++;
-                targetFile = Path.Combine(directory, fileName + " (" + handle + ")" + extension);
+                copyNumber++;
+                targetFile = Path.Combine(directory, fileName + " (" + copyNumber + ")" + extension);
             }
 
             return path;
@@ -499,7 +499,7 @@ namespace MilaRo.Content
                 sa.TransferredSize = currentTransferred;
             }
 
-            if (sa.CurrentState == ActionState.Lf_Actived)
+            if (sa.CurrentState == ActionState.Working)
             {
                 base.TaskInfo.OnTaskActionExecuteProgress(sa, 0, newTransferred);
             }
