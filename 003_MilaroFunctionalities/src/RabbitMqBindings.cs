@@ -1,14 +1,5 @@
 namespace Milaro.Functionalities;
 
-public delegate void OptionAction<TKey, TValue>(TKey key, TValue value);
-
-public enum OptionValueType
-{
-    None,
-    Optional,
-    Required,
-}
-
 /// <summary>
 /// Bindings between the RabbitMQ exchanges and routing keys
 /// </summary>

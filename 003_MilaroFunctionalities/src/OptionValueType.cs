@@ -1,0 +1,10 @@
+namespace Milaro.Functionalities;
+
+public delegate void OptionAction<TKey, TValue>(TKey key, TValue value);
+
+public enum OptionValueType
+{
+    None,
+    Optional,
+    Required,
+}
