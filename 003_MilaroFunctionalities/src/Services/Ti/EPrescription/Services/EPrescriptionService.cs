@@ -60,7 +60,7 @@ public class EPrescriptionService(
         catch (InvalidTokenFormatException e)
         {
             // No prescription id is returned here because the token itself could not be parsed.
-            return new AcceptErxResponse(requestDto.WorkstationId, null, null, new ErrorData("ERX-999", e.Message));
+            return new AcceptErxResponse(requestDto.WorkstationId, null, null, new ErrorData(GenericErrorCode, e.Message));
         }
         catch (HttpBaseException e)
         {
@@ -86,7 +86,7 @@ public class EPrescriptionService(
                 requestDto.WorkstationId,
                 ExtractPrescriptionIdFromToken(requestDto.Token),
                 null,
-                new ErrorData("ERX-999", e.Message)
+                new ErrorData(GenericErrorCode, e.Message)
             );
         }
     }
@@ -123,7 +123,7 @@ public class EPrescriptionService(
                 requestDto.WorkstationId,
                 requestDto.PrescriptionId,
                 false,
-                new ErrorData("ERX-999", e.Message)
+                new ErrorData(GenericErrorCode, e.Message)
             );
         }
     }
@@ -154,7 +154,7 @@ public class EPrescriptionService(
                 requestDto.WorkstationId,
                 requestDto.PrescriptionId,
                 false,
-                new ErrorData("ERX-999", e.Message)
+                new ErrorData(GenericErrorCode, e.Message)
             );
         }
     }
@@ -193,7 +193,7 @@ public class EPrescriptionService(
                 requestDto.WorkstationId,
                 requestDto.PrescriptionId,
                 null,
-                new ErrorData("ERX-999", e.Message)
+                new ErrorData(GenericErrorCode, e.Message)
             );
         }
     }
@@ -228,7 +228,7 @@ public class EPrescriptionService(
         }
         catch (Exception e)
         {
-            return new FetchErxTokensResponse(requestDto.WorkstationId, null, new ErrorData("ERX-999", e.Message));
+            return new FetchErxTokensResponse(requestDto.WorkstationId, null, new ErrorData(GenericErrorCode, e.Message));
         }
     }
 
