@@ -289,8 +289,8 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector
                 var erxMessage = new PublishCommand(
                     Guid.NewGuid().ToString(),
                     erxResponse,
-                    "ePrescriptionExchange",
-                    "prescriptionRoutingKey",
+                    RabbitMqBindings.ErxExchange,
+                    RabbitMqBindings.ErxRoutingKey,
                     new DhAddressDto("DEU", dhcConfig.AuthenticationConfiguration.TenantId, dhcConfig.AuthenticationConfiguration.DeviceId),
                     type);
                 // A new instance is returned for every call, so repeated sends never share one
