@@ -95,7 +95,7 @@ public class CardService : ICardService
     /// </summary>
     private string GetUserId(string pinType)
     {
-        return pinType == "PIN.QES" ? "0" : null;
+        return pinType == CardPinTypeHelper.PIN_TYPE_QES ? "0" : null;
     }
 
     /// <summary>

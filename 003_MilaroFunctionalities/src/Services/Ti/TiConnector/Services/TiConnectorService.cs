@@ -141,7 +141,7 @@ internal class TiConnectorService : ITiConnectorService
                     // The null-forgiving operator is sound because the enclosing check already
                     // ruled out a null handle.
                     properties.Add(new KeyValuePair<string, string>("cardHandle", tiStatus.SmcbCardInformation?.CardHandle!));
-                    properties.Add(new KeyValuePair<string, string>("pinType", "PIN.SMC"));    
+                    properties.Add(new KeyValuePair<string, string>("pinType", CardPinTypeHelper.PIN_TYPE_SMC));    
                 }
             }
         }

@@ -70,7 +70,7 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector.Services
                         : null;
 
                     // For an SMC-B, a verifiable PIN.CH is shown as verified.
-                    if (card.CardType == CardTypeEnum.SMCB && pinType == "PIN.CH")
+                    if (card.CardType == CardTypeEnum.SMCB && pinType == CardPinTypeHelper.PIN_TYPE_CH)
                     {
                         if (card.PinStatus == PinStatusEnum.Verifiable)
                         {
