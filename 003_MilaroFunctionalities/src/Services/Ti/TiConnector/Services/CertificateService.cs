@@ -38,11 +38,11 @@ public class CertificateService : ICertificateService
             }
         };
 
-        var response = await ((CertService.CertificateServicePortType)channel).CheckCertificateExpirationAsync(request);
+        var response = await channel.CheckCertificateExpirationAsync(request);
 
-        var tee = $"Status: {response.CheckCertificateExpirationResponse.Status.Result}\r\n" +
+        var logText = $"Status: {response.CheckCertificateExpirationResponse.Status.Result}\r\n" +
                   $"{string.Join("\r\n", response.CheckCertificateExpirationResponse.CertificateExpiration.Select(certExp => $"{certExp.CtID}: {certExp.CardHandle} {certExp.subject_commonName}"))}";
-        _logger.LogTrace(tee);
+        _logger.LogTrace(logText);
 
         return response.CheckCertificateExpirationResponse.ToDomain();
     }
