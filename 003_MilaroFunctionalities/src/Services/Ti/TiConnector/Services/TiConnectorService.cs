@@ -203,9 +203,9 @@ internal class TiConnectorService : ITiConnectorService
         return CardMapper.ToDto(response);
     }
 
-    public async Task<TiChangeCardPinResponseDto> ChangeCardPinAsync(TiChangeCardPinDto unBlockPinDto)
+    public async Task<TiChangeCardPinResponseDto> ChangeCardPinAsync(TiChangeCardPinDto changeCardPinDto)
     {
-        var response = await _cardService.ChangeCardPinAsync(unBlockPinDto.CardHandle, unBlockPinDto.PinType);
+        var response = await _cardService.ChangeCardPinAsync(changeCardPinDto.CardHandle, changeCardPinDto.PinType);
         await this.GetAndSendTiStatusAsync();
         return CardMapper.ToDto(response);
     }
@@ -240,11 +240,11 @@ internal class TiConnectorService : ITiConnectorService
 
         try
         {
-            var cxtType = await _contextProvider.GetContextAsync();
+            var context = await _contextProvider.GetContextAsync();
             // The connector context is pointed at the workstation's connector-side name so that
             // only terminals visible to that workplace are listed.
-            cxtType.WorkplaceId = workstation.TiWorkstationNameConnector;
-            var terminals = await _eventService.GetCardTerminalsAsync(cxtType);
+            context.WorkplaceId = workstation.TiWorkstationNameConnector;
+            var terminals = await _eventService.GetCardTerminalsAsync(context);
             AddCardTerminals(terminals, response);
 
             response.Status = true;
