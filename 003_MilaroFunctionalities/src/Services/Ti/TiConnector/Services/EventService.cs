@@ -195,7 +195,7 @@ public class EventService : IEventService
     public async Task UnsubscribeAsync(Subscription subscription)
     {
         var channel = await GetChannel();
-        var getSubscriptionRequest = new UnsubscribeRequest
+        var unsubscribeRequest = new UnsubscribeRequest
         {
             Unsubscribe = new Unsubscribe
             {
@@ -205,7 +205,7 @@ public class EventService : IEventService
             }
         };
 
-        var resp = await channel.UnsubscribeAsync(getSubscriptionRequest);
+        var resp = await channel.UnsubscribeAsync(unsubscribeRequest);
         var result = 
             $"Status: {resp.UnsubscribeResponse.Status.Result}\r\n" +
             $"Error: {resp.UnsubscribeResponse.Status.Error}";
@@ -223,7 +223,7 @@ public class EventService : IEventService
         var channel = await GetChannel();
         var unsubscribes = await Task.WhenAll(subscriptions.GetSubscriptionResponse.Subscriptions.Select(async (sub) =>
         {
-            var getSubscriptionRequest = new UnsubscribeRequest
+            var unsubscribeRequest = new UnsubscribeRequest
             {
                 Unsubscribe = new Unsubscribe
                 {
@@ -233,7 +233,7 @@ public class EventService : IEventService
                 }
             };
 
-            var resp = await channel.UnsubscribeAsync(getSubscriptionRequest);
+            var resp = await channel.UnsubscribeAsync(unsubscribeRequest);
             return $"Unsubscribe\r\n" +
                    $"SubscriptionID: {sub.SubscriptionID}\r\n" +
                    $"Topic: {sub.Topic}\r\n" +
