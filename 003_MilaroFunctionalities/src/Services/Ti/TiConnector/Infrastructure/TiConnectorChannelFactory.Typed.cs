@@ -39,9 +39,7 @@ internal class TiConnectorChannelFactory<TClientChannel> : ITiConnectorChannelFa
 		};
 
 		var factory = await this.CreateFactoryAsync(binding, config);
-		var channel = factory.CreateChannel();
-
-		return channel;
+		return factory.CreateChannel();
 	}
 
 	private async Task<ChannelFactory<TClientChannel>> CreateFactoryAsync(BasicHttpBinding binding, TiConnectorConfiguration config)

@@ -12,7 +12,7 @@ public static class CardMapper
     /// </summary>
     public static CardInformation ToCardInformation(this CardInfoType cardInfo)
     {
-        var cardInformation = new CardInformation
+        return new CardInformation
         {
             CardHandle = cardInfo.CardHandle,
             CardHolder = cardInfo.CardHolderName,
@@ -24,7 +24,6 @@ public static class CardMapper
             CardTerminalId = cardInfo.CtId,
             CardTerminalSlotId = cardInfo.SlotId
         };
-        return cardInformation;
     }
 
     public static PinStatusEnum ToPinStatus(this global::TiConnector.Communication.CardService.PinStatusEnum pinStatus)
