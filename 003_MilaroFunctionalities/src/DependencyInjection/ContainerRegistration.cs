@@ -60,10 +60,9 @@ namespace Milaro.Functionalities.DependencyInjection
 
             // The configuration is built once from the command-line args on first resolution and
             // then shared, so later changes to args have no effect.
-            services.AddSingleton(_ =>
+            services.AddSingleton(provider =>
             {
-                MilaRoClientConfig config = _.GetRequiredService<DhConfigurationService>().GetConfiguration(args);
-                return config;
+                return provider.GetRequiredService<DhConfigurationService>().GetConfiguration(args);
             });
             // The websocket client is created through a factory because its constructor needs
             // values read from the configuration, not only services.
@@ -78,17 +77,15 @@ namespace Milaro.Functionalities.DependencyInjection
 
         private static DhWebsocketClient CreateDhWebsocketClient(IServiceProvider provider)
         {
-            MilaRoClientConfig stc = provider.GetRequiredService<MilaRoClientConfig>();
+            MilaRoClientConfig config = provider.GetRequiredService<MilaRoClientConfig>();
             ITokenManager tokenManager = provider.GetRequiredService<ITokenManager>();
             IBusySemaphore busySemaphore = provider.GetRequiredService<IBusySemaphore>();
-            var milaroClient = new DhWebsocketClient(
-                new Uri(stc.ServerUrl),
+            return new DhWebsocketClient(
+                new Uri(config.ServerUrl),
                 new DhAckResponseFactory(),
-                stc.PongRateMillis,
+                config.PongRateMillis,
                 tokenManager,
                 busySemaphore);
-
-            return milaroClient;
         }
     }
 }
