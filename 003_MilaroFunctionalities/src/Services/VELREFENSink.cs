@@ -107,8 +107,7 @@ namespace Milaro.Functionalities.Services
             var application = logEvent.Properties.GetValueOrDefault("Application")?.ToString();
             // Prefers SourceContext and falls back to Application; the result is null when both
             // are absent.
-            var sourceContext = logEvent.Properties.GetValueOrDefault("SourceContext")?.ToString() ?? application;
-            return sourceContext;
+            return logEvent.Properties.GetValueOrDefault("SourceContext")?.ToString() ?? application;
         }
 
         private static string GetLogLevel(string level)
