@@ -31,7 +31,7 @@ public class EregClientStatus : IEregServerWaitStrategy
     {
         var either = GetStatus();
         var status = either.Map<WaitStatus>(Milaro.Functionalities.Ereg.WaitStatus.Ok);
-        return status.IfLeft((Func<EregError, WaitStatus>) Milaro.Functionalities.Ereg.WaitStatus.Ko);
+        return status.IfLeft(Milaro.Functionalities.Ereg.WaitStatus.Ko);
     }
 
     public bool IsReady()
