@@ -25,8 +25,8 @@ public class MilaRoClientConfig
     private string _serverHost;
     private readonly string _httpServerProtocol;
     private string _websocketServerProtocol;
-    private readonly string _httpPath = "internal/milaro/v1";
-    private readonly string _wsPath = "api/milaro/v1";
+    private readonly string _httpPath = Constants.MilaroHttpEndpoint;
+    private readonly string _wsPath = Constants.MilaroWebsocketEndpoint;
     private readonly ToStringProperties _toStringProperties;
 
     public MilaRoClientConfig()
