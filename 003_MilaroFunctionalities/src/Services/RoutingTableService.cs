@@ -1,5 +1,6 @@
 using MilaRo.Core.Communication;
 using Milaro.Core.Contracts;
+using Milaro.Core.Helpers;
 using Milaro.Core.Model;
 using Milaro.Core.Models;
 using Milaro.Core.Update;
@@ -191,15 +192,15 @@ public class RoutingTableService
 
     private void UpdateStartBatch()
     {
-        UpdateFile("../", "DHC.bat");
-        UpdateFile("../", "MANIFEST");
+        UpdateFile("../", Constants.DhcBatchName);
+        UpdateFile("../", Constants.DhcManifestName);
     }
 
     private static void UpdateFile(string folder, string filename)
     {
         var current = Path.Combine(folder, filename);
-        var newVersion = Path.Combine(folder, filename + ".new");
-        var backup = Path.Combine(folder, filename + ".bck");
+        var newVersion = Path.Combine(folder, filename + Constants.NewFileExt);
+        var backup = Path.Combine(folder, filename + Constants.BackupFileExt);
 
         // Without a staged update there is nothing to put in place.
         if (!File.Exists(newVersion))

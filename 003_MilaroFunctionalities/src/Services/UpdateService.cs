@@ -151,10 +151,10 @@ public class UpdateService : IDhcUpdater, IUpdaterV2
     private void WriteNewStartBatch(string newVersionFolder, UpdateDto updateDto)
     {
         _log.LogInformation("updating start batch");
-        File.WriteAllText(Path.Combine(ParentFolder, "DHC.bat.new"),StartBatch(newVersionFolder), Encoding.ASCII);
+        File.WriteAllText(Path.Combine(ParentFolder, Constants.DhcBatchNewVersionName),StartBatch(newVersionFolder), Encoding.ASCII);
         _log.LogInformation("updated start batch");
         _log.LogInformation("updating manifest");
-        File.WriteAllText(Path.Combine(ParentFolder, "MANIFEST.new"), updateDto.Version, Encoding.ASCII);
+        File.WriteAllText(Path.Combine(ParentFolder, Constants.DhcNewManifestName), updateDto.Version, Encoding.ASCII);
         _log.LogInformation("updated manifest");
     }
 
@@ -163,16 +163,16 @@ public class UpdateService : IDhcUpdater, IUpdaterV2
     private void RaiseReplicaId(string extractionPath)
     {
         var newReplicaId = _configuration.AuthenticationConfiguration.ReplicaId + 1;
-        JsonHelper.Set(Path.Combine(extractionPath, "config", "authentication.json"), "AuthenticationConfiguration.ReplicaId", newReplicaId);
+        JsonHelper.Set(Path.Combine(extractionPath, Constants.ConfigDirectory, Constants.AuthenticationConfigFile), "AuthenticationConfiguration.ReplicaId", newReplicaId);
         _log.LogInformation($"ReplicaId raised to {newReplicaId}");
     }
 
     private void MergeConfigFiles(string extractionPath)
     {
-        var mergingPath = Path.Combine(extractionPath, "config");
+        var mergingPath = Path.Combine(extractionPath, Constants.ConfigDirectory);
 
         _log.LogInformation("Merging configurations from config into "+mergingPath);
-        JsonHelper.MergeDir("config", mergingPath);
+        JsonHelper.MergeDir(Constants.ConfigDirectory, mergingPath);
         _log.LogInformation("Merged configurations from config into "+mergingPath);
     }
 
