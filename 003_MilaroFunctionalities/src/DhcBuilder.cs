@@ -1,5 +1,6 @@
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
+using Milaro.Core.Helpers;
 
 namespace Milaro.Functionalities;
 
@@ -14,7 +15,7 @@ public static class DhcBuilder
             .UseContentRoot(GetExecutableDirectory())
             .ConfigureAppConfiguration(config =>
             {
-                var configDirectory = Path.Combine(GetExecutableDirectory(), "config");
+                var configDirectory = Path.Combine(GetExecutableDirectory(), Constants.ConfigDirectory);
                 if (!Directory.Exists(configDirectory)) return;
                 foreach (var file in Directory.GetFiles(configDirectory, "*.json").Order())
                     config.AddJsonFile(file, optional: true);

@@ -1,5 +1,6 @@
 using MilaRo.Core.Communication;
 using MilaRo.Core.Communication.Dto;
+using Milaro.Core.Helpers;
 using Milaro.Core.Model;
 using Milaro.Core.Models;
 using Milaro.Functionalities.Api.Dto.Ti.EPrescription.Billing;
@@ -291,7 +292,7 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector
                     erxResponse,
                     RabbitMqBindings.ErxExchange,
                     RabbitMqBindings.ErxRoutingKey,
-                    new DhAddressDto("DEU", dhcConfig.AuthenticationConfiguration.TenantId, dhcConfig.AuthenticationConfiguration.DeviceId),
+                    new DhAddressDto(Constants.LocalizationCodeDeu, dhcConfig.AuthenticationConfiguration.TenantId, dhcConfig.AuthenticationConfiguration.DeviceId),
                     type);
                 // A new instance is returned for every call, so repeated sends never share one
                 // message object.
