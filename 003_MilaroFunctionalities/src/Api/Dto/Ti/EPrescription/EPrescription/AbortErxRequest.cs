@@ -1,6 +1,7 @@
 #region
 
 using Newtonsoft.Json;
+using Milaro.Functionalities.Services.Ti.TiConnector;
 
 #endregion
 
@@ -11,7 +12,7 @@ public record AbortErxRequest(Guid WorkstationId, string PrescriptionId, string 
     /// <summary>
     /// Static members stay out of the serialized body; they name the target domain and function.
     /// </summary>
-    public static string Domain { get; } = "tiConnector";
+    public static string Domain { get; } = TiConstants.FunctionDomain;
 
-    public static string Function { get; } = "abortErx";
+    public static string Function { get; } = TiConstants.AbortErx;
 }

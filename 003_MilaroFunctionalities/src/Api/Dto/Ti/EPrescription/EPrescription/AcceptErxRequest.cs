@@ -1,6 +1,7 @@
 #region
 
 using Newtonsoft.Json;
+using Milaro.Functionalities.Services.Ti.TiConnector;
 
 #endregion
 
@@ -11,7 +12,7 @@ public record AcceptErxRequest(Guid WorkstationId, string Token)
     /// <summary>
     /// Same domain as AbortErxRequest; only Function tells the two calls apart.
     /// </summary>
-    public static string Domain { get; } = "tiConnector";
+    public static string Domain { get; } = TiConstants.FunctionDomain;
 
-    public static string Function { get; } = "acceptErx";
+    public static string Function { get; } = TiConstants.AcceptErx;
 }

@@ -1,3 +1,5 @@
+using Milaro.Functionalities.Services.Ti.TiConnector;
+
 namespace Milaro.Functionalities.Api.Dto.Ti.EPrescription.EPrescription;
 
 public record FetchErxTokensRequest(Guid WorkstationId, string CardHandle)
@@ -5,6 +7,6 @@ public record FetchErxTokensRequest(Guid WorkstationId, string CardHandle)
     /// <summary>
     /// Same Domain as the other connector requests; Function picks the operation.
     /// </summary>
-    public static string Domain {get;} = "tiConnector";
-    public static string Function {get;} = "fetchTokens";
+    public static string Domain {get;} = TiConstants.FunctionDomain;
+    public static string Function {get;} = TiConstants.FetchTokens;
 }

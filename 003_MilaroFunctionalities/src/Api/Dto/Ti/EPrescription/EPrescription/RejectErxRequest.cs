@@ -1,3 +1,5 @@
+using Milaro.Functionalities.Services.Ti.TiConnector;
+
 namespace Milaro.Functionalities.Api.Dto.Ti.EPrescription.EPrescription;
 
 /// <summary>
@@ -5,6 +7,6 @@ namespace Milaro.Functionalities.Api.Dto.Ti.EPrescription.EPrescription;
 /// </summary>
 public record RejectErxRequest(Guid WorkstationId,string PrescriptionId,string Secret)
 {
-    public static string Domain {get;} = "tiConnector";
-    public static string Function {get;} = "rejectErx";
+    public static string Domain {get;} = TiConstants.FunctionDomain;
+    public static string Function {get;} = TiConstants.RejectErx;
 }
