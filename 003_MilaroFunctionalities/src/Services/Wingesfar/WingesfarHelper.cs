@@ -1,3 +1,4 @@
+using Milaro.Core.Helpers;
 using MilaRo.Core.Communication.Dto.Forward;
 
 namespace Milaro.Functionalities.Services.Wingesfar;
@@ -11,6 +12,6 @@ public static class WingesfarHelper
 
     public static DhFunctionDto ExportFunction()
     {
-        return new DhFunctionDto { Domain = "wingesfar", Name = "export", Type = "onSuccess" };
+        return new DhFunctionDto { Domain = WingesfarConstants.FunctionDomain, Name = WingesfarConstants.ExportFunction, Type = DhFunctionDto.Success };
     }
 }
