@@ -1,5 +1,6 @@
 using MilaRo.Core.Communication;
 using MilaRo.Core.Communication.Dto;
+using Milaro.Core.Helpers;
 using Milaro.Core.Model;
 using Milaro.Core.Models;
 using Milaro.Functionalities.Api.Dto.Ti.EPrescription.Billing;
@@ -289,9 +290,9 @@ namespace Milaro.Functionalities.Services.Ti.TiConnector
                 var erxMessage = new PublishCommand(
                     Guid.NewGuid().ToString(),
                     erxResponse,
-                    "ePrescriptionExchange",
-                    "prescriptionRoutingKey",
-                    new DhAddressDto("DEU", dhcConfig.AuthenticationConfiguration.TenantId, dhcConfig.AuthenticationConfiguration.DeviceId),
+                    RabbitMqBindings.ErxExchange,
+                    RabbitMqBindings.ErxRoutingKey,
+                    new DhAddressDto(Constants.LocalizationCodeDeu, dhcConfig.AuthenticationConfiguration.TenantId, dhcConfig.AuthenticationConfiguration.DeviceId),
                     type);
                 // A new instance is returned for every call, so repeated sends never share one
                 // message object.

@@ -141,7 +141,7 @@ internal class TiConnectorService : ITiConnectorService
                     // The null-forgiving operator is sound because the enclosing check already
                     // ruled out a null handle.
                     properties.Add(new KeyValuePair<string, string>("cardHandle", tiStatus.SmcbCardInformation?.CardHandle!));
-                    properties.Add(new KeyValuePair<string, string>("pinType", "PIN.SMC"));    
+                    properties.Add(new KeyValuePair<string, string>("pinType", CardPinTypeHelper.PIN_TYPE_SMC));    
                 }
             }
         }
@@ -203,9 +203,9 @@ internal class TiConnectorService : ITiConnectorService
         return CardMapper.ToDto(response);
     }
 
-    public async Task<TiChangeCardPinResponseDto> ChangeCardPinAsync(TiChangeCardPinDto unBlockPinDto)
+    public async Task<TiChangeCardPinResponseDto> ChangeCardPinAsync(TiChangeCardPinDto changeCardPinDto)
     {
-        var response = await _cardService.ChangeCardPinAsync(unBlockPinDto.CardHandle, unBlockPinDto.PinType);
+        var response = await _cardService.ChangeCardPinAsync(changeCardPinDto.CardHandle, changeCardPinDto.PinType);
         await this.GetAndSendTiStatusAsync();
         return CardMapper.ToDto(response);
     }
@@ -240,11 +240,11 @@ internal class TiConnectorService : ITiConnectorService
 
         try
         {
-            var cxtType = await _contextProvider.GetContextAsync();
+            var context = await _contextProvider.GetContextAsync();
             // The connector context is pointed at the workstation's connector-side name so that
             // only terminals visible to that workplace are listed.
-            cxtType.WorkplaceId = workstation.TiWorkstationNameConnector;
-            var terminals = await _eventService.GetCardTerminalsAsync(cxtType);
+            context.WorkplaceId = workstation.TiWorkstationNameConnector;
+            var terminals = await _eventService.GetCardTerminalsAsync(context);
             AddCardTerminals(terminals, response);
 
             response.Status = true;
