@@ -87,13 +87,3 @@ public class DhMessageAdapter
         };
     }
 }
-
-public class DhMessageSentEventArgs
-{
-    public Milaro.Core.Model.IDhMessage Message { get; }
-
-    public DhMessageSentEventArgs(Milaro.Core.Model.IDhMessage message)
-    {
-        Message = message;
-    }
-}
