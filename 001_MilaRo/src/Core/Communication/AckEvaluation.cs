@@ -46,10 +46,9 @@ namespace MilaRo.Core.Communication
 
             public void Visit(DhWebsocketResponseMessage message)
             {
-                var e = ToMatchingResponse();
                 // Sequence turns Right(None) into None and Left(error) into Some(Left), so parse
                 // errors are always reported even when no id matched.
-                Result = e.Sequence();
+                Result = ToMatchingResponse().Sequence();
                 return;
 
                 Either<Error, Option<IDhResponse>> ToMatchingResponse()

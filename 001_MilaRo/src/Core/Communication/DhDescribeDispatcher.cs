@@ -39,9 +39,7 @@ public class DhDescribeDispatcher : IDhDispatcher
         {
             // Descriptions are built lazily, when the Try is run, so a failure while describing
             // the table ends up in the Try as well.
-            var result = DhRouteDescriptions.From(_routingTable).Then(descriptions => new Result<IDispatchResult>(new DescribeDispatchResult(descriptions)));
-
-            return result;
+            return DhRouteDescriptions.From(_routingTable).Then(descriptions => new Result<IDispatchResult>(new DescribeDispatchResult(descriptions)));
         });
     }
 }

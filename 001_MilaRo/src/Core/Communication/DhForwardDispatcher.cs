@@ -45,15 +45,13 @@ public class DhForwardDispatcher : IDhDispatcher
 
                 // When From equals To, or the function returns nothing, no reply is forwarded and
                 // an empty success is used instead.
-                var result = functionReturns
+                return functionReturns
                         .Some(o => (IDispatchResult)(object.Equals(forward.From, forward.To)
                             ? new EmptySuccessResult()
                             : new ForwardDispatchResult(o, forward)))
                         .None(new EmptySuccessResult())
                         .Then(dispatchResult => new Result<IDispatchResult>(dispatchResult))
                     ;
-
-                return result;
             }
             catch (Exception e)
             {

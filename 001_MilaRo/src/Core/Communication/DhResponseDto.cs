@@ -16,7 +16,7 @@ public static class DhResponseDto
     public static Either<Error, IDhResponseDto> From(string json)
     {
         return DhWebsocketTransport.From(json)
-            .Match(ToWebsocketResponse, ex => (Either<Error, IDhResponseDto>)new Error
+            .Match(ToWebsocketResponse, ex => new Error
             {
                 Type = ErrorEnum.BadTransport,
                 Description = $"Impossible to parse input {json} to {nameof(DhWebsocketTransport)}. Reason: {ex.Message}"

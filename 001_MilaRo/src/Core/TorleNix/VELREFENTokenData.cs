@@ -91,8 +91,7 @@ namespace Milaro.Core.TorleNix
         {
             var jwtJson = DecodeBase64(jwtEncodedValues);
             var jwtObject = jwtJson.Bind(ParseJson);
-            var res = jwtObject.Bind(ReadCustomInfo);
-            return res;
+            return jwtObject.Bind(ReadCustomInfo);
         }
 
         private static Either<Error, JToken> ReadCustomInfo(JObject jwtObject)

@@ -63,8 +63,7 @@ namespace Milaro.Core.TorleNix
                 case HttpStatusCode.Unauthorized:
                     return None;
                 default:
-                    var responseDataString = CommunicationError(tokenDto);
-                    throw responseDataString;
+                    throw CommunicationError(tokenDto);
             }
         }
 

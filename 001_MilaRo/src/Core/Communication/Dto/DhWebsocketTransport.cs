@@ -33,8 +33,7 @@ public class DhWebsocketTransport
     {
         return () =>
         {
-            var transport = JsonConvert.DeserializeObject<DhWebsocketTransport>(json, Converter.Settings);
-            return transport;
+            return JsonConvert.DeserializeObject<DhWebsocketTransport>(json, Converter.Settings);
         };
     }
 }

@@ -65,9 +65,7 @@ namespace MilaRo.Core.Communication.Retry
         {
             // The decision is made under the lock, but the send happens outside it because a lock
             // cannot be held across an await.
-            var shouldEvalute = ShouldRetry(transportId);
-
-            return await shouldEvalute.MapAsync<RetryEnum, IDhMessage, Unit>(async message =>
+            return await ShouldRetry(transportId).MapAsync<RetryEnum, IDhMessage, Unit>(async message =>
             {
                 await _websocketClient.Send(message);
                 return Unit.Default;
