@@ -74,7 +74,7 @@ public class DhMessageAdapter
         var from = request?.To;
         var error = new DhError {Description = ex.Message};
         // The reply keeps the failed function's domain and name but uses type onError.
-        var payload = new DhPayload(new DhFunctionDto() {Domain = function?.Domain, Type = "onError", Name = function?.Name}, error);
+        var payload = new DhPayload(new DhFunctionDto() {Domain = function?.Domain, Type = DhFunctionDto.Error, Name = function?.Name}, error);
         return new ForwardMessage(messageId, from, to, payload, request?.CallbackAction);
     }
 

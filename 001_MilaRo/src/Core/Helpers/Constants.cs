@@ -55,8 +55,8 @@ public static class Constants
     /// For example, the batch file becomes DHC.bat.new for a new version and DHC.bat.bck for the
     /// backup.
     /// </summary>
-    public const string DhcBatchNewVersionName = "DHC.bat" + NewFileExt;
-    public const string DhcBatchBackupName = "DHC.bat" + BackupFileExt;
+    public const string DhcBatchNewVersionName = DhcBatchName + NewFileExt;
+    public const string DhcBatchBackupName = DhcBatchName + BackupFileExt;
     /// <summary>
     /// Similarly, the manifest becomes MANIFEST.new and MANIFEST.bck.
     /// </summary>
