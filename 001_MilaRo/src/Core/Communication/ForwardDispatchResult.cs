@@ -7,11 +7,11 @@ namespace MilaRo.Core.Communication;
 
 public class ForwardDispatchResult : IDispatchResult
 {
-    public ForwardMessage _forwardRequest { get; }
+    public ForwardMessage ForwardRequest { get; }
 
     public ForwardDispatchResult(object result, ForwardMessage forwardRequest)
     {
-        _forwardRequest = forwardRequest;
+        ForwardRequest = forwardRequest;
         Result = result;
     }
 
@@ -31,10 +31,10 @@ public class ForwardDispatchResult : IDispatchResult
     {
         // The reply keeps the request's message id and swaps From and To, so it goes back to the
         // sender; the function name is kept and Result becomes the body.
-        return new ForwardMessage(_forwardRequest.MessageId, 
-            _forwardRequest.To, 
-            _forwardRequest.From,
-            new DhPayload(_forwardRequest.Payload.Function, Result),
-            _forwardRequest?.CallbackAction);
+        return new ForwardMessage(ForwardRequest.MessageId, 
+            ForwardRequest.To, 
+            ForwardRequest.From,
+            new DhPayload(ForwardRequest.Payload.Function, Result),
+            ForwardRequest?.CallbackAction);
     }
 }

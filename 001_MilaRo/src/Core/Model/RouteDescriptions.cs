@@ -48,8 +48,8 @@ namespace Milaro.Core.Model
         /// </summary>
         public void List(IRouteDescriptionConsumer consumer)
         {
-            foreach (var f in _descriptions)
-                f.ApplyTo(consumer);
+            foreach (var description in _descriptions)
+                description.ApplyTo(consumer);
         }
 
         /// <summary>

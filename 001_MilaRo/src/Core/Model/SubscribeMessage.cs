@@ -19,14 +19,14 @@ namespace Milaro.Core.Model
         /// The address DTO is unpacked into its three parts here, so a null address throws before
         /// any field is set.
         /// </summary>
-        public SubscribeMessage(DhAddressDto address, RouteDescriptions routeRouteDescriptions, int replicaId, WorkstationInfo workstationInfo) : this(address.LocalizationCode, address.TenantId, address.DeviceId, routeRouteDescriptions, replicaId, workstationInfo)
+        public SubscribeMessage(DhAddressDto address, RouteDescriptions routeDescriptions, int replicaId, WorkstationInfo workstationInfo) : this(address.LocalizationCode, address.TenantId, address.DeviceId, routeDescriptions, replicaId, workstationInfo)
         {
         }
 
-        private SubscribeMessage(string localizationCode, string tenantId, string deviceId, RouteDescriptions routeRouteDescriptions, int replicaId, WorkstationInfo workstationInfo)
+        private SubscribeMessage(string localizationCode, string tenantId, string deviceId, RouteDescriptions routeDescriptions, int replicaId, WorkstationInfo workstationInfo)
         {
             LocalizationCode = localizationCode;
-            RouteDescriptions = routeRouteDescriptions;
+            RouteDescriptions = routeDescriptions;
             TenantId = tenantId;
             DeviceId = deviceId;
             ReplicaId = replicaId;

@@ -55,9 +55,9 @@ namespace MilaRo.Core.Communication.Retry
             // be added again, both count as success.
             return await _retryTable.Retry(nack.RequestTransportId)
                 .Map(send => send.Right<IDispatchResult>(_ => new EmptySuccessResult())
-                        .Left(myEnum=>
+                        .Left(reason=>
                         {
-                            if (myEnum == RetryTable.RetryEnum.ReachedMaxAttempts)
+                            if (reason == RetryTable.RetryEnum.ReachedMaxAttempts)
                             {
                                 throw new Exception($"MSG_COMMUNICATION-Probably the message exceeded the maximum number of retry. {errorMessage}");
                             }
