@@ -63,7 +63,7 @@ namespace MilaRo.Common
         /// <param name="contentType"></param>
         /// <param name="proxyUsage"></param>
         /// <returns>recieved http response.</returns>
-        public static HttpWebResponse Req(string url, string method, byte[] body, int timeOut = 900/*seconds */, string httpCookie = null,
+        public static HttpWebResponse Req(string url, string method, byte[] body, int timeOut = Consts.HTTP_REQUEST_TIMEOUT/*seconds */, string httpCookie = null,
                                             WaitHandle cancelRequested = null,
                                             string contentType = null,
                                             ProxyUsage proxyUsage = ProxyUsage.Auto)
@@ -194,7 +194,7 @@ namespace MilaRo.Common
         /// Have to call response .Close()
         /// </summary>
         public static HttpWebResponse Req(string url, string method, Stream streamWithRequest, int offset, int size,
-                                            int timeOut = 900/*seconds */, string httpCookie = null, string contentType = null, WaitHandle cancelRequested = null,
+                                            int timeOut = Consts.HTTP_REQUEST_TIMEOUT/*seconds */, string httpCookie = null, string contentType = null, WaitHandle cancelRequested = null,
                                             ProxyUsage proxyUsage = ProxyUsage.Auto)
         {
             if (Logger.IsD)
@@ -322,7 +322,7 @@ namespace MilaRo.Common
         /// </summary>
         /// <param name="url"></param>
         /// <returns></returns>
-        public static string Get(string url, int timeOut = 900, string cookie = null, WaitHandle cancelRequested = null)
+        public static string Get(string url, int timeOut = Consts.HTTP_REQUEST_TIMEOUT, string cookie = null, WaitHandle cancelRequested = null)
         {
             // Req throws on timeout, cancel and error statuses, so only a non-error status other
             // than 200 reaches the null return below. The body is decoded as UTF-8 whatever
@@ -352,7 +352,7 @@ namespace MilaRo.Common
             }
         }
 
-        public static byte[] GetBytes(string url, int timeOut = 900, string cookie = null, WaitHandle cancelRequested = null)
+        public static byte[] GetBytes(string url, int timeOut = Consts.HTTP_REQUEST_TIMEOUT, string cookie = null, WaitHandle cancelRequested = null)
         {
             using (HttpWebResponse response = Http.Req(url, "GET", null, timeOut, cookie, cancelRequested))
             {
@@ -401,7 +401,7 @@ namespace MilaRo.Common
         /// <param name="url"></param>
         /// <param name="httpCookie">cookie from server.</param>
         /// <returns></returns>
-        public static string Get(string url, out string httpCookie, int timeOut = 900, WaitHandle cancelRequested = null)
+        public static string Get(string url, out string httpCookie, int timeOut = Consts.HTTP_REQUEST_TIMEOUT, WaitHandle cancelRequested = null)
         {
             // Stays empty when the reply is not 200. No cookie is sent with this request.
             httpCookie = String.Empty;
@@ -440,12 +440,12 @@ namespace MilaRo.Common
         /// recieve response of post message
         /// </summary>
         /// <returns></returns>
-        public static string Post(string url, string body, int timeOut = 900, string cookie = null, WaitHandle cancelRequested = null)
+        public static string Post(string url, string body, int timeOut = Consts.HTTP_REQUEST_TIMEOUT, string cookie = null, WaitHandle cancelRequested = null)
         {
             // A null string becomes a null byte array, so the POST goes out with no body.
             return Post(url, (body != null ? Encoding.UTF8.GetBytes(body) : null), timeOut, cookie, cancelRequested);
         }
-        public static string Post(string url, byte[] bytes, int timeOut = 900, string cookie = null, WaitHandle cancelRequested = null)
+        public static string Post(string url, byte[] bytes, int timeOut = Consts.HTTP_REQUEST_TIMEOUT, string cookie = null, WaitHandle cancelRequested = null)
         {
             using (HttpWebResponse response = Http.Req(url, "POST", bytes, timeOut, cookie, cancelRequested))
             {
@@ -478,7 +478,7 @@ namespace MilaRo.Common
         /// </summary>
         /// <param name="url"></param>
         /// <returns></returns>
-        public static bool VoidCall(string url, int timeOut = 900/*seconds*/, string httpCookie = null, WaitHandle cancelRequested = null)
+        public static bool VoidCall(string url, int timeOut = Consts.HTTP_REQUEST_TIMEOUT/*seconds*/, string httpCookie = null, WaitHandle cancelRequested = null)
         {
             using (HttpWebResponse response = Http.Req(url, "GET", null, timeOut, httpCookie, cancelRequested))
             {
@@ -500,7 +500,7 @@ namespace MilaRo.Common
         /// </summary>
         /// <param name="url"></param>
         /// <returns></returns>
-        public static T JsonCall<T>(string url, int timeOut = 900/*seconds*/, string httpCooike = null, WaitHandle cancelRequested = null)
+        public static T JsonCall<T>(string url, int timeOut = Consts.HTTP_REQUEST_TIMEOUT/*seconds*/, string httpCooike = null, WaitHandle cancelRequested = null)
             where T : new()
         {
             // Gives default(T), which is null for reference types, both for a non-200 reply and
