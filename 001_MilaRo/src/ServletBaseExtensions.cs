@@ -161,8 +161,7 @@ namespace MilaRo
         public static string GetReqeustBody(this ServletBase _this, IRequest request)
         {
             StreamReader sr = new StreamReader(request.Body);
-            string body = sr.ReadToEnd();
-            return body;
+            return sr.ReadToEnd();
         }
     }
 }

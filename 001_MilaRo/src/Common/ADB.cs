@@ -57,8 +57,7 @@ namespace MilaRo.Common
         public static string Call(string arguments, bool ignoreReturns = false)
         {
             StartServer();
-            string output = Shell.Call(CMD, arguments, ignoreReturns, false);
-            return output;
+            return Shell.Call(CMD, arguments, ignoreReturns, false);
         }
 
         public static string DeviceCall(string adbSerialNumber, string arguments, bool ignoreReturns = false)

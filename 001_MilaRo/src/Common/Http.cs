@@ -43,12 +43,10 @@ namespace MilaRo.Common
         {
             // Auto uses the proxy for DNS names and IPv6 literals; only IPv4 literals go direct.
             // Disable never uses it. new Uri throws for a null, relative or malformed url.
-            bool isUseProxy =
+            return
                 proxyUsage == ProxyUsage.UseSystemProxy
                 ||
                 (proxyUsage == ProxyUsage.Auto && new Uri(url).HostNameType != UriHostNameType.IPv4);
-
-            return isUseProxy;
         }
 
         /// <summary>

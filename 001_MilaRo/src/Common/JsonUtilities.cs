@@ -75,8 +75,6 @@ namespace MilaRo.Common
         /// <returns></returns>
         public static T ReadJson<T>(string json, List<Type> types) where T : new()
         {
-            T obj;
-
             try
             {
                 // Any failure, including null json or malformed text, is logged and returns
@@ -87,8 +85,7 @@ namespace MilaRo.Common
                     // and its declared known types.
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T), types);
 
-                    obj = (T)serializer.ReadObject(stream);
-                    return obj;
+                    return (T)serializer.ReadObject(stream);
                 }
             }
             catch (Exception e)
@@ -106,8 +103,7 @@ namespace MilaRo.Common
             // match works on raw text, not on parsed JSON.
             string regex_null = "(((\"\\w+\":)+?)[' ']*?null,)|(((,\"\\w+\":)+?)[' ']*?null)";
             Regex r = new Regex(regex_null, RegexOptions.None);
-            string ret = r.Replace(json, string.Empty);
-            return ret;
+            return r.Replace(json, string.Empty);
         }
 
         /// <summary>
