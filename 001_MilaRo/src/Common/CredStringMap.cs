@@ -81,8 +81,8 @@ namespace MilaRo.Common
                 ncred.TargetAlias = IntPtr.Zero;
                 // Generic credential persisted for the local machine, so the value survives logoff
                 // and reboot for this user.
-                ncred.Type = 1;
-                ncred.Persist = (uint)2;
+                ncred.Type = CRED_TYPE_GENERIC;
+                ncred.Persist = CRED_PERSIST_LOCAL_MACHINE;
                 // The blob size is a byte count of the UTF-16 string, without a terminator:
                 // "value1" is 6 chars, so 12 bytes.
                 ncred.CredentialBlobSize = cred.CredentialBlobSize;
@@ -188,7 +188,7 @@ namespace MilaRo.Common
         public bool Delete(string key)
         {
             string target = _container + "_" + key;
-            int result = CredDelete(target, 1, 0);
+            int result = CredDelete(target, CRED_TYPE_GENERIC, 0);
             return (result != 0);
         }
 
