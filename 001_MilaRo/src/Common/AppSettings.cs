@@ -17,11 +17,11 @@ namespace MilaRo.Common
         private const string TAG = "AppSetting";
 
         /// <summary>
-        /// All settings go to the store named by Consts.APP_SETTINGS. obj serialises changes to the
-        /// share lists.
+        /// All settings go to the store named by Consts.APP_SETTINGS. _sharePathsLock serialises
+        /// changes to the share lists.
         /// </summary>
         private static Settings _instance = new Settings(Consts.APP_SETTINGS);
-        private static object obj = new object();
+        private static object _sharePathsLock = new object();
 
         public static bool Set(string key, string value)
         {
@@ -97,7 +97,7 @@ namespace MilaRo.Common
             {
                 shareType = "MediaShareSetting";
             }
-            lock (obj)
+            lock (_sharePathsLock)
             {
                 var runtimePathes = _instance.ListValueNames(shareType);
                 // The count-based name assumes the indices are contiguous. RemoveSharePath keeps
@@ -121,7 +121,7 @@ namespace MilaRo.Common
             {
                 shareType = "MediaShareSetting";
             }
-            lock (obj)
+            lock (_sharePathsLock)
             {
 
                 try
@@ -172,7 +172,7 @@ namespace MilaRo.Common
                 shareType = "MediaShareSetting";
             }
             var paths = new System.Collections.Generic.List<string>();
-            lock (obj)
+            lock (_sharePathsLock)
             {
                 var pathNames = _instance.ListValueNames(shareType);
                 // A null list from ListValueNames throws here, because this loop has no try/catch.

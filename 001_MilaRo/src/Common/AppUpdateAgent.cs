@@ -88,13 +88,13 @@ namespace MilaRo.Common
             {
                 var url = new Uri(NewReleaseInfo.PackageURL);
                 WebRequest wr = WebRequest.Create(url);
-                var size = wr.GetResponse();
-                if (size.ContentLength > 0)
+                var response = wr.GetResponse();
+                if (response.ContentLength > 0)
                 {
-                    ReleasePackageFileLength = size.ContentLength;
+                    ReleasePackageFileLength = response.ContentLength;
                 }
                 wr.Abort();
-                size.Close();
+                response.Close();
 
                 _wc.DownloadFileAsync(url, ReleasePackageLocalPath);
             }
@@ -129,8 +129,8 @@ namespace MilaRo.Common
             try
             {
                 ProcessStartInfo si = new ProcessStartInfo(this.ReleasePackageLocalPath);
-                Process psss = Process.Start(si);
-                return psss.Id > 0;
+                Process process = Process.Start(si);
+                return process.Id > 0;
             }
             catch (Exception e)
             {
