@@ -57,11 +57,11 @@ namespace MilaRo.Common
         public static string StringToMD5(string s)
         {
             MD5 md5 = MD5.Create();
-            byte[] s1 = md5.ComputeHash(Encoding.UTF8.GetBytes(s));
+            byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(s));
             StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < s1.Length; i++)
+            for (int i = 0; i < hash.Length; i++)
             {
-                sb.Append(s1[i].ToString("X2"));
+                sb.Append(hash[i].ToString("X2"));
             }
             return sb.ToString();
         }
@@ -70,7 +70,7 @@ namespace MilaRo.Common
         {
             // Ticks are 100 ns, so dividing by 10,000,000 gives seconds; duration is in seconds
             // and expiry needs strictly more than that elapsed.
-            if (duration < (DateTime.Now.Ticks - beginTime.Ticks) / 10000000)
+            if (duration < (DateTime.Now.Ticks - beginTime.Ticks) / TimeSpan.TicksPerSecond)
                 return true;
             return false;
         }
@@ -224,17 +224,16 @@ namespace MilaRo.Common
                 {
                     foreach (ManagementObject disk in disksCollection)
                     {
-                        using (ManagementObject partition = disk as ManagementObject)
+                        using (ManagementObject partition = disk)
                         using (ManagementObjectCollection partitionsCollection = partition.GetRelated("Win32_DiskPartition"))
                         {
                             foreach (ManagementObject partitionOrig in partitionsCollection)
-                            using (ManagementObject partT = partitionOrig as ManagementObject)
+                            using (ManagementObject partT = partitionOrig)
                             using (ManagementObjectCollection drivesCollection = partT.GetRelated("Win32_LogicalDisk"))
                             {
                                 foreach (ManagementObject driveOrig in drivesCollection)
                                 {
-                                    ManagementObject driveT = driveOrig as ManagementObject;
-                                    string deviceID = driveT.Properties["DeviceID"].Value as string;
+                                    string deviceID = driveOrig.Properties["DeviceID"].Value as string;
                                     if (string.Compare(deviceID, letter, true) == 0)
                                     {
                                         // InterfaceType is read from the disk, reached by walking
