@@ -74,7 +74,7 @@ public class DhMessageAdapter
         var from = request?.To;
         var error = new DhError {Description = ex.Message};
         // The reply keeps the failed function's domain and name but uses type onError.
-        var payload = new DhPayload(new DhFunctionDto() {Domain = function?.Domain, Type = "onError", Name = function?.Name}, error);
+        var payload = new DhPayload(new DhFunctionDto() {Domain = function?.Domain, Type = DhFunctionDto.Error, Name = function?.Name}, error);
         return new ForwardMessage(messageId, from, to, payload, request?.CallbackAction);
     }
 
@@ -85,15 +85,5 @@ public class DhMessageAdapter
             _log.Debug($"MSG_ADAPTER-Finished processing: {messageText} The message have been successfully processed with result {result}");
             result.SendWith(_websocketClient);
         };
-    }
-}
-
-public class DhMessageSentEventArgs
-{
-    public Milaro.Core.Model.IDhMessage Message { get; }
-
-    public DhMessageSentEventArgs(Milaro.Core.Model.IDhMessage message)
-    {
-        Message = message;
     }
 }
